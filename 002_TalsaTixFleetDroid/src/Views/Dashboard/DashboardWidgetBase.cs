@@ -1,0 +1,200 @@
+using Android.Content;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using TalsaTix.Fleet.Core.Styles;
+using TalsaTix.Fleet.Droid.Controls;
+using MvvmCross.Binding.BindingContext;
+using Xamarin.Essentials;
+using Com.Telerik.Widget.Primitives.Legend;
+
+namespace TalsaTix.Fleet.Droid.Views.Dashboard
+{
+    /// <summary>
+    /// Base for chart widgets: header, optional toggle label and legend, the chart, an empty-data
+    /// cover and a busy overlay. Call InitializeGraph once before use; no child views exist before
+    /// that.
+    /// </summary>
+    public abstract class DashboardWidgetBase<T, S> : RelativeLayout, IMvxBindingContextOwner
+    {
+        private readonly bool addLegendView;
+        private readonly bool addToogleLabel;
+
+        private ImageView emptyMessageImage;
+
+        public T ViewModel { get; set; }
+        public IMvxBindingContext BindingContext { get; set; }
+
+        protected Context WidgetContext { get; set; }
+        protected LinearLayout ToogleLabelLayout { get; set; }
+        protected TextView ToogleLabel { get; set; }
+        protected TextView ToogleHighlightedLabel { get; set; }
+        protected RadLegendView LegendView { get; set; }
+        protected ProgressModal ProgressModal { get; set; }
+        protected RelativeLayout EmptyMessageLayout { get; set; }
+        protected TextView EmptyMessageLabel { get; set; }
+        protected DashboardGraphBaseView<S> Graph { get; set; }
+        protected DashboardWidgetHeader Header { get; set; }
+
+        /// <summary>
+        /// The legend and toggle label flags are fixed here and decide which optional views
+        /// CreateViewElements builds; the matching properties stay null when a flag is false.
+        /// </summary>
+        protected DashboardWidgetBase(Context context, bool addLegendView = false, bool addToogleLabel = false) : base(context)
+        {
+            WidgetContext = context;
+            BindingContext = new MvxBindingContext();
+            this.addLegendView = addLegendView;
+            this.addToogleLabel = addToogleLabel;
+        }
+
+        protected abstract void CreateGraphWidget();
+
+        protected abstract void BindViewElements();
+
+        /// <summary>
+        /// Order sets stacking, since later children draw on top: the chart goes in after header,
+        /// toggle label and legend, then the empty-data cover over it, then the progress overlay
+        /// over everything.
+        /// </summary>
+        protected virtual void CreateViewElements()
+        {
+            Header = new DashboardWidgetHeader(Context) { Id = GenerateViewId() };
+            AddView(Header);
+
+            if (addToogleLabel)
+            {
+                ToogleLabelLayout = new LinearLayout(WidgetContext) { Id = GenerateViewId(), Orientation = Orientation.Vertical };
+                ToogleLabelLayout.SetGravity(GravityFlags.Center);
+
+                ToogleLabel = new TextView(WidgetContext) { Id = GenerateViewId() };
+                ToogleLabel.SetTextSize(ComplexUnitType.Dip, 17);
+
+                ToogleHighlightedLabel = new TextView(WidgetContext) { Id = GenerateViewId() };
+                ToogleHighlightedLabel.SetTextSize(ComplexUnitType.Dip, 17);
+
+                ToogleLabelLayout.AddView(ToogleLabel);
+                ToogleLabelLayout.AddView(ToogleHighlightedLabel);
+                AddView(ToogleLabelLayout);
+            }
+
+            if (addLegendView)
+            {
+                LegendView = new RadLegendView(WidgetContext)
+                {
+                    Id = GenerateViewId(),
+                    LegendOrientation = 0,
+                    LegendItemFontSize = 10,
+                    LegendItemFontColor = SharedColors.GreyText.ToPlatformColor()
+                };
+                AddView(LegendView);
+            }
+
+            CreateGraphWidget();
+
+            // Clickable so touches on the cover are consumed instead of reaching the chart
+            // underneath.
+            EmptyMessageLayout = new RelativeLayout(WidgetContext) { Clickable = true };
+            EmptyMessageLayout.SetBackgroundColor(SharedColors.LighterGrey.ToPlatformColor());
+            emptyMessageImage = new ImageView(WidgetContext) { Id = GenerateViewId() };
+            emptyMessageImage.SetImageResource(Resource.Drawable.empty_message_icon);
+            EmptyMessageLayout.AddView(emptyMessageImage);
+            EmptyMessageLabel = new TextView(WidgetContext) { Id = GenerateViewId(), TextAlignment = TextAlignment.Center };
+            EmptyMessageLabel.SetTextColor(SharedColors.GreyText.ToPlatformColor());
+            EmptyMessageLabel.TextSize = 18;
+            EmptyMessageLabel.Gravity = GravityFlags.CenterHorizontal;
+            EmptyMessageLayout.AddView(EmptyMessageLabel);
+            AddView(EmptyMessageLayout);
+
+            ProgressModal = new ProgressModal(Context);
+            AddView(ProgressModal);
+        }
+
+        /// <summary>
+        /// Elements must exist before they are laid out, and be laid out before binding, because
+        /// the layout steps read LayoutParameters that AddView assigned.
+        /// </summary>
+        public void InitializeGraph()
+        {
+            CreateViewElements();
+            LayoutViewElements();
+            BindViewElements();
+        }
+
+        /// <summary>
+        /// Only valid when the widget was built with the toggle label flag; otherwise
+        /// ToogleLabelLayout is null. Not called by the base layout, so subclasses that enable the
+        /// label must call it themselves.
+        /// </summary>
+        protected void LayoutToogleLabelLayout()
+        {
+            // The cast relies on AddView having given the child RelativeLayout parameters; the
+            // rules only take effect once the parameters are assigned back.
+            var toogleLabelLayoutLayoutParams = (LayoutParams)ToogleLabelLayout.LayoutParameters;
+            toogleLabelLayoutLayoutParams.AddRule(LayoutRules.Below, Header.Id);
+            toogleLabelLayoutLayoutParams.AddRule(LayoutRules.CenterHorizontal);
+            toogleLabelLayoutLayoutParams.Width = LayoutParams.WrapContent;
+            toogleLabelLayoutLayoutParams.Height = LayoutParams.WrapContent;
+            ToogleLabelLayout.LayoutParameters = toogleLabelLayoutLayoutParams;
+
+            // The two labels sit in a vertical LinearLayout, so their parameters are LinearLayout
+            // ones, not RelativeLayout ones.
+            var toogleLabelParams = (LinearLayout.LayoutParams)ToogleLabel.LayoutParameters;
+            toogleLabelParams.Width = LayoutParams.WrapContent;
+            toogleLabelParams.Height = LayoutParams.WrapContent;
+            toogleLabelParams.Gravity = GravityFlags.Center;
+
+            var toogleHighlightedLabelParams = (LinearLayout.LayoutParams)ToogleHighlightedLabel.LayoutParameters;
+            toogleHighlightedLabelParams.Width = LayoutParams.WrapContent;
+            toogleHighlightedLabelParams.Height = LayoutParams.WrapContent;
+            toogleHighlightedLabelParams.Gravity = GravityFlags.Center;
+
+            ToogleLabel.LayoutParameters = toogleLabelParams;
+            ToogleHighlightedLabel.LayoutParameters = toogleHighlightedLabelParams;
+        }
+
+        protected virtual void LayoutViewElements()
+        {
+            LayoutParams toolbar = (LayoutParams)Header.LayoutParameters;
+            toolbar.AddRule(LayoutRules.AlignParentTop);
+            Header.LayoutParameters = toolbar;
+            
+            // The cover spans from below the header to the parent bottom, hiding the chart area
+            // while the title stays visible.
+            var emptyMessagelayoutParams = (LayoutParams)EmptyMessageLayout.LayoutParameters;
+            emptyMessagelayoutParams.AddRule(LayoutRules.AlignParentLeft);
+            emptyMessagelayoutParams.AddRule(LayoutRules.Below, Header.Id);
+            emptyMessagelayoutParams.AddRule(LayoutRules.AlignParentRight);
+            emptyMessagelayoutParams.AddRule(LayoutRules.AlignParentBottom);
+            EmptyMessageLayout.LayoutParameters = emptyMessagelayoutParams;
+
+            var emptyMessageLabelParams = (LayoutParams)EmptyMessageLabel.LayoutParameters;
+            emptyMessageLabelParams.AddRule(LayoutRules.CenterVertical);
+            emptyMessageLabelParams.AddRule(LayoutRules.CenterHorizontal);
+            emptyMessageLabelParams.LeftMargin = 20;
+            emptyMessageLabelParams.RightMargin = 20;
+            emptyMessageLabelParams.Width = LayoutParams.WrapContent;
+            emptyMessageLabelParams.Height = LayoutParams.WrapContent;
+            EmptyMessageLabel.LayoutParameters = emptyMessageLabelParams;
+
+            // The image is anchored above the centred label, so the icon and text stay grouped
+            // around the vertical middle.
+            var emptyMessageImageParams = (LayoutParams)emptyMessageImage.LayoutParameters;
+            emptyMessageImageParams.AddRule(LayoutRules.CenterHorizontal);
+            emptyMessageImageParams.BottomMargin = 25;
+            emptyMessageImageParams.AddRule(LayoutRules.Above, EmptyMessageLabel.Id);
+            emptyMessageImageParams.Width = LayoutParams.WrapContent;
+            emptyMessageImageParams.Height = LayoutParams.WrapContent;
+            emptyMessageImage.LayoutParameters = emptyMessageImageParams;
+        }
+
+        /// <summary>
+        /// Requires a widget built with the legend flag and a Graph set by CreateGraphWidget;
+        /// otherwise the legend assigned is null.
+        /// </summary>
+        public void SetupLegend()
+        {
+            Graph.LegendView = LegendView;
+        }
+    }
+}
