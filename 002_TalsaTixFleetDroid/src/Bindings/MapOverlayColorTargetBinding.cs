@@ -3,7 +3,7 @@ using System.Linq;
 using Android.Graphics;
 using Android.Gms.Maps;
 using TalsaTix.Fleet.Core.ViewModels.Maps;
-using TalsaTix.Fleet.Droid.Views.Maps.MapFragment;
+using static TalsaTix.Fleet.Droid.Views.Maps.MapFragment;
 using TalsaTix.Fleet.Utilities;
 using MvvmCross.Binding;
 using MvvmCross.Binding.Bindings.Target;

@@ -1,6 +1,6 @@
 using System;
 using Android.Gms.Maps.Model;
-using TalsaTix.Fleet.Droid.Views.Maps.MapFragment;
+using static TalsaTix.Fleet.Droid.Views.Maps.MapFragment;
 using MvvmCross.Binding;
 using MvvmCross.Binding.Bindings.Target;
 using MvvmCross.Binding.Bindings.Target.Construction;

@@ -3,7 +3,7 @@ using Android.Widget;
 using FFImageLoading.Cross;
 
 using TalsaTix.Fleet.Droid.Bindings;
-using TalsaTix.Fleet.Droid.Views.Maps.MapFragment;
+using static TalsaTix.Fleet.Droid.Views.Maps.MapFragment;
 using TalsaTix.Fleet.Utilities.Messages.Interface;
 
 namespace TalsaTix.Fleet.Droid.Extensions

@@ -74,7 +74,7 @@ namespace Java.Interop {
 					"com/calrario/materialdatetimepicker/date/DayPickerGroup:Calrario.MaterialDateTimePicker.Date.DayPickerGroup",
 					"com/calrario/materialdatetimepicker/date/DayPickerView:Calrario.MaterialDateTimePicker.Date.DayPickerView",
 					"com/calrario/materialdatetimepicker/date/MonthAdapter:Calrario.MaterialDateTimePicker.Date.MonthAdapter",
-					"com/calrario/materialdatetimepicker/date/MonthAdapter$EvteNo:Calrario.MaterialDateTimePicker.Date.MonthAdapter/EvteNo",
+					"com/calrario/materialdatetimepicker/date/MonthAdapter$CalendarDay:Calrario.MaterialDateTimePicker.Date.MonthAdapter/CalendarDay",
 					"com/calrario/materialdatetimepicker/date/MonthAdapter$MonthViewHolder:Calrario.MaterialDateTimePicker.Date.MonthAdapter/MonthViewHolder",
 					"com/calrario/materialdatetimepicker/date/MonthView:Calrario.MaterialDateTimePicker.Date.MonthView",
 					"com/calrario/materialdatetimepicker/date/SimpleDayPickerView:Calrario.MaterialDateTimePicker.Date.SimpleDayPickerView",

@@ -12,6 +12,7 @@ using MvvmCross.Platforms.Android;
 
 using ZXing;
 using ZXing.Mobile;
+using Result = ZXing.Result;
 
 namespace TalsaTix.Fleet.Droid.Platform.Scanner
 {

@@ -32,6 +32,7 @@ using Object = Java.Lang.Object;
 using Color = Android.Graphics.Color;
 using Com.Telerik.Widget.Chart.Visualization.Common.Legends;
 using View = Android.Views.View;
+using ArrayList = System.Collections.ArrayList;
 
 namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance.Details
 {

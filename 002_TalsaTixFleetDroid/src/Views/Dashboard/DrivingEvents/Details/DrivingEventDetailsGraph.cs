@@ -13,6 +13,7 @@ using TalsaTix.Fleet.Core.ViewModels.Dashboard.DrivingEvents.Details;
 using TalsaTix.Fleet.Droid.Views.Dashboard.CustomRenderers;
 using Xamarin.Essentials;
 using Color = Android.Graphics.Color;
+using Orientation = Android.Widget.Orientation;
 
 namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
 {

@@ -1,0 +1,77 @@
+using Android.OS;
+using Android.Views;
+using MvvmCross.Binding.BindingContext;
+using MvvmCross.Droid.Support.V4;
+using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.ViewModels;
+using TalsaTix.Fleet.Core.ViewModels.DirtyCheckModels;
+using TalsaTix.Fleet.Droid.Views.Interfaces;
+using TalsaTix.Fleet.Droid.Views.Utils;
+
+namespace TalsaTix.Fleet.Droid
+{
+    /// <summary>
+    /// Base of the app's fragments: inflates FragmentLayoutId with its bindings. While resumed it binds
+    /// the host's toolbar to its view model (unless CanBindTitle is false) and, when it implements
+    /// IOnBackListener, is the host's back listener.
+    /// </summary>
+    public abstract class BaseFragment<TViewModel> : MvxFragment<TViewModel>
+        where TViewModel : class, IMvxViewModel
+    {
+        private const string ToolbarBindingKey = "BaseFragmentToolbar";
+
+        protected abstract int FragmentLayoutId { get; }
+
+        protected virtual bool CanBindTitle { get; set; } = true;
+
+        protected IBaseActivity BaseActivity => Activity as IBaseActivity;
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            base.OnCreateView(inflater, container, savedInstanceState);
+            this.EnsureBindingContextIsSet();
+            return this.BindingInflate(FragmentLayoutId, null);
+        }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+            var host = BaseActivity;
+            if (host == null)
+            {
+                return;
+            }
+
+            if (this is IOnBackListener listener)
+            {
+                host.SetOnBackListener(listener);
+            }
+
+            if (CanBindTitle && host.Toolbar != null && !(host is IBaseTitleActivity))
+            {
+                this.BindToolbar(ToolbarBindingKey, host.Toolbar, host.PageTitle);
+            }
+        }
+
+        public override void OnPause()
+        {
+            this.ClearBindings(ToolbarBindingKey);
+            if (this is IOnBackListener)
+            {
+                BaseActivity?.RemoveOnBackListener();
+            }
+            base.OnPause();
+        }
+
+        /// <summary>
+        /// By default Back asks before dropping unsaved changes of a dirty-check view model and is
+        /// otherwise left to the activity.
+        /// </summary>
+        public virtual BackState HandleBack()
+        {
+            return ViewModel is IDirtyCheckViewModel dirtyCheckViewModel
+                ? dirtyCheckViewModel.DirtyCheckHandleBack()
+                : BackState.NotHandled;
+        }
+    }
+}

@@ -1,0 +1,258 @@
+// Stands in for Android (Mono.Android / AndroidX / Material): AndroidX.AppCompat App (AppCompatActivity, ActionBar, AlertDialog) and Widget (Toolbar, LinearLayoutCompat, PopupMenu, AppCompat views).
+using System;
+using Android.App;
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using AndroidX.Fragment.App;
+
+namespace AndroidX.AppCompat.App
+{
+    public class AppCompatActivity : FragmentActivity
+    {
+        private ActionBar _actionBar;
+        public AppCompatActivity() { }
+        protected AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public ActionBar SupportActionBar => _actionBar;
+        public void SetSupportActionBar(Widget.Toolbar toolbar) => _actionBar = toolbar == null ? null : new ToolbarActionBar(toolbar, this);
+        public virtual bool OnSupportNavigateUp() { OnBackPressed(); return true; }
+
+        /// <summary>The toolbar's navigation button acts as Home in the options menu.</summary>
+        private sealed class ToolbarActionBar : ActionBar
+        {
+            private readonly Widget.Toolbar _toolbar;
+            public ToolbarActionBar(Widget.Toolbar toolbar, AppCompatActivity activity)
+            {
+                _toolbar = toolbar;
+                toolbar.NavigationClick += (s, e) =>
+                {
+                    if (!HomeAsUp) return;
+                    if (!activity.PerformOptionsItemSelected(new MenuItem(0, Android.Resource.Id.Home, 0, null))) activity.OnSupportNavigateUp();
+                };
+            }
+            public override string Title { get => _toolbar.Title; set => _toolbar.Title = value; }
+            public override View CustomView => _toolbar.ChildCount > 0 ? _toolbar.GetChildAt(0) : null;
+            public override bool IsShowing => _toolbar.Visibility == ViewStates.Visible;
+            public override void Show() => _toolbar.Visibility = ViewStates.Visible;
+            public override void Hide() => _toolbar.Visibility = ViewStates.Gone;
+        }
+    }
+
+    public abstract class ActionBar : Java.Lang.Object
+    {
+        public abstract string Title { get; set; }
+        public string Subtitle { get; set; }
+        public abstract View CustomView { get; }
+        public abstract bool IsShowing { get; }
+        public abstract void Show();
+        public abstract void Hide();
+        public bool HomeAsUp { get; private set; }
+        public bool ShowTitle { get; private set; } = true;
+        public float Elevation { get; set; }
+        public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
+        public void SetDisplayShowHomeEnabled(bool showHome) { }
+        public void SetDisplayShowTitleEnabled(bool showTitle) => ShowTitle = showTitle;
+        public void SetHomeAsUpIndicator(int resId) { }
+        public void SetHomeAsUpIndicator(Drawable indicator) { }
+        public void SetBackgroundDrawable(Drawable d) { }
+    }
+
+    public class AppCompatDialog : Dialog
+    {
+        public AppCompatDialog(Context context) : base(context) { }
+        public AppCompatDialog(Context context, int theme) : base(context, theme) { }
+    }
+
+    public class AlertDialog : AppCompatDialog
+    {
+        protected AlertDialog(Context context) : base(context) { }
+        protected AlertDialog(Context context, int themeResId) : base(context, themeResId) { }
+        public Button GetButton(int whichButton) => FindViewById<Button>(whichButton == -1 ? Android.Resource.Id.Button1 : whichButton == -2 ? Android.Resource.Id.Button2 : Android.Resource.Id.Button3);
+        public ListView ListView => FindViewById<ListView>(Android.Resource.Id.List);
+        public void SetMessage(string message) { if (FindViewById<TextView>(Android.Resource.Id.Message) is TextView t) t.Text = message; }
+
+        public class Builder : AlertBuilderBase<Builder, AlertDialog>
+        {
+            public Builder(Context context) : base(context) { }
+            public Builder(Context context, int themeResId) : base(context) { }
+            protected override AlertDialog NewDialog() => new AlertDialog(Context);
+        }
+    }
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+    public class Toolbar : ViewGroup
+    {
+        private IOnMenuItemClickListener _menuListener;
+        private View.IOnClickListener _navigationListener;
+
+        public Toolbar(Context context) : base(context) { }
+        public Toolbar(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+        public Toolbar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+            Title = Resources.ResolveValue(attrs?.GetAttributeValue(null, "title"));
+        }
+
+        public string Title { get; set; }
+        public string Subtitle { get; set; }
+        public void SetTitle(int resId) => Title = Resources.GetString(resId);
+        public Drawable NavigationIcon { get; set; }
+        public IMenu Menu { get; } = new MenuImpl();
+        public void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => _menuListener = listener;
+        public event EventHandler<NavigationClickEventArgs> NavigationClick;
+        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+
+        /// <summary>Acts as a tap on the navigation (up) button.</summary>
+        public void PerformNavigationClick()
+        {
+            _navigationListener?.OnClick(this);
+            NavigationClick?.Invoke(this, new NavigationClickEventArgs(this));
+        }
+
+        /// <summary>Acts as a tap on menu item N.</summary>
+        public bool PerformMenuItemClick(int index)
+        {
+            var item = Menu.GetItem(index);
+            var handled = ((MenuItem)item).InvokeListener() || (_menuListener?.OnMenuItemClick(item) ?? false);
+            if (MenuItemClick != null) { MenuItemClick(this, new MenuItemClickEventArgs(true, item)); handled = true; }
+            return handled;
+        }
+
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+
+        public interface IOnMenuItemClickListener : IJavaObject { bool OnMenuItemClick(IMenuItem item); }
+
+        public class NavigationClickEventArgs : EventArgs
+        {
+            public NavigationClickEventArgs(View view) { View = view; }
+            public View View { get; }
+        }
+
+        public class MenuItemClickEventArgs : EventArgs
+        {
+            public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
+            public bool Handled { get; set; }
+            public IMenuItem Item { get; }
+        }
+
+        public new class LayoutParams : ActionBar.LayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height, gravity) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(new ViewGroup.LayoutParams(c, attrs)) { }
+        }
+    }
+
+    public class LinearLayoutCompat : LinearLayout
+    {
+        public LinearLayoutCompat(Context context) : base(context) { }
+        public LinearLayoutCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public LinearLayoutCompat(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatTextView : TextView
+    {
+        public AppCompatTextView(Context context) : base(context) { }
+        public AppCompatTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatTextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatEditText : EditText
+    {
+        public AppCompatEditText(Context context) : base(context) { }
+        public AppCompatEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatEditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatButton : Button
+    {
+        public AppCompatButton(Context context) : base(context) { }
+        public AppCompatButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatImageView : ImageView
+    {
+        public AppCompatImageView(Context context) : base(context) { }
+        public AppCompatImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class AppCompatImageButton : ImageButton
+    {
+        public AppCompatImageButton(Context context) : base(context) { }
+        public AppCompatImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class AppCompatCheckBox : CheckBox
+    {
+        public AppCompatCheckBox(Context context) : base(context) { }
+        public AppCompatCheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class SwitchCompat : CompoundButton
+    {
+        public SwitchCompat(Context context) : base(context) { }
+        public SwitchCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class AppCompatSpinner : Spinner
+    {
+        public AppCompatSpinner(Context context) : base(context) { }
+        public AppCompatSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AppCompatSpinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected AppCompatSpinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class PopupMenu : Java.Lang.Object
+    {
+        /// <summary>The menu now open, if any (for hosts).</summary>
+        public static PopupMenu Current { get; private set; }
+        private IOnMenuItemClickListener _listener;
+        public PopupMenu(Context context, View anchor) { Anchor = anchor; }
+        public PopupMenu(Context context, View anchor, GravityFlags gravity) : this(context, anchor) { }
+        public View Anchor { get; }
+        public int Gravity { get; set; }
+        public IMenu Menu { get; } = new MenuImpl();
+        public MenuInflater MenuInflater => new MenuInflater(null);
+        public void Inflate(int menuRes) { }
+        public void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => _listener = listener;
+        public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
+        public event EventHandler<DismissEventArgs> DismissEvent;
+        public void Show() => Current = this;
+        public void Dismiss() { if (Current == this) Current = null; DismissEvent?.Invoke(this, new DismissEventArgs(this)); }
+
+        /// <summary>Picks item N as a tap on it would, then closes the menu.</summary>
+        public bool PerformItemClick(int index)
+        {
+            var item = Menu.GetItem(index);
+            var handled = ((MenuItem)item).InvokeListener() || (_listener?.OnMenuItemClick(item) ?? false);
+            if (MenuItemClick != null) { MenuItemClick(this, new MenuItemClickEventArgs(true, item)); handled = true; }
+            Dismiss();
+            return handled;
+        }
+
+        public interface IOnMenuItemClickListener : IJavaObject { bool OnMenuItemClick(IMenuItem item); }
+
+        public class MenuItemClickEventArgs : EventArgs
+        {
+            public MenuItemClickEventArgs(bool handled, IMenuItem item) { Handled = handled; Item = item; }
+            public bool Handled { get; set; }
+            public IMenuItem Item { get; }
+        }
+
+        public class DismissEventArgs : EventArgs
+        {
+            public DismissEventArgs(PopupMenu menu) { Menu = menu; }
+            public PopupMenu Menu { get; }
+        }
+    }
+}
