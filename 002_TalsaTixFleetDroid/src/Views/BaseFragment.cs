@@ -6,7 +6,9 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.ViewModels;
 using TalsaTix.Fleet.Core.ViewModels.DirtyCheckModels;
 using TalsaTix.Fleet.Droid.Views.Interfaces;
+using TalsaTix.Fleet.Droid.Views.Navigation;
 using TalsaTix.Fleet.Droid.Views.Utils;
+using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
 namespace TalsaTix.Fleet.Droid
 {
@@ -26,11 +28,18 @@ namespace TalsaTix.Fleet.Droid
 
         protected IBaseActivity BaseActivity => Activity as IBaseActivity;
 
+        /// <summary>
+        /// The toolbar in the fragment's own layout, or else the host's.
+        /// </summary>
+        protected Toolbar Toolbar { get; set; }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);
             this.EnsureBindingContextIsSet();
-            return this.BindingInflate(FragmentLayoutId, null);
+            var view = this.BindingInflate(FragmentLayoutId, null);
+            Toolbar = view.FindViewById<Toolbar>(Resource.Id.toolbar) ?? BaseActivity?.Toolbar;
+            return view;
         }
 
         public override void OnResume()
@@ -47,7 +56,8 @@ namespace TalsaTix.Fleet.Droid
                 host.SetOnBackListener(listener);
             }
 
-            if (CanBindTitle && host.Toolbar != null && !(host is IBaseTitleActivity))
+            // The tab container leaves the toolbar to the screen of its tab.
+            if (CanBindTitle && host.Toolbar != null && !(host is IBaseTitleActivity) && !(this is INavigationFragment))
             {
                 this.BindToolbar(ToolbarBindingKey, host.Toolbar, host.PageTitle);
             }

@@ -1,5 +1,6 @@
 // Stands in for Android (Mono.Android / AndroidX / Material): AndroidX.AppCompat App (AppCompatActivity, ActionBar, AlertDialog) and Widget (Toolbar, LinearLayoutCompat, PopupMenu, AppCompat views).
 using System;
+using System.Collections.Generic;
 using Android.App;
 using Android.Content;
 using Android.Graphics;
@@ -69,19 +70,53 @@ namespace AndroidX.AppCompat.App
         public AppCompatDialog(Context context, int theme) : base(context, theme) { }
     }
 
+    /// <summary>An alert: title, message, custom view and the buttons android:id/button1 (positive), button2 (negative), button3 (neutral); a button click runs its handler and dismisses.</summary>
     public class AlertDialog : AppCompatDialog
     {
-        protected AlertDialog(Context context) : base(context) { }
-        protected AlertDialog(Context context, int themeResId) : base(context, themeResId) { }
-        public Button GetButton(int whichButton) => FindViewById<Button>(whichButton == -1 ? Android.Resource.Id.Button1 : whichButton == -2 ? Android.Resource.Id.Button2 : Android.Resource.Id.Button3);
-        public ListView ListView => FindViewById<ListView>(Android.Resource.Id.List);
-        public void SetMessage(string message) { if (FindViewById<TextView>(Android.Resource.Id.Message) is TextView t) t.Text = message; }
+        private AlertDialog(Context context) : base(context) { }
 
-        public class Builder : AlertBuilderBase<Builder, AlertDialog>
+        public class Builder : Java.Lang.Object
         {
-            public Builder(Context context) : base(context) { }
-            public Builder(Context context, int themeResId) : base(context) { }
-            protected override AlertDialog NewDialog() => new AlertDialog(Context);
+            private readonly Context _context;
+            private string _title, _message;
+            private View _view;
+            private bool _cancelable = true;
+            private readonly SortedDictionary<int, (string Text, EventHandler<DialogClickEventArgs> Handler)> _buttons = new SortedDictionary<int, (string, EventHandler<DialogClickEventArgs>)>();
+            public Builder(Context context) { _context = context; }
+            public Builder SetTitle(string title) { _title = title; return this; }
+            public Builder SetMessage(string message) { _message = message; return this; }
+            public Builder SetView(View view) { _view = view; return this; }
+            public Builder SetCancelable(bool cancelable) { _cancelable = cancelable; return this; }
+            public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons[-1] = (text, handler); return this; }
+            public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons[-2] = (text, handler); return this; }
+            public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) { _buttons[-3] = (text, handler); return this; }
+
+            public AlertDialog Create()
+            {
+                var dialog = new AlertDialog(_context);
+                var root = new LinearLayout(_context) { Orientation = Orientation.Vertical };
+                if (_title != null) root.AddView(new TextView(_context) { Id = Android.Resource.Id.Title, Text = _title });
+                if (_message != null) root.AddView(new TextView(_context) { Id = Android.Resource.Id.Message, Text = _message });
+                if (_view != null) root.AddView(_view);
+                var bar = new LinearLayout(_context);
+                foreach (var (which, b) in _buttons)
+                {
+                    var button = new Button(_context) { Id = which == -1 ? Android.Resource.Id.Button1 : which == -2 ? Android.Resource.Id.Button2 : Android.Resource.Id.Button3, Text = b.Text };
+                    button.Click += (s, e) => { b.Handler?.Invoke(dialog, new DialogClickEventArgs(which)); dialog.Dismiss(); };
+                    bar.AddView(button);
+                }
+                root.AddView(bar);
+                dialog.SetContentView(root);
+                dialog.SetCancelable(_cancelable);
+                return dialog;
+            }
+
+            public AlertDialog Show()
+            {
+                var dialog = Create();
+                dialog.Show();
+                return dialog;
+            }
         }
     }
 }
@@ -206,9 +241,7 @@ namespace AndroidX.AppCompat.Widget
 
     public class AppCompatSpinner : Spinner
     {
-        public AppCompatSpinner(Context context) : base(context) { }
         public AppCompatSpinner(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AppCompatSpinner(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected AppCompatSpinner(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
     }
 

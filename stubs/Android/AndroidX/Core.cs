@@ -1,4 +1,4 @@
-// Stands in for Android (Mono.Android / AndroidX / Material): AndroidX.Core (ContextCompat, ActivityCompat, NotificationCompat, DrawableCompat, RoundedBitmapDrawable, ViewCompat).
+// Stands in for Android (Mono.Android / AndroidX / Material): AndroidX.Core (ContextCompat, FileProvider, NotificationCompat, RoundedBitmapDrawable).
 using System;
 using Android.App;
 using Android.Content;
@@ -28,23 +28,8 @@ namespace AndroidX.Core.Content
 
 namespace AndroidX.Core.App
 {
-    public static class ActivityCompat
-    {
-        public static void RequestPermissions(Activity activity, string[] permissions, int requestCode) => activity.RequestPermissions(permissions, requestCode);
-        public static bool ShouldShowRequestPermissionRationale(Activity activity, string permission) => false;
-        public static void FinishAffinity(Activity activity) => activity.FinishAffinity();
-    }
-
-    public class NotificationManagerCompat : Java.Lang.Object
-    {
-        public static NotificationManagerCompat From(Context context) => new NotificationManagerCompat();
-        public void Notify(int id, Notification notification) => new NotificationManager().Notify(id, notification);
-        public void Cancel(int id) => new NotificationManager().Cancel(id);
-    }
-
     public static class NotificationCompat
     {
-
         public abstract class Style : Java.Lang.Object { }
 
         public class BigTextStyle : Style
@@ -83,12 +68,6 @@ namespace AndroidX.Core.App
 
 namespace AndroidX.Core.Graphics.Drawable
 {
-    public static class DrawableCompat
-    {
-        public static void SetTint(Android.Graphics.Drawables.Drawable drawable, int tint) => drawable.SetTint(tint);
-        public static void SetTintList(Android.Graphics.Drawables.Drawable drawable, ColorStateList tint) => drawable.SetTintList(tint);
-    }
-
     public class RoundedBitmapDrawable : BitmapDrawable
     {
         internal RoundedBitmapDrawable(Resources res, Bitmap bitmap) : base(res, bitmap) { }
@@ -103,12 +82,3 @@ namespace AndroidX.Core.Graphics.Drawable
     }
 }
 
-namespace AndroidX.Core.View
-{
-    public static class ViewCompat
-    {
-        public static bool IsAttachedToWindow(Android.Views.View view) => view.IsAttachedToWindow;
-        public static int GenerateViewId() => System.Threading.Interlocked.Increment(ref _nextId);
-        private static int _nextId = 0x00FFFF00;
-    }
-}

@@ -25,10 +25,8 @@ namespace AndroidX.Fragment.App
         private FragmentManager _childManager;
 
         public Fragment() { }
-        public Fragment(int contentLayoutId) { ContentLayoutId = contentLayoutId; }
         protected Fragment(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        private int ContentLayoutId { get; }
         public FragmentActivity Activity => FragmentManager?.Activity;
         public Context Context => Activity;
         public Java.Lang.Object Host => Activity;
@@ -47,23 +45,17 @@ namespace AndroidX.Fragment.App
         public bool IsRemoving { get; internal set; }
         public bool IsResumed => State >= 4;
         public bool IsVisible => IsAdded && !IsHidden && View != null && View.IsAttachedToWindow && View.Visibility == ViewStates.Visible;
-        public bool IsStateSaved => false;
         public bool HasOptionsMenu { get; set; }
-        public bool MenuVisibility { get; private set; } = true;
         public LayoutInflater LayoutInflater => OnGetLayoutInflater(null);
-        public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to an activity.");
         public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
         public string GetString(int resId) => Resources.GetString(resId);
-        public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
         public string GetText(int resId) => GetString(resId);
 
         public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater.From(RequireContext());
-        public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
-        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => ContentLayoutId != 0 ? inflater.Inflate(ContentLayoutId, container, false) : null;
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
         public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnActivityCreated(Bundle savedInstanceState) { }
-        public virtual void OnViewStateRestored(Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
@@ -72,19 +64,13 @@ namespace AndroidX.Fragment.App
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnSaveInstanceState(Bundle outState) { }
-        public virtual void OnHiddenChanged(bool hidden) { }
         public virtual void OnConfigurationChanged(Configuration newConfig) { }
         public virtual void OnLowMemory() { }
         public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
-        public virtual void OnPrepareOptionsMenu(IMenu menu) { }
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
-        public void StartActivity(Intent intent) => RequireActivity().StartActivity(intent);
-        public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
-        public void RequestPermissions(string[] permissions, int requestCode) =>
-            new Handler().Post(() => OnRequestPermissionsResult(requestCode, permissions, Array.ConvertAll(permissions, p => Permission.Granted)));
-        public bool ShouldShowRequestPermissionRationale(string permission) => false;
+        public void StartActivity(Intent intent) => Activity.StartActivity(intent);
+        public void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityForResult(intent, requestCode);
 
         // ---- driven by the FragmentManager ----
         internal virtual void PerformCreateView(ViewGroup container)
@@ -108,22 +94,14 @@ namespace AndroidX.Fragment.App
         public override string ToString() => GetType().Name + (Tag != null ? "{" + Tag + "}" : "");
     }
 
-    public interface IBackStackEntry : IJavaObject
-    {
-        int Id { get; }
-        string Name { get; }
-    }
-
     public class FragmentManager : Java.Lang.Object
     {
         public const int PopBackStackInclusive = 1;
         internal readonly List<Fragment> Added = new List<Fragment>();
         private readonly List<FragmentTransaction> _backStack = new List<FragmentTransaction>();
         private readonly List<FragmentTransaction> _pending = new List<FragmentTransaction>();
-        private readonly List<IOnBackStackChangedListener> _listeners = new List<IOnBackStackChangedListener>();
         private bool _scheduled;
         private int _state;
-        private int _nextIndex;
 
         internal FragmentManager(FragmentActivity activity) { HostActivity = activity; }
         internal FragmentManager(Fragment parent) { Parent = parent; }
@@ -133,9 +111,6 @@ namespace AndroidX.Fragment.App
 
         public IList<Fragment> Fragments => Added.ToList();
         public int BackStackEntryCount => _backStack.Count;
-        public bool IsDestroyed { get; private set; }
-        public bool IsStateSaved => false;
-        public event EventHandler BackStackChanged;
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
         public Fragment FindFragmentById(int id) => Added.LastOrDefault(f => f.ContainerId == id) ?? Added.Select(f => f.ChildFragmentManager.FindFragmentById(id)).FirstOrDefault(f => f != null);
         public Fragment FindFragmentByTag(string tag) => tag == null ? null : Added.LastOrDefault(f => f.Tag == tag) ?? _backStack.SelectMany(r => r.Removed).LastOrDefault(f => f.Tag == tag);
@@ -167,23 +142,11 @@ namespace AndroidX.Fragment.App
             t.Run(this, false);
             if (t.AddToBackStackRequested)
             {
-                t.Index = _nextIndex++;
                 _backStack.Add(t);
-                OnBackStackChanged();
             }
         }
 
-        private void OnBackStackChanged()
-        {
-            foreach (var l in _listeners.ToList()) l.OnBackStackChanged();
-            BackStackChanged?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void PopBackStack() => new Handler().Post(() => PopBackStackImmediate());
-        public void PopBackStack(string name, int flags) => new Handler().Post(() => PopBackStackImmediate(name, flags));
-        public void PopBackStack(int id, int flags) => new Handler().Post(() => PopBackStackImmediate(id, flags));
         public bool PopBackStackImmediate() => Pop(_backStack.Count - 1);
-        public bool PopBackStackImmediate(int id, int flags) => PopTo(_backStack.FindLastIndex(r => r.Index == id), flags);
 
         public bool PopBackStackImmediate(string name, int flags) =>
             name == null ? ((flags & PopBackStackInclusive) != 0 ? Pop(0) : Pop(_backStack.Count - 1)) : PopTo(_backStack.FindLastIndex(r => r.Name == name), flags);
@@ -201,7 +164,6 @@ namespace AndroidX.Fragment.App
                 _backStack.RemoveAt(i);
                 record.Run(this, true);
             }
-            OnBackStackChanged();
             return true;
         }
 
@@ -210,7 +172,6 @@ namespace AndroidX.Fragment.App
         {
             ExecutePendingTransactions();
             _state = state;
-            if (state == 0) IsDestroyed = true;
             var list = state > 0 ? Added.ToList() : Added.AsEnumerable().Reverse().ToList();
             foreach (var f in list) MoveToState(f, Target(f));
         }
@@ -240,7 +201,6 @@ namespace AndroidX.Fragment.App
             if (f.IsHidden == hidden) return;
             f.IsHidden = hidden;
             if (f.View != null) f.View.Visibility = hidden ? ViewStates.Gone : ViewStates.Visible;
-            f.OnHiddenChanged(hidden);
         }
 
         internal void SetDetached(Fragment f, bool detached)
@@ -271,14 +231,12 @@ namespace AndroidX.Fragment.App
                 {
                     case 0:
                         f.FragmentManager = this;
-                        f.OnAttach(Activity);
                         f.OnCreate(null);
                         f.DispatchChildren(1);
                         break;
                     case 1:
                         f.PerformCreateView(FindContainer(f));
                         f.OnActivityCreated(null);
-                        f.OnViewStateRestored(null);
                         f.DispatchChildren(2);
                         break;
                     case 2:
@@ -318,31 +276,21 @@ namespace AndroidX.Fragment.App
                 f.State--;
             }
         }
-
-        public interface IOnBackStackChangedListener : IJavaObject
-        {
-            void OnBackStackChanged();
-        }
     }
 
-    public class FragmentTransaction : Java.Lang.Object, IBackStackEntry
+    public class FragmentTransaction : Java.Lang.Object
     {
-
         private enum Cmd { Add, Replace, Remove, Hide, Show, Detach, Attach }
         private readonly FragmentManager _manager;
         private readonly List<(Cmd Cmd, Fragment Fragment, int Container, string Tag)> _ops = new List<(Cmd, Fragment, int, string)>();
         /// <summary>What executing did, for undoing it on pop: (added?, fragment, container, tag) and show/hide/attach flips.</summary>
         private readonly List<(Cmd Cmd, Fragment Fragment, int Container, string Tag)> _done = new List<(Cmd, Fragment, int, string)>();
-        private readonly List<Action> _onCommit = new List<Action>();
         private bool _committed;
 
         internal FragmentTransaction(FragmentManager manager) { _manager = manager; }
         internal bool AddToBackStackRequested { get; private set; }
-        internal int Index { get; set; } = -1;
         internal IEnumerable<Fragment> Removed => _done.Where(d => d.Cmd == Cmd.Remove).Select(d => d.Fragment);
-        public int Id => Index;
-        public string Name { get; private set; }
-        public bool IsEmpty => _ops.Count == 0;
+        internal string Name { get; private set; }
 
         private FragmentTransaction Op(Cmd cmd, Fragment f, int container = 0, string tag = null)
         {
@@ -425,7 +373,6 @@ namespace AndroidX.Fragment.App
                     case Cmd.Attach: fm.SetDetached(f, false); _done.Add((cmd, f, 0, null)); break;
                 }
             }
-            foreach (var a in _onCommit) a();
         }
     }
 
@@ -459,7 +406,7 @@ namespace AndroidX.Fragment.App
         }
 
         private static IEnumerable<Fragment> ResumedWithMenu(FragmentManager fm) =>
-            fm.Fragments.Where(f => f.IsResumed && !f.IsHidden).SelectMany(f => (f.HasOptionsMenu && f.MenuVisibility ? new[] { f } : new Fragment[0]).Concat(ResumedWithMenu(f.ChildFragmentManager)));
+            fm.Fragments.Where(f => f.IsResumed && !f.IsHidden).SelectMany(f => (f.HasOptionsMenu ? new[] { f } : new Fragment[0]).Concat(ResumedWithMenu(f.ChildFragmentManager)));
 
         /// <summary>An options item tapped: the activity first, then fragments with menus.</summary>
         public bool PerformOptionsItemSelected(IMenuItem item) =>
@@ -493,12 +440,6 @@ namespace AndroidX.Fragment.App
             _dismissed = false;
             transaction.Add(this, tag);
             return transaction.Commit();
-        }
-
-        public void ShowNow(FragmentManager manager, string tag)
-        {
-            _dismissed = false;
-            manager.BeginTransaction().Add(this, tag).CommitNow();
         }
 
         public virtual void Dismiss() => DismissInternal();

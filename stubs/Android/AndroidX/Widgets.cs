@@ -1,4 +1,4 @@
-// Stands in for Android (Mono.Android / AndroidX / Material): AndroidX ViewPager (+PagerAdapter), SwipeRefreshLayout, ConstraintLayout, CardView, NestedScrollView, CoordinatorLayout.
+// Stands in for Android (Mono.Android / AndroidX / Material): AndroidX ViewPager (+PagerAdapter), SwipeRefreshLayout, ConstraintLayout.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -197,32 +197,5 @@ namespace AndroidX.ConstraintLayout.Widget
     }
 }
 
-namespace AndroidX.CardView.Widget
-{
-    public class CardView : FrameLayout
-    {
-        public CardView(Context context) : base(context) { }
-        public CardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public float Radius { get; set; }
-    }
-}
 
-namespace AndroidX.Core.Widget
-{
-    public class NestedScrollView : FrameLayout
-    {
-        public NestedScrollView(Context context) : base(context) { }
-        public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
-        public bool FillViewport { get; set; }
-    }
-}
 
-namespace AndroidX.CoordinatorLayout.Widget
-{
-    public class CoordinatorLayout : ViewGroup
-    {
-        public CoordinatorLayout(Context context) : base(context) { }
-        public CoordinatorLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-}

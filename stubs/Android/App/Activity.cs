@@ -133,7 +133,6 @@ namespace Android.App
         }
 
         // ---- other activities, results, permissions ----
-        public override void StartActivity(Intent intent) => PendingActivityStarts.Enqueue(new ActivityStartRequest(intent, this, -1));
         public virtual void StartActivityForResult(Intent intent, int requestCode) => PendingActivityStarts.Enqueue(new ActivityStartRequest(intent, this, requestCode));
         public void StartActivityForResult(Type activityType, int requestCode) => StartActivityForResult(new Intent(this, activityType), requestCode);
         public void SetResult(Result resultCode) => ResultCode = resultCode;
@@ -199,7 +198,6 @@ namespace Android.App
             void OnActivityDestroyed(Activity activity);
         }
     }
-
 
     /// <summary>Posts continuations onto the main looper's queue.</summary>
     public sealed class LooperSynchronizationContext : SynchronizationContext

@@ -17,10 +17,9 @@ namespace Android.Content
         public const string VibratorService = "vibrator";
         public const string NotificationService = "notification";
         public const string LocationService = "location";
-        public const string ConnectivityService = "connectivity";
 
         /// <summary>Activities asked for through StartActivity, for the host to start in order.</summary>
-        public static readonly Queue<ActivityStartRequest> PendingActivityStarts = new Queue<ActivityStartRequest>();
+        public static readonly System.Collections.Concurrent.ConcurrentQueue<ActivityStartRequest> PendingActivityStarts = new System.Collections.Concurrent.ConcurrentQueue<ActivityStartRequest>();
 
         private LayoutInflater _inflater;
 
@@ -44,7 +43,6 @@ namespace Android.Content
                 case WindowService: return new WindowManager();
                 case VibratorService: return new Vibrator();
                 case NotificationService: return new App.NotificationManager();
-                case ConnectivityService: return new Net.ConnectivityManager();
                 default: return null;
             }
         }
@@ -71,7 +69,6 @@ namespace Android.Content
         protected virtual void AttachBaseContext(Context @base) { BaseContext = @base; }
         public override Context ApplicationContext => BaseContext?.ApplicationContext ?? App.Application.Context ?? this;
     }
-
 
     public class ComponentName : Java.Lang.Object
     {
@@ -153,11 +150,6 @@ namespace Android.Content
         void Dismiss();
     }
 
-    public interface IDialogInterfaceOnClickListener : IJavaObject
-    {
-        void OnClick(IDialogInterface dialog, int which);
-    }
-
     public interface IDialogInterfaceOnDismissListener : IJavaObject
     {
         void OnDismiss(IDialogInterface dialog);
@@ -166,11 +158,6 @@ namespace Android.Content
     public interface IDialogInterfaceOnCancelListener : IJavaObject
     {
         void OnCancel(IDialogInterface dialog);
-    }
-
-    public interface IDialogInterfaceOnShowListener : IJavaObject
-    {
-        void OnShow(IDialogInterface dialog);
     }
 
     public class DialogKeyEventArgs : EventArgs

@@ -17,14 +17,9 @@ namespace Android.Net
         public static Uri Parse(string uriString) => new Uri(uriString);
         public static Uri WithAppendedPath(Uri baseUri, string pathSegment) => new Uri(baseUri._value.TrimEnd('/') + "/" + pathSegment);
         public string Path => System.Uri.TryCreate(_value, UriKind.Absolute, out var u) ? u.LocalPath : _value;
-        public string Host => System.Uri.TryCreate(_value, UriKind.Absolute, out var u) ? u.Host : null;
         public override string ToString() => _value;
         public override bool Equals(object obj) => obj is Uri u && u._value == _value;
         public override int GetHashCode() => _value.GetHashCode();
-    }
-
-    public class ConnectivityManager : Java.Lang.Object
-    {
     }
 }
 
@@ -45,7 +40,6 @@ namespace Android.Content.PM
     public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, SensorLandscape = 6, SensorPortrait = 7 }
     [Flags] public enum ConfigChanges { Orientation = 128, ScreenSize = 1024 }
     public enum LaunchMode { SingleTop = 1 }
-    [Flags] public enum PackageInfoFlags { Activities = 1 }
 
     public class PackageInfo : Java.Lang.Object
     {
@@ -57,7 +51,6 @@ namespace Android.Content.PM
     public class PackageManager : Java.Lang.Object
     {
         public PackageInfo GetPackageInfo(string packageName, int flags) => new PackageInfo { PackageName = packageName };
-        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo { PackageName = packageName };
 
         /// <summary>The launcher activity's intent: the type marked MainLauncher in the app, when one is known.</summary>
         public Intent GetLaunchIntentForPackage(string packageName) =>
@@ -65,14 +58,11 @@ namespace Android.Content.PM
 
         public static Type LauncherActivityType { get; set; }
     }
-
 }
 
 namespace Android.Views.InputMethods
 {
     [Flags] public enum HideSoftInputFlags { None = 0 }
-    [Flags] public enum ShowFlags { Implicit = 1 }
-    [Flags] public enum ShowSoftInputFlags { None = 0 }
 
     public enum ImeAction { Unspecified = 0 }
 
@@ -82,8 +72,6 @@ namespace Android.Views.InputMethods
         public static bool KeyboardShown { get; private set; }
         public bool HideSoftInputFromWindow(IWindowToken windowToken, HideSoftInputFlags flags) { KeyboardShown = false; return true; }
         public bool HideSoftInputFromWindow(IWindowToken windowToken, int flags) { KeyboardShown = false; return true; }
-        public bool ShowSoftInput(View view, ShowFlags flags) { KeyboardShown = true; return true; }
-        public bool ShowSoftInput(View view, ShowSoftInputFlags flags) { KeyboardShown = true; return true; }
     }
 }
 
@@ -92,33 +80,22 @@ namespace Android.App
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
     {
-        public string Label { get; set; }
         public string Theme { get; set; }
-        public string Name { get; set; }
-        public string Icon { get; set; }
         public bool MainLauncher { get; set; }
         public bool NoHistory { get; set; }
-        public bool Exported { get; set; }
         public Content.PM.LaunchMode LaunchMode { get; set; }
-        public Content.PM.ScreenOrientation ScreenOrientation { get; set; }
         public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
         public SoftInput WindowSoftInputMode { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ApplicationAttribute : Attribute
-    {
-        public string Label { get; set; }
-        public string Theme { get; set; }
-        public string Icon { get; set; }
-    }
+    public sealed class ApplicationAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ServiceAttribute : Attribute
     {
         public string Name { get; set; }
         public bool Exported { get; set; }
-        public string Permission { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -126,16 +103,6 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions) { Actions = actions; }
         public string[] Actions { get; }
-        public string[] Categories { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class MetaDataAttribute : Attribute
-    {
-        public MetaDataAttribute(string name) { Name = name; }
-        public string Name { get; }
-        public string Value { get; set; }
-        public string Resource { get; set; }
     }
 
     public abstract class Service : ContextWrapper
@@ -157,7 +124,6 @@ namespace Android.App
         public string Id { get; }
         public string Name { get; }
         public NotificationImportance Importance { get; }
-        public string Description { get; set; }
     }
 
     public class Notification : Java.Lang.Object
@@ -166,7 +132,6 @@ namespace Android.App
         public string Text { get; set; }
         public string ChannelId { get; set; }
         public PendingIntent ContentIntent { get; set; }
-        public int Number { get; set; }
     }
 
     /// <summary>Posted notifications are kept by id for the host.</summary>
@@ -176,9 +141,6 @@ namespace Android.App
         public static readonly Dictionary<string, NotificationChannel> Channels = new Dictionary<string, NotificationChannel>();
         public void CreateNotificationChannel(NotificationChannel channel) { lock (Channels) Channels[channel.Id] = channel; }
         public void Notify(int id, Notification notification) { lock (Posted) Posted[id] = notification; }
-        public void Notify(string tag, int id, Notification notification) => Notify(id, notification);
-        public void Cancel(int id) { lock (Posted) Posted.Remove(id); }
-        public void CancelAll() { lock (Posted) Posted.Clear(); }
     }
 
     public sealed class PendingIntent : Java.Lang.Object
@@ -199,12 +161,9 @@ namespace Android.Locations
 {
     public class Location : Java.Lang.Object
     {
-        public Location(string provider) { Provider = provider; }
-        public string Provider { get; }
+        public Location(string provider) { }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public float Accuracy { get; set; }
-        public long Time { get; set; }
     }
 
     public class Criteria : Java.Lang.Object
@@ -228,6 +187,8 @@ namespace Android.Locations
 
 namespace Android.Provider
 {
+    public static class Settings { }
+
     public static class MediaStore
     {
         public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
@@ -241,22 +202,11 @@ namespace Android.Provider
             }
         }
     }
-
-    public static class Settings
-    {
-    }
 }
 
 namespace Android.Media
 {
-    public class MediaPlayer : Java.Lang.Object
-    {
-        public static MediaPlayer Create(Context context, int resid) => new MediaPlayer();
-        public bool IsPlaying { get; private set; }
-        public void Start() => IsPlaying = true;
-        public void Stop() => IsPlaying = false;
-        public void Release() => IsPlaying = false;
-    }
+    public class MediaPlayer : Java.Lang.Object { }
 }
 
 namespace Android.Webkit
@@ -266,13 +216,7 @@ namespace Android.Webkit
         public WebView(Context context) : base(context) { }
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public string Url { get; private set; }
-        public WebSettings Settings { get; } = new WebSettings();
         public void LoadUrl(string url) => Url = url;
         public void SetBackgroundColor(int color) { }
     }
-
-    public class WebSettings : Java.Lang.Object
-    {
-    }
-
 }

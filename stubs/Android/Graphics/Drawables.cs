@@ -1,4 +1,4 @@
-// Stands in for Android (Mono.Android / AndroidX / Material): Android.Graphics.Drawables Drawable and the kinds the app makes (colour, bitmap, picture, gradient, layer, state list).
+// Stands in for Android (Mono.Android / AndroidX / Material): Android.Graphics.Drawables Drawable and the kinds the app makes (colour, bitmap, picture, shape).
 using System;
 using System.Collections.Generic;
 using Android.Content.Res;
@@ -33,7 +33,6 @@ namespace Android.Graphics.Drawables
         public void InvalidateSelf() { }
         public virtual Drawable Current => this;
         public bool SetVisible(bool visible, bool restart) => true;
-
     }
 
     public enum Format { Translucent = -3, Opaque = -1 }
@@ -80,7 +79,7 @@ namespace Android.Graphics.Drawables
     public class GradientDrawable : Drawable
     {
         public GradientDrawable() { }
-        public Color Color { get; private set; }
+        public Color Color { get; set; }
         public void SetColor(Color color) => Color = color;
         public void SetColor(int argb) => Color = new Color(argb);
         public void SetStroke(int width, Color color) { StrokeWidth = width; StrokeColor = color; }
@@ -91,24 +90,5 @@ namespace Android.Graphics.Drawables
         public override void SetAlpha(int alpha) => Alpha = alpha;
         public override void SetColorFilter(ColorFilter colorFilter) { }
         public override int Opacity => (int)Format.Translucent;
-    }
-
-    public class LayerDrawable : Drawable
-    {
-        private readonly List<Drawable> _layers;
-        public LayerDrawable(Drawable[] layers) { _layers = new List<Drawable>(layers); }
-        public Drawable GetDrawable(int index) => _layers[index];
-        public override void Draw(Canvas canvas) { foreach (var l in _layers) l.Draw(canvas); }
-        public override void SetAlpha(int alpha) => Alpha = alpha;
-        public override void SetColorFilter(ColorFilter colorFilter) { }
-        public override int Opacity => (int)Format.Translucent;
-    }
-
-    public class AnimationDrawable : LayerDrawable
-    {
-        public AnimationDrawable() : base(new Drawable[0]) { }
-        public bool IsRunning { get; private set; }
-        public void Start() => IsRunning = true;
-        public void Stop() => IsRunning = false;
     }
 }

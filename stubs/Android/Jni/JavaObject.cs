@@ -31,6 +31,13 @@ namespace Android.Runtime
         public int ApiSince { get; set; }
     }
 
+    /// <summary>Keeps members from the linker; nothing links here.</summary>
+    [AttributeUsage(AttributeTargets.All)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+    }
+
     public static class Extensions
     {
         /// <summary>Casts a Java object to a bound type, wrapping it in that type's peer when it is not one already.</summary>
@@ -85,6 +92,10 @@ namespace Java.Lang
         {
             return JniRuntime.GetPeer(handle, transfer, typeof(T)) as T;
         }
+
+        public static implicit operator Object(string value) => value == null ? null : new String(value);
+        public static implicit operator Object(int value) => new Integer(value);
+        public static implicit operator Object(double value) => new Double(value);
 
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, Android.Runtime.JniHandleOwnership transfer) where T : class, Android.Runtime.IJavaObject
         {

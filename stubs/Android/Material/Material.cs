@@ -1,4 +1,4 @@
-// Stands in for Android (Mono.Android / AndroidX / Material): Google.Android.Material TabLayout, AppBarLayout, FloatingActionButton, Snackbar, BottomSheetDialog, TextInputLayout; Com.Google.Android.Material.Button.
+// Stands in for Android (Mono.Android / AndroidX / Material): Google.Android.Material TabLayout (tabs in a strip, selection events), AppBarLayout, FloatingActionButton, and the namespaces the app imports.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -160,66 +160,29 @@ namespace Google.Android.Material.FloatingActionButton
 
 namespace Google.Android.Material.Snackbar
 {
-    /// <summary>A bar message; shown ones are kept in <see cref="Shown"/> for the host.</summary>
-    [Register("com/google/android/material/snackbar/Snackbar", DoNotGenerateAcw = true)]
-    public class Snackbar : Java.Lang.Object
-    {
-        public static readonly List<Snackbar> Shown = new List<Snackbar>();
-        private Snackbar(View view, string text, int duration) { View = view; Text = text; Duration = duration; }
-        public View View { get; }
-        public string Text { get; private set; }
-        public int Duration { get; set; }
-        public string ActionText { get; private set; }
-        private Action<View> _action;
-        public static Snackbar Make(View view, string text, int duration) => new Snackbar(view, text, duration);
-        public Snackbar SetText(string text) { Text = text; return this; }
-        public Snackbar SetAction(string text, Action<View> action) { ActionText = text; _action = action; return this; }
-        public void Show() { lock (Shown) Shown.Add(this); }
-        public void Dismiss() { lock (Shown) Shown.Remove(this); }
-        public void PerformAction() { _action?.Invoke(View); Dismiss(); }
-    }
+    public class Snackbar : Java.Lang.Object { }
 }
 
 namespace Google.Android.Material.BottomSheet
 {
-    [Register("com/google/android/material/bottomsheet/BottomSheetDialog", DoNotGenerateAcw = true)]
     public class BottomSheetDialog : AndroidX.AppCompat.App.AppCompatDialog
     {
         public BottomSheetDialog(Context context) : base(context) { }
-        public BottomSheetDialog(Context context, int theme) : base(context, theme) { }
     }
 }
 
 namespace Google.Android.Material.TextField
 {
-    [Register("com/google/android/material/textfield/TextInputLayout", DoNotGenerateAcw = true)]
     public class TextInputLayout : LinearLayout
     {
-        public TextInputLayout(Context context) : base(context) { }
         public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public string Hint { get; set; }
-        public string Error { get; set; }
-        public EditText EditText => Children.OfType<EditText>().FirstOrDefault();
-    }
-
-    [Register("com/google/android/material/textfield/TextInputEditText", DoNotGenerateAcw = true)]
-    public class TextInputEditText : EditText
-    {
-        public TextInputEditText(Context context) : base(context) { }
-        public TextInputEditText(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 }
 
 namespace Com.Google.Android.Material.Button
 {
-    [Register("com/google/android/material/button/MaterialButton", DoNotGenerateAcw = true)]
     public class MaterialButton : global::Android.Widget.Button
     {
-        public MaterialButton(Context context) : base(context) { }
         public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public int CornerRadius { get; set; }
-        public global::Android.Content.Res.ColorStateList StrokeColor { get; set; }
-        public int StrokeWidth { get; set; }
-        public global::Android.Content.Res.ColorStateList IconTint { get; set; }
     }
 }

@@ -177,5 +177,4 @@ namespace Android.Animation
     public class LayoutTransition : Java.Lang.Object
     {
     }
-
 }

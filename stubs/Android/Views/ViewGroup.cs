@@ -45,7 +45,6 @@ namespace Android.Views
             if (IsAttachedToWindow) Dispatch(child, true);
         }
 
-
         public virtual void RemoveView(View view)
         {
             var index = _children.IndexOf(view);

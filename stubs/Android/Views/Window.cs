@@ -29,7 +29,6 @@ namespace Android.Views
     public enum GravityFlags
     { Left = 3, Right = 5, Top = 48, Bottom = 80, CenterVertical = 16, CenterHorizontal = 1, Center = 17, End = 8388613 }
 
-
     public class WindowManagerLayoutParams : ViewGroup.LayoutParams
     {
         public WindowManagerLayoutParams() : base(MatchParent, MatchParent) { }

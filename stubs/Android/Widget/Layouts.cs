@@ -121,12 +121,6 @@ namespace Android.Widget
         public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
     }
 
-    public class Space : View
-    {
-        public Space(Context context) : base(context) { }
-        public Space(Context context, IAttributeSet attrs) : base(context, attrs) { }
-    }
-
     public class ImageView : View
     {
         private Drawable _drawable;
@@ -152,16 +146,7 @@ namespace Android.Widget
         public void SetColorFilter(Color color) => ColorFilter = new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop);
         public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
         public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
-        public void ClearColorFilter() => ColorFilter = null;
         public ColorFilter ColorFilter { get; private set; }
-
-        public sealed class ScaleType : Java.Lang.Object
-        {
-            private ScaleType(string name) { Name = name; }
-            public string Name { get; }
-            public static ScaleType Center { get; } = new ScaleType("CENTER");
-            public static ScaleType Matrix { get; } = new ScaleType("MATRIX");
-        }
     }
 
     public class ImageButton : ImageView
@@ -177,19 +162,11 @@ namespace Android.Widget
         public ProgressBar(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
         public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
         {
-            if (attrs?.GetAttributeValue(XmlAttributeSet.AndroidNamespace, "indeterminate") == "true") Indeterminate = true;
             if (int.TryParse(attrs?.GetAttributeValue(XmlAttributeSet.AndroidNamespace, "max"), out var max)) Max = max;
         }
         public bool Indeterminate { get; set; }
         public int Max { get; set; } = 100;
-        public int Min { get; set; }
         public int Progress { get; set; }
-    }
-
-    public class SeekBar : ProgressBar
-    {
-        public SeekBar(Context context) : base(context) { }
-        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public class ViewAnimator : FrameLayout
@@ -224,12 +201,6 @@ namespace Android.Widget
         public ViewSwitcher(Context context) : base(context) { }
         public ViewSwitcher(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public void Reset() => DisplayedChild = 0;
-    }
-
-    public class ViewFlipper : ViewAnimator
-    {
-        public ViewFlipper(Context context) : base(context) { }
-        public ViewFlipper(Context context, IAttributeSet attrs) : base(context, attrs) { }
     }
 
     public enum ToastLength { Short = 0, Long = 1 }

@@ -26,6 +26,7 @@ using Color = Android.Graphics.Color;
 
 namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
 {
+    using System = global::System;
     public class UserInteraction : IUserInteraction
     {
         protected Activity CurrentActivity =>

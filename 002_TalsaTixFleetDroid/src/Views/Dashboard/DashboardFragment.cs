@@ -17,6 +17,7 @@ using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using Xamarin.Essentials;
 using static AndroidX.ViewPager.Widget.ViewPager;
+using Orientation = Android.Content.Res.Orientation;
 
 namespace TalsaTix.Fleet.Droid.Views.Dashboard
 {

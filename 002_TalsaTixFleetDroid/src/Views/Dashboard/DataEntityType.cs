@@ -7,6 +7,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
     {
         DrivingEvents,
         AvTripDistance,
-        AvTripDuration
+        AvTripDuration,
+        InteVal = DrivingEvents
     }
 }

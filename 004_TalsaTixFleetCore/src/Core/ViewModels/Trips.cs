@@ -39,7 +39,7 @@ namespace TalsaTix.Fleet.Core
         MapViewModel ParentMapViewModel { get; }
     }
 
-    public class TripViewModel : MvxNotifyPropertyChanged, ITripDataModel, ITripBaseModel
+    public class TripViewModel : MvxViewModel, ITripDataModel, ITripBaseModel
     {
         TripDto _dto;
         string _imageUrl, _movementStatus;

@@ -22,7 +22,9 @@ namespace Android.Content.Res
         private readonly Dictionary<string, int> _byName = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, XElement> _values = new Dictionary<string, XElement>(StringComparer.OrdinalIgnoreCase);
 
-        public static Resources System => _system ??= new Resources();
+        /// <summary>The one resource table; rebuilt once the app's Resource class turns up if it was made before.</summary>
+        public static Resources System => _system != null && (_system._app || ResourceClass == null) ? _system : _system = new Resources();
+        private bool _app;
         /// <summary>Folder holding the res tree (layout/, values/...): AppContext.BaseDirectory/Resources unless set.</summary>
         public static string ResourceDirectory { get; set; } = global::System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string AssetDirectory { get; set; } = global::System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
@@ -53,7 +55,7 @@ namespace Android.Content.Res
         protected Resources()
         {
             Index(typeof(Android.Resource), "android:");
-            if (ResourceClass != null) Index(ResourceClass, "");
+            if (_app = ResourceClass != null) Index(ResourceClass, "");
             LoadValues();
         }
 
@@ -194,7 +196,13 @@ namespace Android.Content.Res
             if (e.Type == "color") return new ColorDrawable(GetColor(id)) { ResourceId = id };
             if (_values.TryGetValue(e.Type + "/" + e.Name, out var x) && ResolveValue(x.Value.Trim()) is string v && v.StartsWith("#"))
                 return new ColorDrawable(ParseColorValue(v)) { ResourceId = id };
-            return new BitmapDrawable(this, Bitmap.CreateBitmap(1, 1, Bitmap.Config.Argb8888)) { ResourceId = id, Name = e.Name };
+            var file = FindFile(e.Type, e.Name);
+            if (file != null && file.EndsWith(".xml") && XDocument.Load(file).Root is XElement root && root.Name.LocalName == "shape")
+            {
+                var solid = root.Element("solid")?.Attributes().FirstOrDefault(a => a.Name.LocalName == "color")?.Value;
+                return new GradientDrawable { Color = ParseColorValue(ResolveValue(solid)), ResourceId = id };
+            }
+            return new BitmapDrawable(this, BitmapFactory.DecodeResource(this, id)) { ResourceId = id, Name = e.Name };
         }
 
         private static string Unescape(string s) => s?.Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n").Replace("\\@", "@");

@@ -67,7 +67,8 @@ namespace TalsaTix.Fleet.Core.ViewModels.Maps
         TripEventViewModel SelectedEvent { get; set; }
     }
 
-    public abstract class MapAnnotationViewModel : MvxNotifyPropertyChanged, IMapAnnotationViewModel
+    /// <summary>A map pin; a view model too, as the pin dialogs (fragments) take it as their view model.</summary>
+    public abstract class MapAnnotationViewModel : MvxViewModel, IMapAnnotationViewModel
     {
         bool _isSelected;
         I2DLocation _location;

@@ -14,6 +14,7 @@ using Xamarin.Essentials;
 
 namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDuration.Details
 {
+    using Common = TalsaTix.Fleet.Common;
     public class AverageTripDurationDetailsWidget : DashboardWidgetBase<AverageTripDurationDetailsViewModel, Common.Models.DashboardAverageTripGraphEntity>
     {
         private VerticalTextView yAxisGraphLabel;
