@@ -3,6 +3,7 @@
 namespace TalsaTix.Fleet.Droid.Adapters { }
 namespace TalsaTix.Fleet.Droid.Aspects { }
 namespace TalsaTix.Fleet.Droid.Bindings.Factories.Interfaces { }
+namespace TalsaTix.Fleet.Droid.Constants { }
 namespace TalsaTix.Fleet.Droid.Controls.Containers.Interfaces { }
 namespace TalsaTix.Fleet.Droid.Converters.Common { }
 namespace TalsaTix.Fleet.Droid.Dialogs.LostDeviceTracking { }

@@ -23,6 +23,7 @@ using TalsaTix.Fleet.Utilities.Platform.Scanner;
 using TalsaTix.Fleet.Utilities.Platform.System;
 using TalsaTix.Fleet.Utilities.Platform.UserInteraction;
 using SystemActions = TalsaTix.Fleet.Droid.Platform.System.SystemActions;
+using SystemConfiguration = TalsaTix.Fleet.Droid.Platform.System.SystemConfiguration;
 
 namespace TalsaTix.Fleet.Droid
 {
@@ -46,6 +47,7 @@ namespace TalsaTix.Fleet.Droid
             ioc.RegisterSingleton<IDataSecurityProvider>(new DataSecurityProvider());
             ioc.RegisterSingleton<IFileHelper>(new FileHelper());
             ioc.RegisterSingleton<ISystemActions>(new SystemActions());
+            ioc.RegisterSingleton<ISystemConfiguration>(new SystemConfiguration());
             ioc.RegisterSingleton<IBarcodeScanner>(new BarcodeScanner());
             ioc.RegisterSingleton<IApplicationConfiguration>(new ApplicationConfiguration());
             ioc.LazyConstructAndRegisterSingleton<IPictureChooser, PictureChooser>();

@@ -1,32 +1,35 @@
+using MvvmCross;
+using MvvmCross.Plugin.Messenger;
+using TalsaTix.Fleet.Core.Helpers.Interfaces;
+using TalsaTix.Fleet.Core.Messenger;
+
 namespace TalsaTix.Fleet.Droid
 {
     /// <summary>
-    /// Process-wide state that must outlive the IoC container: the push notification that opened or
-    /// reached the app.
+    /// The push notification that reached the app in the foreground or opened it, kept as the
+    /// shared context's pending notification: the main container then opens the notifications.
     /// </summary>
     public static class SharedContextStatic
     {
-        private static bool _navigateToNotifications;
+        private static ISharedContext Context => Mvx.IoCProvider?.TryResolve<ISharedContext>(out var context) == true ? context : null;
 
-        /// <summary>
-        /// The args of the last push notification received while the app was in the foreground, or
-        /// that the app was launched with.
-        /// </summary>
-        public static string SerializedNotification { get; set; }
-
-        /// <summary>
-        /// True once after the app was opened from a notification: reading it clears it, so the
-        /// navigation happens a single time.
-        /// </summary>
-        public static bool NavigateToNotifications
+        public static string SerializedNotification
         {
-            get
+            get => Context?.PendingNotification;
+            set
             {
-                var value = _navigateToNotifications;
-                _navigateToNotifications = false;
-                return value;
+                if (Context == null)
+                {
+                    return;
+                }
+                Context.PendingNotification = value;
+                if (value != null && Mvx.IoCProvider.TryResolve<IMvxMessenger>(out var messenger))
+                {
+                    messenger.Publish(new NotificationReceivedMessage(Context, value));
+                }
             }
-            set => _navigateToNotifications = value;
         }
+
+        public static bool NavigateToNotifications => SerializedNotification != null;
     }
 }

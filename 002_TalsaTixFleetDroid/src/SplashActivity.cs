@@ -21,7 +21,6 @@ namespace TalsaTix.Fleet.Droid
             if (!string.IsNullOrEmpty(notification))
             {
                 SharedContextStatic.SerializedNotification = notification;
-                SharedContextStatic.NavigateToNotifications = true;
             }
             base.OnCreate(bundle);
         }

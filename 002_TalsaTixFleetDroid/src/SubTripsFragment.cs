@@ -7,6 +7,7 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using System.Threading.Tasks;
+using TalsaTix.Fleet.Droid.Views.Favourites;
 
 namespace TalsaTix.Fleet.Droid
 {

@@ -69,7 +69,7 @@ namespace TalsaTix.Fleet.Droid.Views
 
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
-            var menuItem = menu.Add(Menu.First, Resource.Id.ccmiCrop, 2, LanguageResolver.Save);
+            var menuItem = menu.Add(Android.Views.Menu.First, Resource.Id.ccmiCrop, 2, LanguageResolver.Save);
             menuItem.SetShowAsAction(ShowAsAction.Always);
             menuItem.SetIcon(Resource.Drawable.ic_checkmark);
 

@@ -43,6 +43,7 @@ namespace Android.Content
                 case WindowService: return new WindowManager();
                 case VibratorService: return new Vibrator();
                 case NotificationService: return new App.NotificationManager();
+                case LocationService: return new Locations.LocationManager();
                 default: return null;
             }
         }

@@ -182,6 +182,9 @@ namespace Android.Locations
         public static Location LastKnown { get; set; }
         public Location GetLastKnownLocation(string provider) => LastKnown;
         public string GetBestProvider(Criteria criteria, bool enabledOnly) => GpsProvider;
+        /// <summary>The device's location setting, on by default.</summary>
+        public static bool ProvidersEnabled { get; set; } = true;
+        public bool IsProviderEnabled(string provider) => ProvidersEnabled;
     }
 }
 

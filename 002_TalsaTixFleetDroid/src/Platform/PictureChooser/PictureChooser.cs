@@ -21,9 +21,11 @@ using MvvmCross.Platforms.Android.Views.Base;
 using Android.Runtime;
 using TalsaTix.Fleet.Utilities.Platform.PictureChooser;
 using Uri = Android.Net.Uri;
+using TalsaTix.Fleet.Droid.Views;
 
 namespace TalsaTix.Fleet.Droid.Platform.PictureChooser
 {
+    using System = global::System;
     [Preserve(AllMembers = true)]
     public class PictureChooser : MvxAndroidTask, IPictureChooser
     {

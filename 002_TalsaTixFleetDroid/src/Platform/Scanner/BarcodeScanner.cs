@@ -16,6 +16,7 @@ using Result = ZXing.Result;
 
 namespace TalsaTix.Fleet.Droid.Platform.Scanner
 {
+    using System = global::System;
     public class BarcodeScanner : BasePlatformService, IBarcodeScanner
     {
         public async Task<string> ScanAsync()

@@ -27,6 +27,7 @@ using Color = Android.Graphics.Color;
 namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
 {
     using System = global::System;
+    using Application = Android.App.Application;
     public class UserInteraction : IUserInteraction
     {
         protected Activity CurrentActivity =>

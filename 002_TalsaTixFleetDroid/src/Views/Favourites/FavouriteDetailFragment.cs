@@ -25,6 +25,7 @@ using MvvmCross.Plugin.Visibility;
 using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
+using MvvmCross.Platforms.Android.Binding.BindingContext;
 
 namespace TalsaTix.Fleet.Droid.Views.Favourites
 {

@@ -30,6 +30,7 @@ using Orientation = Android.Widget.Orientation;
 
 namespace TalsaTix.Fleet.Droid.Views.Menu
 {
+    using Constants = TalsaTix.Mobile.Core.WebApi.Shared.Constants;
     public class OverflowMenuFragment : MvxDialogFragment
     {
         private View _view;

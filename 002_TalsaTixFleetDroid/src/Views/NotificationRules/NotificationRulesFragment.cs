@@ -26,6 +26,7 @@ using AndroidX.ConstraintLayout.Widget;
 using AndroidX.Core.Content;
 using MvvmCross.Platforms.Android.Binding.Target;
 using TalsaTix.Fleet.Droid.Converters;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 {

@@ -47,8 +47,8 @@ namespace MvvmCross.Binding.BindingContext
             => With(d => { d.Converter = converter; d.ConverterParameter = converterParameter; });
         public MvxFluentBindingDescription<TTarget, TSource> WithConversion<TConverter>(object converterParameter = null) where TConverter : IMvxValueConverter, new()
             => WithConversion(new TConverter(), converterParameter);
-        public MvxFluentBindingDescription<TTarget, TSource> WithDictionaryConversion<TFrom, TTo>(IDictionary<TFrom, TTo> map)
-            => WithConversion(new MvxDictionaryValueConverter<TFrom, TTo>(map));
+        public MvxFluentBindingDescription<TTarget, TSource> WithDictionaryConversion<TFrom, TTo>(IDictionary<TFrom, TTo> map, TTo fallback = default)
+            => WithConversion(new MvxDictionaryValueConverter<TFrom, TTo>(map, fallback));
         public MvxFluentBindingDescription<TTarget, TSource> WithFallback(object fallback) => With(d => d.FallbackValue = fallback);
         public MvxFluentBindingDescription<TTarget, TSource> CommandParameter(object parameter) => WithConversion(new MvxCommandParameterValueConverter(), parameter);
         public MvxFluentBindingDescription<TTarget, TSource> WithClearBindingKey(object clearBindingKey) { _clearKey = clearBindingKey; return this; }
@@ -121,8 +121,9 @@ namespace MvvmCross.Binding.BindingContext
     public class MvxDictionaryValueConverter<TFrom, TTo> : MvxValueConverter<TFrom, TTo>
     {
         readonly IDictionary<TFrom, TTo> _map;
-        public MvxDictionaryValueConverter(IDictionary<TFrom, TTo> map) { _map = map; }
-        protected override TTo Convert(TFrom value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => value != null && _map.TryGetValue(value, out var to) ? to : default;
+        readonly TTo _fallback;
+        public MvxDictionaryValueConverter(IDictionary<TFrom, TTo> map, TTo fallback = default) { _map = map; _fallback = fallback; }
+        protected override TTo Convert(TFrom value, Type targetType, object parameter, System.Globalization.CultureInfo culture) => value != null && _map.TryGetValue(value, out var to) ? to : _fallback;
     }
 
     // Wraps a bound command so executing it passes the fixed CommandParameter.

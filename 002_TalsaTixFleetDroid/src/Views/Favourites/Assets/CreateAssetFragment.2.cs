@@ -139,6 +139,7 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
             Bind(_assetDetailsTab, "Click", nameof(CreateAssetViewModel.AssetDetailsTabCommand));
             Bind(_unitActivationTab, "Click", nameof(CreateAssetViewModel.UnitActivationTabCommand));
             Bind(_revertThresholds, "Click", nameof(CreateAssetViewModel.RevertThresholdsCommand));
+            Bind(_imeiEdit.ActionIcon, "Click", nameof(CreateAssetViewModel.ScanImeiCommand));
             Bind(_assetname, "Text", "Asset.Description");
             Bind(_assetdefaultUser, "Text", "Asset.DefaultDriverName");
             Bind(_editHeader, "Visible", nameof(CreateAssetViewModel.IsEditing));

@@ -60,6 +60,9 @@ namespace MvvmCross.Droid.Support.V4
         protected virtual Type ViewModelType => null;
         public virtual void OnViewModelSet() { }
 
+        public MvxFluentBindingDescriptionSet<TTarget, TSource> CreateBindingSet<TTarget, TSource>() where TTarget : class, IMvxBindingContextOwner
+            => new MvxFluentBindingDescriptionSet<TTarget, TSource>((TTarget)(object)this);
+
         public override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);

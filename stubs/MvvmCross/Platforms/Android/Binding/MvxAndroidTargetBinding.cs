@@ -16,6 +16,7 @@ namespace MvvmCross.Platforms.Android.Binding.Target
     {
         protected MvxAndroidTargetBinding(TTarget target) : base(target) { }
         protected new TTarget Target => base.Target as TTarget;
+        protected IMvxAndroidGlobals AndroidGlobals => Mvx.IoCProvider.Resolve<IMvxAndroidGlobals>();
         public override Type TargetValueType => typeof(TValue);
         protected sealed override void SetValueImpl(object target, object value) => SetValueImpl((TTarget)target, (TValue)value);
         protected abstract void SetValueImpl(TTarget target, TValue value);

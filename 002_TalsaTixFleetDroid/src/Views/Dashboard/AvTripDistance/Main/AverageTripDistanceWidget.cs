@@ -9,6 +9,7 @@ using TalsaTix.Fleet.Common.Models;
 using TalsaTix.Fleet.Droid.Extensions;
 using MvvmCross.Binding.BindingContext;
 using Xamarin.Essentials;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance.Main
 {

@@ -10,6 +10,7 @@ using Xamarin.Essentials;
 using TalsaTix.Fleet.Droid.Extensions;
 using TalsaTix.Fleet.Core.Styles;
 using TalsaTix.Fleet.Core.Converters;
+using MvvmCross.Binding.BindingContext;
 
 namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
 {
@@ -40,7 +41,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
             Graph.VerticalScrollBarEnabled = false;
             // The graph receives the view model directly here, in addition to the DataList binding
             // set up later.
-            Graph.ViewModel = ViewModel;
+            ((DrivingEventDetailsGraph)Graph).ViewModel = ViewModel;
             Graph.Id = View.GenerateViewId();
 
             yAxisGraphLabel = new VerticalTextView(WidgetContext);
