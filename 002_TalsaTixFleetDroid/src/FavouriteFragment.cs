@@ -32,7 +32,7 @@ using AndroidX.ConstraintLayout.Widget;
 
 namespace TalsaTix.Fleet.Droid
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.frmBottomLeftFrame, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.dialog_frame, addToBackStack: true)]
     public class FavouriteFragment : MvxFragment, View.IOnClickListener
     {
         private LinearLayout _backgroundStatus;

@@ -34,7 +34,7 @@ using TalsaTix.Fleet.Utilities.Constants;
 
 namespace TalsaTix.Fleet.Droid
 {
-    [MvxFragmentPresentation(FragmentHostViewType = typeof(NavigationFragment), FragmentContentId = Resource.Id.mainContent)]
+    [MvxFragmentPresentation(FragmentHostViewType = typeof(NavigationFragment), FragmentContentId = Resource.Id.tabContentFrame)]
     public class FleetOverviewFragment : BaseFragment<FleetOverviewViewModel>, IScrolling
     {
         EditText _searchText;

@@ -15,7 +15,7 @@ namespace TalsaTix.Fleet.Droid
     /// SubTrips Fragment
     /// </summary>
     [MvxFragmentPresentation(typeof(NavigationContainerViewModel),
-    Resource.Id.content_container, addToBackStack: true,
+    Resource.Id.content_frame, addToBackStack: true,
     popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
     public class SubTripsFragment : BaseFragment<SubTripsViewModel>
     {

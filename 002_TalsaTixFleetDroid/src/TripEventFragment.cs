@@ -24,7 +24,7 @@ namespace TalsaTix.Fleet.Droid
     /// <summary>
     /// Fragment showing the details of a selected trip event.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.navigation_container_frame, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.dialog_frame, true)]
     public class TripEventFragment : MvxFragment
     {
         private View _view;

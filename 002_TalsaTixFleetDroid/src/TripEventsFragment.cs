@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 namespace TalsaTix.Fleet.Droid
 {
     [MvxFragmentPresentation(typeof(NavigationContainerViewModel),
-    Resource.Id.content_container, addToBackStack: true,
+    Resource.Id.content_frame, addToBackStack: true,
     popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
     /// <summary>
     /// TripEvents Fragment

@@ -21,7 +21,7 @@ namespace TalsaTix.Fleet.Droid.Views
 {
     [MvxFragmentPresentation(
           typeof(NavigationContainerViewModel),
-        Resource.Id.navContainer,
+        Resource.Id.content_frame,
         true)]
     public class EditTripFragment : BaseFragment<EditTripViewModel>, IOnBackListener
     {

@@ -23,7 +23,7 @@ using static TalsaTix.Fleet.Droid.Helpers.CollapsedActionButtonHelper;
 
 namespace TalsaTix.Fleet.Droid.Views
 {
-	[MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.DialogFrame, true)]
+	[MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.dialog_frame, true)]
 	public class PlayVideoFragment : BaseFragment<PlayVideoViewModel>
 	{
 		private VideoView _videoView;

@@ -28,7 +28,7 @@ using TalsaTix.Fleet.Core.Controls;
 
 namespace TalsaTix.Fleet.Droid.Views
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.DialogFrame, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.dialog_frame, true)]
     public class TrailPositionFragment : MvxFragment
     {
         private LinearLayout _backgroundStatus;

@@ -27,7 +27,7 @@ namespace TalsaTix.Fleet.Droid.Views
     /// <summary>
     /// Shown inside the bottom_layout container of the navigation container screen.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.bottom_layout, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.dialog_frame, true)]
 
     public class TripFragment : MvxFragment
     {

@@ -83,6 +83,8 @@ namespace Android.OS
         }
 
         public int PendingCount { get { lock (_queue) return _queue.Count; } }
+        /// <summary>Drops every queued message (a host starting the app afresh in the same process).</summary>
+        public void Clear() { lock (_queue) _queue.Clear(); }
 
         /// <summary>Runs queued work, letting virtual time run forward at most <paramref name="maxAdvanceMillis"/>;
         /// returns the number of messages run.</summary>

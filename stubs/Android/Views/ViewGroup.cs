@@ -37,6 +37,7 @@ namespace Android.Views
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
             if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+            if (!CheckLayoutParams(@params)) @params = GenerateLayoutParams(@params);
             child.LayoutParameters = @params;
             child.Parent = this;
             if (index < 0 || index > _children.Count) _children.Add(child); else _children.Insert(index, child);
@@ -119,6 +120,9 @@ namespace Android.Views
         protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
         protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
         public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(Context, attrs);
+        /// <summary>A layout converts params of another class into its own when a child is added.</summary>
+        protected virtual bool CheckLayoutParams(LayoutParams p) => p != null;
+        protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
 
         public class LayoutParams : Java.Lang.Object
         {

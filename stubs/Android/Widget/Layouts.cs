@@ -21,6 +21,9 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -51,6 +54,8 @@ namespace Android.Widget
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() =>
             Orientation == Orientation.Horizontal ? new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent) : new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -81,6 +86,9 @@ namespace Android.Widget
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
 
         public new class LayoutParams : MarginLayoutParams
         {

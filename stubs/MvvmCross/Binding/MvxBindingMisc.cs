@@ -13,8 +13,8 @@ namespace MvvmCross.Binding.Extensions
 {
     public static class MvxEnumerableExtensions
     {
-        public static int Count(this IEnumerable items) => items?.Cast<object>().Count() ?? 0;
-        public static object ElementAt(this IEnumerable items, int position) => items?.Cast<object>().ElementAt(position);
+        public static int Count(this IEnumerable items) => items == null ? 0 : Enumerable.Count(items.Cast<object>());
+        public static object ElementAt(this IEnumerable items, int position) => items == null ? null : Enumerable.ElementAt(items.Cast<object>(), position);
     }
 }
 

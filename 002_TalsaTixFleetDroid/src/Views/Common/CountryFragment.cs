@@ -20,7 +20,7 @@ namespace TalsaTix.Fleet.Droid.Views.Common
     /// The view is shown inside the navigation container's content area and added to the back
     /// stack; popping it is inclusive.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.ll_browse_content, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
     public class CountryFragment : BaseFragment<CountryViewModel>
     {
         private EditText _search;

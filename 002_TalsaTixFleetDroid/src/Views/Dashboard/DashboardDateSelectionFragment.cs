@@ -8,7 +8,7 @@ using MvvmCross.Platforms.Android.Views.Fragments;
 
 namespace TalsaTix.Fleet.Droid.Views.Dashboard
 {
-    [MvxFragmentPresentation(typeof(TalsaTix.Fleet.Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.navigationContainer, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(TalsaTix.Fleet.Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.content_frame, addToBackStack: true)]
     public class DashboardDateSelectionFragment : BaseFragment<DashboardDateSelectionViewModel>
     {
         private Android.Views.View _view;

@@ -10,7 +10,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
     /// Shown in the navigation container and added to the back stack, so Back returns to the
     /// dashboard; list behaviour comes from SelectionsBaseView.
     /// </summary>
-    [MvxFragmentPresentation(typeof(TalsaTix.Fleet.Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.navigationContainer, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(TalsaTix.Fleet.Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.content_frame, addToBackStack: true)]
     public class DashboardSiteSelectionFragment : SelectionsBaseView<DashboardSiteSelectionViewModel>
     {
         protected override int FragmentLayoutId => Resource.Layout.fragmentgraphsiteselection;

@@ -29,7 +29,7 @@ using MvvmCross.Platforms.Android.Binding.BindingContext;
 
 namespace TalsaTix.Fleet.Droid.Views.Favourites
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.container_content, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, addToBackStack: true)]
     public class FavouriteDetailFragment : BaseFragment<FavouriteDetailViewModel>, FloatingActionButton.IOnCheckedChangeListener
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_fav_detail;

@@ -90,7 +90,7 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
             // On tablets the map always goes to the maps pane, whatever the request is.
             if (((ContextWrapper)Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity).IsTablet())
             {
-                return new MvxFragmentPresentationAttribute(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.maps_content, false, popBackStackImmediateFlag: MvxPopBackStack.Inclusive);
+                return new MvxFragmentPresentationAttribute(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.content_frame, false, popBackStackImmediateFlag: MvxPopBackStack.Inclusive);
             }
 
             // Vehicle-profile and edit-trip maps are hosted inside their parent fragments. Every
@@ -99,7 +99,7 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
             {
                 if (mapVm.MapObject.MapContentType == MapContentType.VehicleProfile)
                 {
-                    return new MvxFragmentPresentationAttribute(null, Resource.Id.nav_container, false, fragmentHostViewType: typeof(NavigationFragment), popBackStackImmediateFlag: MvxPopBackStack.Inclusive);
+                    return new MvxFragmentPresentationAttribute(null, Resource.Id.tabContentFrame, false, fragmentHostViewType: typeof(NavigationFragment), popBackStackImmediateFlag: MvxPopBackStack.Inclusive);
                 }
                 else if (mapVm.MapObject.MapContentType == MapContentType.EditTrip)
                 {
@@ -107,7 +107,7 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                 }
             }
 
-            return new MvxFragmentPresentationAttribute(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.main_content, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive);
+            return new MvxFragmentPresentationAttribute(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive);
         }
 
         public ProgressBar ProgressIndicator { get; private set; }

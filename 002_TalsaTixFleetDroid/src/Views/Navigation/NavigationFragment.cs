@@ -26,7 +26,7 @@ using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace TalsaTix.Fleet.Droid.Views.Navigation
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.containerFrame, false)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, false)]
     public class NavigationFragment : BaseFragment<NavigationViewModel>, INavigationFragment
     {
         /// <summary>

@@ -11,7 +11,7 @@ using System.Threading.Tasks;
 
 namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 {
-    [MvxFragmentPresentation(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.NavigationContainerFragment, true)]
+    [MvxFragmentPresentation(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class NotificationAssetSelectionFragment : SelectionsBaseView<NotificationAssetSelectionViewModel>
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_notification_asset_selections;

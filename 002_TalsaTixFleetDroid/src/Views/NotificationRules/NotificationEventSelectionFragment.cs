@@ -10,7 +10,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 
 namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 {
-    [MvxFragmentPresentation(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.NavigationContainerFragment, true)]
+    [MvxFragmentPresentation(typeof(Core.ViewModels.Navigation.NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class NotificationEventSelectionFragment : SelectionsBaseView<NotificationEventSelectionViewModel>
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_notification_event_selections;

@@ -10,7 +10,7 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 {
     [MvxFragmentPresentation(
         typeof(NavigationContainerViewModel),
-        Resource.Id.navigationPane,
+        Resource.Id.content_frame,
         true)]
     public class NotificationLocationSelectionFragment : SelectionsBaseView<NotificationLocationSelectionViewModel>
     {

@@ -5,7 +5,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 
 namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.containerFrame, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public partial class NotificationRuleFragment : BaseFragment<NotificationRuleViewModel>, IOnBackListener
     {
 

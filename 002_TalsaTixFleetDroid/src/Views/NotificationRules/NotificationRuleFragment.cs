@@ -23,7 +23,7 @@ using Xamarin.Essentials;
 
 namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.main_content, 
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, 
         true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
     public partial class NotificationRuleFragment : BaseFragment<NotificationRuleViewModel>, IOnBackListener
     {

@@ -34,7 +34,7 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
     /// Shown inside the navigation container's frame. Popping this entry is inclusive, so the
     /// fragment itself is removed along with anything above it.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.navigationFrame, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
     public sealed class NotificationRulesFragment : SearchableListBaseFragment<NotificationRulesViewModel>, IOnBackListener
     {
         private MvxListView _notificationsListView;

@@ -10,7 +10,7 @@ namespace TalsaTix.Fleet.Droid.Views.RegionalSettings
 {
     [MvxFragmentPresentation(
         typeof(NavigationContainerViewModel),
-        Resource.Id.navigationPane,
+        Resource.Id.content_frame,
         true)]
     public class DisplayFormatFragment : BaseFragment<DisplayFormatViewModel>
     {

@@ -12,7 +12,7 @@ namespace TalsaTix.Fleet.Droid.Views.RegionalSettings
     /// </summary>
     [MvxFragmentPresentation(
         typeof(NavigationContainerViewModel),
-        Resource.Id.navigationPane,
+        Resource.Id.content_frame,
         true)]
     public class LanguageSelectionFragment : BaseFragment<LanguageSelectionViewModel>
     {

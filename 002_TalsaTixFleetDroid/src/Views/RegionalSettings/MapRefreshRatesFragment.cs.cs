@@ -13,7 +13,7 @@ namespace TalsaTix.Fleet.Droid.Views.RegionalSettings
     /// <summary>
     /// Pushed onto the navigation container's back stack; Back pops only this page.
     /// </summary>
-    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.navContainer, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
+    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.content_frame, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
     public class MapRefreshRatesFragment : BaseFragment<MapRefreshRatesViewModel>
     {
         /// <summary>

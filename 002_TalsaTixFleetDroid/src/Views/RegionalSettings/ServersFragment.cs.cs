@@ -9,7 +9,7 @@ namespace TalsaTix.Fleet.Droid.Views.RegionalSettings
     /// Everything on this screen comes from the layout and BaseFragment; this class only names the
     /// layout.
     /// </summary>
-    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.navContainer, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
+    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.content_frame, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
     public class ServersFragment : BaseFragment<ServersViewModel>
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_server_config;

@@ -30,7 +30,7 @@ namespace TalsaTix.Fleet.Droid.Views.Selections
     /// Shown inside the navigation container; the third argument is the add-to-back-stack flag, so
     /// Back returns to the previous screen.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.containerNavigation, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class AssetsSelectionFragment : SelectionsBaseView<AssetsViewModel>
     {
         #region Prop

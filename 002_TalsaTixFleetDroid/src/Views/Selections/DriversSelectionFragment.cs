@@ -15,7 +15,7 @@ namespace TalsaTix.Fleet.Droid.Views.Selections
     /// Shown inside the navigation container and added to the back stack, the same as the vehicle
     /// screen.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.containerNavigation, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class DriversSelectionFragment : SelectionsBaseView<DriversViewModel>
     {
         #region Prop

@@ -14,7 +14,7 @@ namespace TalsaTix.Fleet.Droid.Views.Selections
     /// Shown inside the navigation container and added to the back stack, so Back pops only this
     /// screen and returns to the one beneath it.
     /// </summary>
-    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.navContainer, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
+    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.content_frame, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
     public class OrganisationsSelectionFragment : BaseFragment<OrganisationsViewModel>
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_select_org;

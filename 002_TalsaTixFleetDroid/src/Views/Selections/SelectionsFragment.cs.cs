@@ -12,7 +12,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 
 namespace TalsaTix.Fleet.Droid.Views.Selections
 {
-    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.navContainer, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
+    [MvxFragmentPresentation(containerViewModelType: typeof(NavigationContainerViewModel), containerId: Resource.Id.content_frame, AddToBackStack = true, PopBackStack = MvvmCross.Platforms.Android.Presenters.Attributes.MvxPopBackStack.PopThisOnly)]
     public class SelectionsFragment : BaseFragment<SelectionsViewModel>, IOnBackListener
     {
         protected override int FragmentLayoutId => Resource.Layout.fragment_selection;

@@ -7,7 +7,7 @@ namespace TalsaTix.Fleet.Droid.Views.Selections
     /// <summary>
     /// Same presentation as the other selection screens, with no subscription banner.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.containerNavigation, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class SitesSelectionFragment : SelectionsBaseView<SitesViewModel>
     {
         /// <summary>

@@ -19,7 +19,9 @@ namespace Android.Content.Res
         private static Resources _system;
         private static Type _resourceClass;
         private readonly Dictionary<int, (string Type, string Name)> _byId = new Dictionary<int, (string, string)>();
-        private readonly Dictionary<string, int> _byName = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        // Exact names first: ids may differ only by case (listview / listView); file references in XML are lower-case.
+        private readonly Dictionary<string, int> _byName = new Dictionary<string, int>();
+        private readonly Dictionary<string, int> _byNameIgnoreCase = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, XElement> _values = new Dictionary<string, XElement>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>The one resource table; rebuilt once the app's Resource class turns up if it was made before.</summary>
@@ -84,6 +86,7 @@ namespace Android.Content.Res
                     var name = prefix == "" ? f.Name : f.GetCustomAttribute<RegisterAttribute>()?.Name ?? char.ToLowerInvariant(f.Name[0]) + f.Name.Substring(1);
                     _byId.TryAdd(id, (type, prefix + name));
                     _byName.TryAdd(type + "/" + prefix + name, id);
+                    _byNameIgnoreCase.TryAdd(type + "/" + prefix + name, id);
                 }
             }
         }
@@ -119,7 +122,7 @@ namespace Android.Content.Res
             var type = m.Groups[2].Success ? m.Groups[2].Value : defType;
             var pkg = m.Groups[1].Success ? m.Groups[1].Value : defPackage;
             var key = type + "/" + (pkg == "android" ? "android:" : "") + m.Groups[3].Value.Replace('.', '_');
-            return _byName.TryGetValue(key, out var id) ? id : 0;
+            return _byName.TryGetValue(key, out var id) || _byNameIgnoreCase.TryGetValue(key, out id) ? id : 0;
         }
 
         /// <summary>Resolves "@type/name", "@android:type/name" and "@+id/name" to an id (0 when unknown).</summary>

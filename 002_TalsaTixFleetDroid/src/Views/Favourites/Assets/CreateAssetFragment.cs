@@ -36,7 +36,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 
 namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.nav_favourites, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true, popBackStackImmediateFlag: MvxPopBackStack.Inclusive)]
 
     public partial class CreateAssetFragment : BaseFragment<CreateAssetViewModel>, IOnBackListener
     {

@@ -31,7 +31,7 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Fuel
     /// Shown inside the navigation container frame; the final true adds the fragment to the back
     /// stack.
     /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.navigationContainerFrameLayout, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class FuelPurchaseFragment : BaseFragment<FuelPurchaseViewModel>, IOnBackListener
     {
         protected override int FragmentLayoutId => Resource.Layout.fuelPurchaseView;

@@ -16,7 +16,7 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Transactions
     /// </summary>
     [MvxFragmentPresentation(
         typeof(TalsaTix.Fleet.Core.ViewModels.Navigation.NavigationContainerViewModel),
-        Resource.Id.fragment_content,
+        Resource.Id.content_frame,
         true)]
     public class CostTypeFragment : BaseFragment<CostTypeViewModel>
     {

@@ -18,7 +18,7 @@ using Android.Views.Animations;
 
 namespace TalsaTix.Fleet.Droid.Views.Favourites.Transactions
 {
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.viewpager, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class CostsFragment : BaseFragment<CostsViewModel>, IOnBackListener
     {
         private View _view;
