@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using MvvmCross.Commands;
@@ -28,9 +29,13 @@ namespace TalsaTix.Fleet.Core.ViewModels.Auth
 
         async Task LoginAsync()
         {
-            if (!Validate(ForgotPasswordFlow.UserNameRule(UserName), new Rule(nameof(Password), !string.IsNullOrEmpty(Password), Resources.PasswordRequired)))
+            var rules = new[] { ForgotPasswordFlow.UserNameRule(UserName), new Rule(nameof(Password), !string.IsNullOrEmpty(Password), Resources.PasswordRequired) };
+            if (!Validate(rules))
+            {
+                await UserInteraction.AlertAsync(rules.First(r => !r.Holds).Message, Resources.LoginTitle, Resources.Ok);
                 return;
-            var signedIn = false;
+            }
+            bool signedIn = false, refused = false;
             await RunAsync(async () =>
             {
                 try
@@ -41,9 +46,11 @@ namespace TalsaTix.Fleet.Core.ViewModels.Auth
                 }
                 catch (ApiException e) when (e.IsUnauthorized || e.StatusCode == HttpStatusCode.BadRequest)
                 {
-                    Errors[nameof(Password)] = Resources.LoginFailed;
+                    refused = true;
                 }
             });
+            if (refused)
+                await UserInteraction.AlertAsync(Resources.LoginFailed, Resources.LoginTitle, Resources.Ok);
             if (!signedIn)
                 return;
             Password = null;

@@ -1,0 +1,157 @@
+// The host example: the user's side of the device: what the screen shows and the taps, typing, picks and back presses.
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Android.App;
+using Android.Content.Res;
+using Android.Text;
+using Android.Views;
+using Android.Widget;
+using AndroidX.AppCompat.Widget;
+using AndroidX.RecyclerView.Widget;
+using AndroidX.ViewPager.Widget;
+using Google.Android.Material.Tabs;
+
+namespace AndroidHost
+{
+    public sealed partial class Device
+    {
+        private List<Dialog> Dialogs()
+        {
+            lock (Dialog.Showing) return Dialog.Showing.Where(d => d.Window.DecorView.Visibility == ViewStates.Visible && (d.Context is not Activity a || a == Top)).ToList();
+        }
+
+        /// <summary>The top activity's visible view tree, then its open dialogs', a line a view.</summary>
+        private string Screen()
+        {
+            var text = new StringBuilder();
+            var windows = Dialogs().Select(d => (Name: d.GetType().Name, d.Title, d.Window)).ToList();
+            if (Top != null) windows.Insert(0, (Top.GetType().Name, Top.Title, Top.Window));
+            else text.Append("(no activity)\n");
+            foreach (var w in windows)
+            {
+                text.Append(w.Name).Append(string.IsNullOrEmpty(w.Title) ? "" : " \"" + Escape(w.Title) + "\"").Append('\n');
+                foreach (var child in w.Window.ContentParent.Children) Print(child, 1, text);
+            }
+            return text.ToString().TrimEnd('\n');
+        }
+
+        private static void Print(View view, int depth, StringBuilder text)
+        {
+            if (view.Visibility != ViewStates.Visible) return;
+            text.Append(' ', depth * 2).Append(Describe(view)).Append('\n');
+            foreach (var child in ShownChildren(view)) Print(child, depth + 1, text);
+        }
+
+        private static string Describe(View view)
+        {
+            var line = new StringBuilder(view.GetType().Name);
+            if (IdName(view) is string id) line.Append(" #").Append(id);
+            var shown = view switch
+            {
+                EditText t when (t.InputType & InputTypes.TextVariationPassword) != 0 => new string('*', t.Text.Length),
+                TextView t => t.Text,
+                Toolbar bar => bar.Title,
+                _ => null,
+            };
+            if (!string.IsNullOrEmpty(shown)) line.Append(" \"").Append(Escape(shown)).Append('"');
+            if (view is TextView { Hint: { Length: > 0 } hint }) line.Append(" hint=\"").Append(Escape(hint)).Append('"');
+            if (view is ICheckable { Checked: true }) line.Append(" checked");
+            if (!view.Enabled) line.Append(" enabled=false");
+            if (view.Selected) line.Append(" selected");
+            var items = view switch
+            {
+                AdapterView list => list.Count,
+                RecyclerView recycler => recycler.ItemCount,
+                ViewPager pager => pager.Adapter?.Count ?? 0,
+                TabLayout tabs => TabCount(tabs),
+                _ => -1,
+            };
+            if (items >= 0) line.Append(" items=").Append(items);
+            if (view is ViewPager p) line.Append(" current=").Append(p.CurrentItem);
+            if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
+            if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
+            return line.ToString();
+        }
+
+        private static string Escape(string s) => (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "").Replace("\"", "\\\"");
+
+        /// <summary>The first visible view with that id: in the open dialogs, front first, then in the top activity.</summary>
+        private View Find(string id)
+        {
+            if (string.IsNullOrEmpty(id)) throw new HostError("missing view id");
+            var windows = Enumerable.Reverse(Dialogs()).Select(d => d.Window).Concat(Top == null ? new Window[0] : new[] { Top.Window });
+            return windows.SelectMany(w => Visible(w.DecorView)).FirstOrDefault(v => IdName(v) == id) ?? throw new HostError("no visible view #" + id);
+        }
+
+        private static IEnumerable<View> Visible(View view) =>
+            view.Visibility != ViewStates.Visible ? new View[0] : new[] { view }.Concat(ShownChildren(view).SelectMany(Visible));
+
+        /// <summary>A pager shows only its current page.</summary>
+        private static IEnumerable<View> ShownChildren(View view) => view switch
+        {
+            ViewPager pager => pager.CurrentPageView is View page ? new[] { page } : new View[0],
+            ViewGroup group => group.Children.ToList(),
+            _ => new View[0],
+        };
+
+        /// <summary>A view's id by its resource name; an id the app gave as a plain number reads as that number.</summary>
+        private static string IdName(View view) => view.Id == View.NoId ? null
+            : Resources.System.Lookup(view.Id) is { Type: "id" } e ? e.Name.Replace("android:", "") : view.Id.ToString();
+
+        /// <summary>A tap goes to the view, or else to the nearest parent handling it (a list row: the list's item click).</summary>
+        private void Tap(string id)
+        {
+            var view = Find(id);
+            if (!view.Enabled) throw new HostError("#" + id + " is disabled");
+            if (view is Toolbar toolbar) { toolbar.PerformNavigationClick(); return; }
+            for (var v = view; v != null; v = v.Parent as View)
+            {
+                if (v.Parent is AdapterView list and not AbsSpinner) { list.PerformItemClick(v, list.IndexOfChild(v), list.IndexOfChild(v)); return; }
+                if (v.PerformClick()) return;
+            }
+        }
+
+        private void TypeText(string id, string text)
+        {
+            var view = Find(id);
+            var field = view as EditText ?? Visible(view).OfType<EditText>().FirstOrDefault() ?? view as TextView ?? throw new HostError("#" + id + " takes no text");
+            if (!field.Enabled) throw new HostError("#" + id + " is disabled");
+            field.RequestFocus();
+            field.Text = text;
+        }
+
+        private void PickItem(string id, int n)
+        {
+            var view = Find(id);
+            int Check(int count) => n >= 0 && n < count ? n : throw new HostError("#" + id + " has no item " + n + " (" + count + " items)");
+            switch (view)
+            {
+                case AbsSpinner spinner: spinner.SetSelection(Check(spinner.Count)); break;
+                case AdapterView list: list.PerformItemClick(list.ItemViewAt(Check(list.Count)), n, n); break;
+                case RecyclerView recycler: recycler.GetChildAt(Check(recycler.ChildCount)).PerformClick(); break;
+                case ViewPager pager: pager.CurrentItem = Check(pager.Adapter?.Count ?? 0); break;
+                case TabLayout tabs: tabs.GetTabAt(Check(TabCount(tabs))).Select(); break;
+                default: // a plain container's items: its clickable views (menu entries the app gives no id)
+                    var items = ShownChildren(view).Where(c => c.Clickable && c.Visibility == ViewStates.Visible).ToList();
+                    items[Check(items.Count)].PerformClick();
+                    break;
+            }
+        }
+
+        private static int TabCount(TabLayout tabs)
+        {
+            var n = 0;
+            while (tabs.GetTabAt(n) != null) n++;
+            return n;
+        }
+
+        /// <summary>Back goes to the front dialog, else an open popup menu, else the top activity.</summary>
+        private void Back()
+        {
+            if (Dialogs().LastOrDefault() is Dialog dialog) dialog.OnBackPressed();
+            else if (PopupMenu.Current != null) PopupMenu.Current.Dismiss();
+            else (Top ?? throw new HostError("no activity")).OnBackPressed();
+        }
+    }
+}
