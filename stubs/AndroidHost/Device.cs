@@ -71,6 +71,7 @@ namespace AndroidHost
             _previousContext = SynchronizationContext.Current;
             EnterUiThread();
             Activity.Finished += OnActivityFinished;
+            Activity.MovedTaskToBack += OnMovedTaskToBack;
             MvxWork.Unhandled += Report;
 
             _app = Assembly.Load(new AssemblyName(AppAssembly));
@@ -195,6 +196,7 @@ namespace AndroidHost
         // ---- the activity manager ----
 
         private void OnActivityFinished(object sender, EventArgs e) => _finishing.Enqueue((Activity)sender);
+        private void OnMovedTaskToBack(object sender, EventArgs e) => Say("Task moved to back: " + sender.GetType().Name + " stays in memory, the device shows its home screen");
         private bool RunActivityManager()
         {
             var any = false;
@@ -290,6 +292,7 @@ namespace AndroidHost
         public void Dispose()
         {
             Activity.Finished -= OnActivityFinished;
+            Activity.MovedTaskToBack -= OnMovedTaskToBack;
             MvxWork.Unhandled -= Report;
             // The process ends: every activity goes down, none comes back.
             foreach (var a in Enumerable.Reverse(_stack)) Guard(() => TakeDown(a));

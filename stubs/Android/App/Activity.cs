@@ -105,9 +105,11 @@ namespace Android.App
 
         public virtual void Finish() { IsFinishing = true; Finished?.Invoke(this, EventArgs.Empty); }
         public void FinishAffinity() => Finish();
-        public bool MoveTaskToBack(bool nonRoot) => true;
+        public bool MoveTaskToBack(bool nonRoot) { MovedTaskToBack?.Invoke(this, EventArgs.Empty); return true; }
         /// <summary>Raised when the activity asks to finish; the host then takes it down.</summary>
         public static event EventHandler Finished;
+        /// <summary>Raised when the activity sends its task to the background (the device shows its home screen).</summary>
+        public static event EventHandler MovedTaskToBack;
 
         // ---- content ----
         public virtual void SetContentView(int layoutResID)
