@@ -5,15 +5,17 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Logging;
 
 namespace FleetServer
 {
-    public static class FleetServerApp
+    public static partial class FleetServerApp
     {
         public const string DefaultUrl = "http://127.0.0.1:5080";
         static readonly string[] States = { "Licensed", "InTrial", "WarningPeriod", "TrialExpired", "Unlicensed", "ReadOnly", "Expired" };
@@ -37,25 +39,15 @@ namespace FleetServer
             builder.WebHost.UseUrls(url);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
             var app = builder.Build();
-            var data = JsonNode.Parse(File.ReadAllText(seedPath)).AsObject();
+            var fleet = new Fleet(ShiftedToToday(File.ReadAllText(seedPath)));
+            var data = fleet.Data;
             var tokens = new ConcurrentDictionary<string, JsonObject>();
             var gate = new SemaphoreSlim(1);
 
-            JsonArray List(string name) => data[name].AsArray();
+            JsonArray List(string name) => fleet.List(name);
             JsonObject UserNamed(string name) => List("users").OfType<JsonObject>().FirstOrDefault(u => string.Equals((string)u["userName"], name?.Trim(), StringComparison.OrdinalIgnoreCase));
-            JsonObject Me(HttpContext c) => (JsonObject)c.Items["user"];
-            JsonObject Account(JsonObject user)
-            {
-                var account = (JsonObject)user.DeepClone();
-                account.Remove("password");
-                account.Remove("deviceToken");
-                var sub = Subscriptions.TryGetValue((string)user["userName"], out var s) ? s : (State: "TrialExpired", DaysLeft: 0);
-                account["organisationName"] = List("organisations").FirstOrDefault(o => (long)o["id"] == (long)user["organisationId"])?["name"]?.DeepClone();
-                account["subscriptionState"] = sub.State;
-                account["trialDaysLeft"] = sub.DaysLeft;
-                account["unreadNotifications"] = List("notifications").Count(n => n["isRead"]?.GetValue<bool>() != true);
-                return account;
-            }
+            JsonObject Me(HttpContext c) => Fleet.Me(c);
+            JsonObject Account(JsonObject user) => fleet.Account(user);
 
             // One request at a time over the in-memory data; signed-in calls carry a token from api/auth/login.
             var api = app.MapGroup("api").AddEndpointFilter(async (ctx, next) =>
@@ -112,7 +104,70 @@ namespace FleetServer
             signedIn.MapGet("notifications", (int? skip, int? take) =>
                 Results.Json(new JsonArray(List("notifications").OrderByDescending(n => (DateTimeOffset)n["eventTime"])
                     .Skip(skip ?? 0).Take(take ?? int.MaxValue).Select(n => n.DeepClone()).ToArray())));
+            MapFleet(signedIn, fleet);
+            MapTrips(signedIn, fleet);
+            MapTransactions(signedIn, fleet);
+            MapDashboard(signedIn, fleet);
+            MapNotifications(signedIn, fleet);
+            MapSettings(signedIn, fleet);
             return app;
+        }
+
+        // Each area's endpoints, in a file of its own beside this one, over the same data.
+        static partial void MapFleet(RouteGroupBuilder signedIn, Fleet fleet);
+        static partial void MapTrips(RouteGroupBuilder signedIn, Fleet fleet);
+        static partial void MapTransactions(RouteGroupBuilder signedIn, Fleet fleet);
+        static partial void MapDashboard(RouteGroupBuilder signedIn, Fleet fleet);
+        static partial void MapNotifications(RouteGroupBuilder signedIn, Fleet fleet);
+        static partial void MapSettings(RouteGroupBuilder signedIn, Fleet fleet);
+
+        /// <summary>The seed's times moved by whole days so that its newest day is today: trips, events and positions stay recent.</summary>
+        static string ShiftedToToday(string seed)
+        {
+            var stamp = new Regex("\"(\\d{4}-\\d{2}-\\d{2})T([^\"]*)\"");
+            var newest = stamp.Matches(seed).Select(m => DateTime.Parse(m.Groups[1].Value)).DefaultIfEmpty(DateTime.Today).Max();
+            var days = (DateTime.Today - newest).Days;
+            return stamp.Replace(seed, m => "\"" + DateTime.Parse(m.Groups[1].Value).AddDays(days).ToString("yyyy-MM-dd") + "T" + m.Groups[2].Value + "\"");
+        }
+
+        /// <summary>The server's data and what every area's endpoints share.</summary>
+        public sealed class Fleet
+        {
+            public Fleet(string json) { Data = JsonNode.Parse(json).AsObject(); }
+
+            public JsonObject Data { get; }
+
+            /// <summary>A top-level list of the data, made empty where the seed has none.</summary>
+            public JsonArray List(string name) => (Data[name] ??= new JsonArray()).AsArray();
+
+            public JsonObject Find(string list, long id) => List(list).OfType<JsonObject>().FirstOrDefault(o => (long)o["id"] == id);
+
+            public long NextId(string list) => List(list).OfType<JsonObject>().Select(o => (long)o["id"]).DefaultIfEmpty(0).Max() + 1;
+
+            /// <summary>The signed-in user of the call.</summary>
+            public static JsonObject Me(HttpContext c) => (JsonObject)c.Items["user"];
+
+            /// <summary>The user's account as the app sees it, with its subscription state.</summary>
+            public JsonObject Account(JsonObject user)
+            {
+                var account = (JsonObject)user.DeepClone();
+                account.Remove("password");
+                account.Remove("deviceToken");
+                var sub = Subscription(user);
+                account["organisationName"] = List("organisations").FirstOrDefault(o => (long)o["id"] == (long)user["organisationId"])?["name"]?.DeepClone();
+                account["subscriptionState"] = sub.State;
+                account["trialDaysLeft"] = sub.DaysLeft;
+                account["unreadNotifications"] = List("notifications").Count(n => n["isRead"]?.GetValue<bool>() != true);
+                return account;
+            }
+
+            static (string State, int DaysLeft) Subscription(JsonObject user) =>
+                Subscriptions.TryGetValue((string)user["userName"], out var s) ? s : (State: "TrialExpired", DaysLeft: 0);
+
+            /// <summary>Null where the caller's subscription allows changes; else the 402 every write answers.</summary>
+            public static IResult RefuseWrite(HttpContext c) =>
+                Subscription(Me(c)).State is "Licensed" or "InTrial" or "WarningPeriod" ? null
+                    : Results.Json("Your trial or subscription has expired: changes are not possible.", statusCode: StatusCodes.Status402PaymentRequired);
         }
 
         public static void Main(string[] args)
