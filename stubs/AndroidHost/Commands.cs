@@ -71,7 +71,18 @@ namespace AndroidHost
             if (view is ViewPager p) line.Append(" current=").Append(p.CurrentItem);
             if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
+            if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
             return line.ToString();
+        }
+
+        /// <summary>A map's markers and polylines with their points, and its camera.</summary>
+        private static string MapLine(Android.Gms.Maps.GoogleMap map)
+        {
+            static string At(Android.Gms.Maps.Model.LatLng p) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0000},{1:0.0000})", p.Latitude, p.Longitude);
+            var c = map.CameraPosition;
+            return " markers=" + map.Markers.Count + string.Concat(map.Markers.Select(m => " " + At(m.Position)))
+                + " polylines=" + map.Polylines.Count + string.Concat(map.Polylines.Select(l => " [" + string.Join(" ", l.Points.Select(At)) + "]"))
+                + " camera=" + At(c.Target) + string.Format(System.Globalization.CultureInfo.InvariantCulture, " zoom={0:0.#}", c.Zoom);
         }
 
         private static string Escape(string s) => (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "").Replace("\"", "\\\"");
