@@ -104,6 +104,8 @@ namespace FleetServer
             signedIn.MapGet("notifications", (int? skip, int? take) =>
                 Results.Json(new JsonArray(List("notifications").OrderByDescending(n => (DateTimeOffset)n["eventTime"])
                     .Skip(skip ?? 0).Take(take ?? int.MaxValue).Select(n => n.DeepClone()).ToArray())));
+            signedIn.MapGet("sites", () => Results.Json(List("sites")));
+            signedIn.MapGet("options/{kind}", (string kind) => kind is "countries" or "currencies" or "languages" ? Results.Json(List(kind)) : Results.NotFound());
             MapFleet(signedIn, fleet);
             MapTrips(signedIn, fleet);
             MapTransactions(signedIn, fleet);
