@@ -72,6 +72,7 @@ namespace AndroidHost
             if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
             if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
+            if (view is ImageView { Drawable: Android.Graphics.Drawables.PictureDrawable { Picture: { } picture } }) line.Append(PictureLine(picture));
             return line.ToString();
         }
 
@@ -84,6 +85,10 @@ namespace AndroidHost
                 + " polylines=" + map.Polylines.Count + string.Concat(map.Polylines.Select(l => " [" + string.Join(" ", l.Points.Select(At)) + "]"))
                 + " camera=" + At(c.Target) + string.Format(System.Globalization.CultureInfo.InvariantCulture, " zoom={0:0.#}", c.Zoom);
         }
+
+        /// <summary>A picture drawable from the SVG parser: its asset and the colours it draws with.</summary>
+        private static string PictureLine(Android.Graphics.Picture picture) =>
+            " picture=" + (picture.Source ?? "?") + " colours=" + string.Join(",", picture.Calls.SelectMany(c => System.Text.RegularExpressions.Regex.Matches(c, "#[0-9A-F]{8}").Select(m => m.Value)).Distinct());
 
         private static string Escape(string s) => (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "").Replace("\"", "\\\"");
 
@@ -116,6 +121,8 @@ namespace AndroidHost
             var view = Find(id);
             if (!view.Enabled) throw new HostError("#" + id + " is disabled");
             if (view is Toolbar toolbar) { toolbar.PerformNavigationClick(); return; }
+            if (view is AndroidX.SwipeRefreshLayout.Widget.SwipeRefreshLayout swipe) { swipe.PerformRefresh(); return; }
+            if (view is Android.Gms.Maps.MapView { Map: { } map }) { map.ClickMap(map.CameraPosition.Target); return; }
             for (var v = view; v != null; v = v.Parent as View)
             {
                 if (v.Parent is AdapterView list and not AbsSpinner) { list.PerformItemClick(v, list.IndexOfChild(v), list.IndexOfChild(v)); return; }
@@ -143,6 +150,7 @@ namespace AndroidHost
                 case RecyclerView recycler: recycler.GetChildAt(Check(recycler.ChildCount)).PerformClick(); break;
                 case ViewPager pager: pager.CurrentItem = Check(pager.Adapter?.Count ?? 0); break;
                 case TabLayout tabs: tabs.GetTabAt(Check(TabCount(tabs))).Select(); break;
+                case Android.Gms.Maps.MapView { Map: { } map }: map.ClickMarker(map.Markers[Check(map.Markers.Count)]); break;
                 default: // a plain container's items: its clickable views (menu entries the app gives no id)
                     var items = ShownChildren(view).Where(c => c.Clickable && c.Visibility == ViewStates.Visible).ToList();
                     items[Check(items.Count)].PerformClick();

@@ -122,6 +122,7 @@ namespace AndroidHost
                 case "item": Guard(() => PickItem(args[0], args.Length == 2 && int.TryParse(args[1], out var n) ? n : throw new HostError("usage: item ID N"))); break;
                 case "back": Guard(Back); break;
                 case "push": Guard(() => Push(rest)); break;
+                case "scan": Guard(() => ZXing.Mobile.BarcodeCamera.Show(rest)); break;
                 case "quit": return "";
                 default: Say("error: unknown command: " + parts[0]); break;
             }

@@ -106,11 +106,18 @@ namespace Android.Widget
             for (var i = 0; i < adapter.Count; i++) AddView(adapter.GetView(i, null, this));
         }
 
+        /// <summary>As on a device, a list is filled in a layout pass: only while it is in a window (again once it is attached).</summary>
         protected void RequestPopulate()
         {
             if (_pending) return;
             _pending = true;
-            Post(() => { if (_pending) Populate(); });
+            Post(() => { if (_pending && IsAttachedToWindow) Populate(); });
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            if (_pending) Post(() => { if (_pending && IsAttachedToWindow) Populate(); });
         }
 
         private sealed class Observer : DataSetObserver

@@ -40,7 +40,11 @@ namespace JavaLibraries.Svgandroid
         public static SvgJava GetSVGFromAsset(AssetManager assets, string path, int searchColor, int replaceColor)
         {
             using (var stream = assets.Open(path))
-                return GetSVGFromInputStream(stream, searchColor, replaceColor);
+            {
+                var svg = GetSVGFromInputStream(stream, searchColor, replaceColor);
+                svg.Picture.Source = path;
+                return svg;
+            }
         }
 
         public static SvgJava GetSVGFromInputStream(Stream stream) => GetSVGFromInputStream(stream, 0, 0);

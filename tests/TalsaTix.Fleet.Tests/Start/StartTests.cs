@@ -113,7 +113,7 @@ namespace TalsaTix.Fleet.Tests.Start
             var screen = Run("screen");
             Assert.Contains("TabLayout #navigationTabs items=4", screen);
             Assert.Contains("TextView #notificationCount \"2\"", screen);
-            Assert.Contains("MvxListView #listview items=3", screen);
+            Assert.Contains("MvxListView #listview items=4", screen);
 
             var notifications = Run("item navigationTabs 1", "screen");
             Assert.Contains("#listView items=3", notifications);

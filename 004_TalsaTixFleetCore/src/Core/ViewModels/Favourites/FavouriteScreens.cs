@@ -55,14 +55,14 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites
             if (EnsureCanWrite())
                 await NavigationService.Navigate<CreateAssetViewModel>();
         });
-        /// <summary>Scans an asset's barcode and opens that asset.</summary>
+        /// <summary>Scans an asset's barcode and opens that asset; like a list tap, not while the subscription is disabled.</summary>
         public IMvxCommand ScanCommand => _scanCommand ??= new MvxAsyncCommand(async () =>
         {
             var code = await Get<IBarcodeScanner>().ScanContinuouslyAsync(ApiConstants.AssetBarcodeLength);
             FavouriteEntity found = null;
             if (!string.IsNullOrEmpty(code) && await RunAsync(async () => found = await Get<IAssetService>().FindByBarcodeAsync(code)) && found != null)
                 await OnSelectedAsync(new FavouriteViewModel(found));
-        });
+        }, () => !SubscriptionDisabled);
 
         async Task ShowDriversAsync(bool drivers)
         {
@@ -71,11 +71,17 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites
             await LoadAsync(false);
         }
 
+        /// <summary>The assets or drivers with their positions, fetched again on every load (a tab switch, a pull to refresh).</summary>
         protected override async Task<IEnumerable<FavouriteViewModel>> FetchAsync(bool refresh)
         {
             FetchPositions = false;
             var entities = await Get<IFavouritesStore>().GetAsync(SharedContext.IsShowingDrivers, refresh);
-            return entities.Where(SelectionsViewModel.IsChosen).Select(e => new FavouriteViewModel(e)).ToList();
+            var favourites = entities.Where(SelectionsViewModel.IsChosen).Select(e => new FavouriteViewModel(e)).ToList();
+            IsFetchingPositions = true;
+            await Task.WhenAll(favourites.Select(f => f.FetchPosition(true)));
+            IsFetchingPositions = false;
+            FetchPositions = true;
+            return favourites;
         }
 
         protected override void OnFiltered()
@@ -84,14 +90,11 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites
             RefreshDataSet.Raise();
         }
 
-        public override async Task Initialize()
+        /// <summary>The list's rows start no more position fetches once the screen is gone.</summary>
+        public override void ViewDestroy(bool viewFinishing = true)
         {
-            await base.Initialize();
-            IsFetchingPositions = true;
-            await Task.WhenAll(Items.Select(f => f.FetchPosition(false)));
-            IsFetchingPositions = false;
-            FetchPositions = true;
-            RefreshDataSet.Raise();
+            FetchPositions = false;
+            base.ViewDestroy(viewFinishing);
         }
 
         protected override Task OnSelectedAsync(FavouriteViewModel item) => NavigationService.Navigate<FavouriteDetailViewModel, FavouriteViewModel>(item);
@@ -123,7 +126,12 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites
         public bool IsFetchingHistory { get => _isFetchingHistory; private set { if (SetProperty(ref _isFetchingHistory, value)) RaisePropertyChanged(nameof(NoTripDataVisible)); } }
         public bool IsFetchingPositions { get => _isFetchingPositions; private set => SetProperty(ref _isFetchingPositions, value); }
 
-        public IMvxCommand FavouriteShowMapCommand => _showMap ??= new MvxAsyncCommand(() => NavigationService.Navigate<MapViewModel, MapObject>(new MapObject(MapContentType.VehicleProfile, Favourite)));
+        /// <summary>The asset's map shows in the Map tab, which this screen covers: it closes first.</summary>
+        public IMvxCommand FavouriteShowMapCommand => _showMap ??= new MvxAsyncCommand(async () =>
+        {
+            await NavigationService.Close(this);
+            await NavigationService.Navigate<MapViewModel, MapObject>(new MapObject(MapContentType.VehicleProfile, Favourite));
+        });
         public IMvxCommand AssociatedSelectedCommand => _associated ??= new MvxAsyncCommand(async () =>
         {
             if (await Data.Drivers.AssociationLookup.FindAsync(Get<IFavouritesStore>(), Favourite.Entity) is FavouriteEntity other)
