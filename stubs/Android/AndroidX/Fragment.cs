@@ -104,7 +104,8 @@ namespace AndroidX.Fragment.App
         private int _state;
 
         internal FragmentManager(FragmentActivity activity) { HostActivity = activity; }
-        internal FragmentManager(Fragment parent) { Parent = parent; }
+        /// <summary>A child manager first asked for once its fragment is resumed starts resumed (before that, the fragment's moves bring it up).</summary>
+        internal FragmentManager(Fragment parent) { Parent = parent; _state = parent.IsResumed ? 4 : 0; }
         private FragmentActivity HostActivity { get; }
         internal Fragment Parent { get; }
         internal FragmentActivity Activity => HostActivity ?? Parent?.Activity;

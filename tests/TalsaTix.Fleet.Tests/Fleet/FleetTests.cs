@@ -75,8 +75,7 @@ namespace TalsaTix.Fleet.Tests.Fleet
         public void TrialExpiredAccountCannotOpenAssetsScanOrAddOne()
         {
             SignIn();
-            Assert.Contains("ImageView #scanButton enabled=false", Run("screen"));
-            Assert.Contains("#page_title \"Fleet\"", Run("item listview 0", "screen"));
+            Assert.Contains("#page_title \"Fleet\"", Run("item listview 0", "tap scanButton", "screen"));
 
             var settings = Mvx.IoCProvider.Resolve<IUserSettings>();
             try
@@ -124,6 +123,11 @@ namespace TalsaTix.Fleet.Tests.Fleet
             var trail = Run("tap LastSeenButton", "screen");
             Assert.Contains("polylines=1 [(51.5390,-0.1426) (51.5230,-0.1350) (51.5072,-0.1276) (51.5072,-0.1276) (51.5010,-0.1420) (51.5072,-0.1276)]", trail);
             Assert.DoesNotContain("#nameText", Run("tap map", "screen"));
+
+            var tools = Run("tap appbarButtonRight1", "tap mapTypeToggle2", "tap RegistrationNumber", "tap Speed", "tap FleetNumber", "screen");
+            Assert.Contains("ToggleButton #mapTypeToggle2 \"Satellite\" checked", tools);
+            Assert.Contains("CheckBox #Speed \"Speed\" checked", tools);
+            Assert.Contains("CheckBox #FleetNumber \"Fleet number\"\n", tools);
         }
     }
 }

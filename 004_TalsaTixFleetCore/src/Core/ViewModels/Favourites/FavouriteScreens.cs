@@ -58,11 +58,13 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites
         /// <summary>Scans an asset's barcode and opens that asset; like a list tap, not while the subscription is disabled.</summary>
         public IMvxCommand ScanCommand => _scanCommand ??= new MvxAsyncCommand(async () =>
         {
+            if (SubscriptionDisabled)
+                return;
             var code = await Get<IBarcodeScanner>().ScanContinuouslyAsync(ApiConstants.AssetBarcodeLength);
             FavouriteEntity found = null;
             if (!string.IsNullOrEmpty(code) && await RunAsync(async () => found = await Get<IAssetService>().FindByBarcodeAsync(code)) && found != null)
                 await OnSelectedAsync(new FavouriteViewModel(found));
-        }, () => !SubscriptionDisabled);
+        });
 
         async Task ShowDriversAsync(bool drivers)
         {
