@@ -72,6 +72,7 @@ namespace AndroidHost
             if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
             if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
+            if (view is VideoView { VideoUri: { } video } player) line.Append(" video=").Append(video).Append(player.IsPlaying ? " playing" : "");
             return line.ToString();
         }
 
@@ -143,12 +144,17 @@ namespace AndroidHost
                 case RecyclerView recycler: recycler.GetChildAt(Check(recycler.ChildCount)).PerformClick(); break;
                 case ViewPager pager: pager.CurrentItem = Check(pager.Adapter?.Count ?? 0); break;
                 case TabLayout tabs: tabs.GetTabAt(Check(TabCount(tabs))).Select(); break;
+                case Android.Gms.Maps.MapView { Map: { } map }: map.ClickMarker(map.Markers[Check(map.Markers.Count)]); break;
                 default: // a plain container's items: its clickable views (menu entries the app gives no id)
                     var items = ShownChildren(view).Where(c => c.Clickable && c.Visibility == ViewStates.Visible).ToList();
                     items[Check(items.Count)].PerformClick();
                     break;
             }
         }
+
+        /// <summary>Scrolls the list so that item N is its first visible one.</summary>
+        private void ScrollList(string id, int first) =>
+            (Find(id) as AbsListView ?? throw new HostError("#" + id + " is no list")).ReportScroll(first);
 
         private static int TabCount(TabLayout tabs)
         {

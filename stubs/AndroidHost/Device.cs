@@ -120,6 +120,7 @@ namespace AndroidHost
                 case "tap": Guard(() => Tap(rest)); break;
                 case "type": Guard(() => TypeText(args[0], args.Length > 1 ? args[1] : "")); break;
                 case "item": Guard(() => PickItem(args[0], args.Length == 2 && int.TryParse(args[1], out var n) ? n : throw new HostError("usage: item ID N"))); break;
+                case "scroll": Guard(() => ScrollList(args[0], args.Length == 2 && int.TryParse(args[1], out var first) ? first : throw new HostError("usage: scroll ID N"))); break;
                 case "back": Guard(Back); break;
                 case "push": Guard(() => Push(rest)); break;
                 case "quit": return "";

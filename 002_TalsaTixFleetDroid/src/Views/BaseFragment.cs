@@ -74,14 +74,14 @@ namespace TalsaTix.Fleet.Droid
         }
 
         /// <summary>
-        /// By default Back asks before dropping unsaved changes of a dirty-check view model and is
-        /// otherwise left to the activity.
+        /// By default Back asks before dropping unsaved changes of a dirty-check view model; a
+        /// fragment shown inside another (the edit trip's map) leaves it to that one, else to the activity.
         /// </summary>
         public virtual BackState HandleBack()
         {
             return ViewModel is IDirtyCheckViewModel dirtyCheckViewModel
                 ? dirtyCheckViewModel.DirtyCheckHandleBack()
-                : BackState.NotHandled;
+                : (ParentFragment as IOnBackListener)?.HandleBack() ?? BackState.NotHandled;
         }
     }
 }

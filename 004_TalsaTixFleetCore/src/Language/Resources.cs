@@ -131,6 +131,7 @@ namespace TalsaTix.Fleet.Language
         public static string NoGraphData => T("There is no data for this period.");
         public static string NoNotificationRules => T("No notification rules yet");
         public static string NoNotificationsTitle => T("No notifications yet");
+        public static string NoTrips => T("No trips yet");
         public static string NoVehicles => T("No vehicles yet");
         public static string NotFoundError => T("The item was not found on the fleet server.");
         public static string NotificationEventNumber => T("+{0} more notifications");

@@ -65,7 +65,7 @@ namespace Android.Widget
         protected abstract IAdapter RawAdapter { get; }
         public int Count => RawAdapter?.Count ?? 0;
         public Java.Lang.Object GetItemAtPosition(int position) => RawAdapter == null || position < 0 || position >= Count ? null : RawAdapter.GetItem(position);
-        public int FirstVisiblePosition => 0;
+        public int FirstVisiblePosition { get; protected set; }
         public int LastVisiblePosition => Count - 1;
         public event EventHandler<ItemClickEventArgs> ItemClick;
         public event EventHandler<ItemSelectedEventArgs> ItemSelected;
@@ -106,11 +106,18 @@ namespace Android.Widget
             for (var i = 0; i < adapter.Count; i++) AddView(adapter.GetView(i, null, this));
         }
 
+        /// <summary>As on a device, a list is filled in a layout pass: only while it is in a window (again once it is attached).</summary>
         protected void RequestPopulate()
         {
             if (_pending) return;
             _pending = true;
-            Post(() => { if (_pending) Populate(); });
+            Post(() => { if (_pending && IsAttachedToWindow) Populate(); });
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            if (_pending) Post(() => { if (_pending && IsAttachedToWindow) Populate(); });
         }
 
         private sealed class Observer : DataSetObserver
@@ -170,6 +177,7 @@ namespace Android.Widget
         /// <summary>Reports a scroll that puts <paramref name="first"/> at the top, as a fling would.</summary>
         public void ReportScroll(int first)
         {
+            FirstVisiblePosition = first;
             ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.Fling));
             Scroll?.Invoke(this, new ScrollEventArgs(this, first, Count - first, Count));
             ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.Idle));

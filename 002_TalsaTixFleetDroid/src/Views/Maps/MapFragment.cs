@@ -184,8 +184,8 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                 _bindingSet.Bind(_subscriptionManagementBanner).For(c => c.BindBackgroundColor()).To(vm => vm.SubscriptionState).WithConversion(new SubscriptionBannerBackgroundColorConverter());
                 _bindingSet.Bind(_bannerTopText).For(c => c.BindTextColor()).To(vm => vm.SubscriptionState).WithConversion(new SubscriptionBannerTextColorConverter());
                 _bindingSet.Bind(_bannerBottomText).For(c => c.BindTextColor()).To(vm => vm.SubscriptionState).WithConversion(new SubscriptionBannerTextColorConverter());
-                // A subscription state missing from this dictionary falls back to the conversion's
-                // default value.
+                // A subscription state missing from this dictionary (a paying, trial or trial-expired
+                // account) falls back to showing the annotations.
                 _bindingSet.Bind(_map).For(c => c.AnnotationsVisible)
                            .To(vm => vm.SubscriptionState)
                            .WithDictionaryConversion(new Dictionary<SubscriptionState, bool>()
@@ -193,7 +193,7 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                                { SubscriptionState.Unlicensed, true },
                                { SubscriptionState.ReadOnly, true },
                                { SubscriptionState.Expired, false },
-                           });
+                           }, true);
                 _bindingSet.Apply();
             }
         }

@@ -170,6 +170,7 @@ namespace TalsaTix.Fleet.Core
         public void Prepare(TripViewModel trip) => _trip = trip;
         public override string PageTitle => Resources.SubTripsTitle;
         public MvxObservableCollection<SubTripViewModel> SubTrips { get; } = new MvxObservableCollection<SubTripViewModel>();
+        public override Task Initialize() => FetchSubTrips();
 
         public Task FetchSubTrips() => RunAsync(async () =>
         {

@@ -117,6 +117,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites
         public override string PageTitle => Favourite?.Name;
         public MvxObservableCollection<ITripDataModel> Trips { get; } = new MvxObservableCollection<ITripDataModel>();
         public bool NoTripDataVisible => !IsFetchingHistory && Trips.Count == 0;
+        public string NoTripsLabel => Resources.NoTrips;
         public bool Associated => Favourite?.Entity.AssociatedId != null;
         public bool CanCreateCostOrFuel => Favourite != null && !Favourite.IsDriver && SharedContext.CanWrite;
         public bool ForceRefreshTripData { get; private set; }

@@ -336,6 +336,9 @@ namespace TalsaTix.Fleet.Core.ViewModels.Maps
             OverlaySource.ReplaceWith(PositionList.Count > 1 ? new IBindingMapOverlay[] { new TrailOverlay(PositionList) } : new IBindingMapOverlay[0]);
             MapSource.ReplaceWith(PositionList.Where(p => p.MapTripOption != MapTripOption.Position)
                 .Concat<IMapAnnotationViewModel>(events.Select(e => new TripEventViewModel(e) { ParentMapViewModel = _parent })));
+            // The map may have been ready before the trip came: draw its route and frame it now.
+            _parent.ResetBindingsInteraction.Raise();
+            _parent.CenterInteraction.Raise();
         }
     }
 }
