@@ -73,6 +73,7 @@ namespace AndroidHost
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
             if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
             if (view is ImageView { Drawable: Android.Graphics.Drawables.PictureDrawable { Picture: { } picture } }) line.Append(PictureLine(picture));
+            if (view is VideoView { VideoUri: { } video } player) line.Append(" video=").Append(video).Append(player.IsPlaying ? " playing" : "");
             return line.ToString();
         }
 
@@ -157,6 +158,10 @@ namespace AndroidHost
                     break;
             }
         }
+
+        /// <summary>Scrolls the list so that item N is its first visible one.</summary>
+        private void ScrollList(string id, int first) =>
+            (Find(id) as AbsListView ?? throw new HostError("#" + id + " is no list")).ReportScroll(first);
 
         private static int TabCount(TabLayout tabs)
         {
