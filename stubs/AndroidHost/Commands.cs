@@ -71,6 +71,7 @@ namespace AndroidHost
             if (view is ViewPager p) line.Append(" current=").Append(p.CurrentItem);
             if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
+            if (view is ImageView { Drawable: Android.Graphics.Drawables.PictureDrawable { Picture: { } picture } }) line.Append(" picture=\"").Append(string.Join(", ", picture.Calls)).Append('"');
             if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
             return line.ToString();
         }
@@ -87,12 +88,17 @@ namespace AndroidHost
 
         private static string Escape(string s) => (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "").Replace("\"", "\\\"");
 
-        /// <summary>The first visible view with that id: in the open dialogs, front first, then in the top activity.</summary>
+        /// <summary>The first visible view with that id (OUTER/ID: inside the view OUTER), or, given "TEXT" in quotes, showing
+        /// exactly that text (views with no id name): in the open dialogs, front first, then in the top activity.</summary>
         private View Find(string id)
         {
             if (string.IsNullOrEmpty(id)) throw new HostError("missing view id");
-            var windows = Enumerable.Reverse(Dialogs()).Select(d => d.Window).Concat(Top == null ? new Window[0] : new[] { Top.Window });
-            return windows.SelectMany(w => Visible(w.DecorView)).FirstOrDefault(v => IdName(v) == id) ?? throw new HostError("no visible view #" + id);
+            var text = id.Length > 1 && id[0] == '"' && id[^1] == '"' ? id[1..^1] : null;
+            var slash = text == null ? id.LastIndexOf('/') : -1;
+            var roots = slash > 0 ? new[] { Find(id[..slash]) }
+                : Enumerable.Reverse(Dialogs()).Select(d => d.Window.DecorView).Concat(Top == null ? new View[0] : new[] { Top.Window.DecorView });
+            return roots.SelectMany(Visible).FirstOrDefault(v => text == null ? IdName(v) == id[(slash + 1)..] : v is TextView t && t.Text == text)
+                ?? throw new HostError("no visible view " + (text == null ? "#" : "") + id);
         }
 
         private static IEnumerable<View> Visible(View view) =>

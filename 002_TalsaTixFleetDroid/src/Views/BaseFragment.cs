@@ -22,6 +22,12 @@ namespace TalsaTix.Fleet.Droid
     {
         private const string ToolbarBindingKey = "BaseFragmentToolbar";
 
+        /// <summary>
+        /// Holds the toolbar's bindings apart from the fragment's own, so a fragment that clears all of
+        /// its bindings when it rebinds keeps its toolbar buttons working.
+        /// </summary>
+        private readonly ToolbarBindingOwner _toolbarOwner = new ToolbarBindingOwner();
+
         protected abstract int FragmentLayoutId { get; }
 
         protected virtual bool CanBindTitle { get; set; } = true;
@@ -59,13 +65,14 @@ namespace TalsaTix.Fleet.Droid
             // The tab container leaves the toolbar to the screen of its tab.
             if (CanBindTitle && host.Toolbar != null && !(host is IBaseTitleActivity) && !(this is INavigationFragment))
             {
-                this.BindToolbar(ToolbarBindingKey, host.Toolbar, host.PageTitle);
+                _toolbarOwner.BindingContext = new MvxBindingContext(ViewModel);
+                _toolbarOwner.BindToolbar(ToolbarBindingKey, host.Toolbar, host.PageTitle);
             }
         }
 
         public override void OnPause()
         {
-            this.ClearBindings(ToolbarBindingKey);
+            _toolbarOwner.ClearBindings(ToolbarBindingKey);
             if (this is IOnBackListener)
             {
                 BaseActivity?.RemoveOnBackListener();
@@ -82,6 +89,11 @@ namespace TalsaTix.Fleet.Droid
             return ViewModel is IDirtyCheckViewModel dirtyCheckViewModel
                 ? dirtyCheckViewModel.DirtyCheckHandleBack()
                 : BackState.NotHandled;
+        }
+
+        private sealed class ToolbarBindingOwner : IMvxBindingContextOwner
+        {
+            public IMvxBindingContext BindingContext { get; set; }
         }
     }
 }

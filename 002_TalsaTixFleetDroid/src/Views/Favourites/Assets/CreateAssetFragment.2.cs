@@ -85,10 +85,11 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
             _additionalMobileDevice = Find<TalsaTixInputField>(Resource.Id.additionalMobileDevice);
             _registerDeregisterButton = Find<TextView>(Resource.Id.registerDeregisterButton);
 
-            foreach (var selector in new[] { _assetTypeContainer, _trackingIconContainer, _sitecontainer, _defaultUserContainer, _countryContainer, _fuelTypeContainer })
+            foreach (var selector in new[] { _assetTypeContainer, _sitecontainer, _defaultUserContainer, _countryContainer, _fuelTypeContainer })
             {
                 selector.Type = TalsaTixInputField.InputType.Action;
             }
+            _trackingIconContainer.Type = TalsaTixInputField.InputType.Image;
             _assetDescriptionEdit.FieldIsRequired = _assetTypeContainer.FieldIsRequired = true;
             _checkBoxThresholds.CheckedChange += (sender, e) =>
                 _thresholdsUnitContainer.Visibility = e.IsChecked ? ViewStates.Visible : ViewStates.Gone;

@@ -40,10 +40,17 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Assets
         public AssetTypeResponse AssetType => Entity.AssetType;
     }
 
-    /// <summary>A driver in a selection list.</summary>
-    public class DriverViewModel : AssetViewModel
+    /// <summary>A driver in a selection list (not an asset: the list draws its rows with the driver's picture).</summary>
+    public class DriverViewModel : SelectableItem
     {
-        public DriverViewModel(FavouriteEntity entity) : base(entity) { }
+        public DriverViewModel(FavouriteEntity entity)
+        {
+            Id = entity.Id;
+            Name = entity.Name;
+            Description = entity.Description;
+            ImageUrl = entity.ImageUrl;
+            SiteName = entity.SiteName;
+        }
     }
 
     public class TextValue
@@ -130,6 +137,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Assets
         {
             Asset.AssetType = (AssetTypeResponse)item.Value;
             Asset.Dto.AssetTypeId = Asset.AssetType.Id;
+            Errors[nameof(Asset.AssetType)] = null;
             Asset.Dto.Icon ??= Asset.AssetType.DefaultIcon;
         });
         public IMvxCommand SiteCommand => _site ??= Pick<SitesViewModel, SelectableItem>(item => { Asset.Dto.SiteId = item.Id; Asset.SiteName = item.Name; });

@@ -24,8 +24,9 @@ namespace MvvmCross.Droid.Support.V4
     // What MvxFragment and MvxDialogFragment share (they derive from different Android bases).
     public static class MvxFragmentLifecycle
     {
+        // A list of a fragment that is detached for now (another screen over it) may still refresh its rows: they inflate in the application's context.
         public static IMvxAndroidBindingContext NewBindingContext(AndroidX.Fragment.App.Fragment fragment)
-            => new MvxAndroidBindingContext(null, new MvxFuncLayoutInflaterHolder(() => LayoutInflater.From(fragment.Activity)));
+            => new MvxAndroidBindingContext(null, new MvxFuncLayoutInflaterHolder(() => LayoutInflater.From(fragment.Activity ?? Android.App.Application.Context)));
 
         public static void Created(IMvxView view, Type viewModelType)
         {
