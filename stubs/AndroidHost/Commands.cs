@@ -72,6 +72,8 @@ namespace AndroidHost
             if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
             if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
+            if (view is Com.Telerik.Widget.Chart.Visualization.Common.RadChartViewBase chart) line.Append(ChartLine(chart));
+            if (view is Com.Telerik.Widget.Primitives.Legend.RadLegendView { LegendProvider: { } legend }) line.Append(" legend=").Append(string.Join(", ", legend.LegendInfos.Select(i => "\"" + Escape(i.Title) + "\"")));
             return line.ToString();
         }
 
@@ -84,6 +86,12 @@ namespace AndroidHost
                 + " polylines=" + map.Polylines.Count + string.Concat(map.Polylines.Select(l => " [" + string.Join(" ", l.Points.Select(At)) + "]"))
                 + " camera=" + At(c.Target) + string.Format(System.Globalization.CultureInfo.InvariantCulture, " zoom={0:0.#}", c.Zoom);
         }
+
+        /// <summary>A chart's series: each one's legend title, if it has one in the legend, and its points as category=value.</summary>
+        private static string ChartLine(Com.Telerik.Widget.Chart.Visualization.Common.RadChartViewBase chart) =>
+            " series=" + chart.Series.Size() + string.Concat(chart.Series.OfType<Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical.BarSeries>().Select(s =>
+                " [" + (s.IsVisibleInLegend && s.LegendTitle != null ? "\"" + Escape(s.LegendTitle) + "\" " : "")
+                + string.Join(", ", s.DataPoints.Select(p => p.Category + "=" + p.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))) + "]"));
 
         private static string Escape(string s) => (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "").Replace("\"", "\\\"");
 
@@ -143,6 +151,10 @@ namespace AndroidHost
                 case RecyclerView recycler: recycler.GetChildAt(Check(recycler.ChildCount)).PerformClick(); break;
                 case ViewPager pager: pager.CurrentItem = Check(pager.Adapter?.Count ?? 0); break;
                 case TabLayout tabs: tabs.GetTabAt(Check(TabCount(tabs))).Select(); break;
+                case ViewGroup group when Visible(group).OfType<Com.Telerik.Widget.Chart.Visualization.Common.RadChartViewBase>().FirstOrDefault() is { } chart: // a chart's bars: a tap on one of its first series
+                    var bars = chart.Series.OfType<Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical.BarSeries>().First().DataPoints;
+                    chart.TapDataPoint(bars[Check(bars.Count)]);
+                    break;
                 default: // a plain container's items: its clickable views (menu entries the app gives no id)
                     var items = ShownChildren(view).Where(c => c.Clickable && c.Visibility == ViewStates.Visible).ToList();
                     items[Check(items.Count)].PerformClick();

@@ -137,7 +137,9 @@ namespace TalsaTix.Fleet.Core.ViewModels.Dashboard.DrivingEvents.Details
         public override string WidgetTitle => EventName ?? Resources.DrivingEventsTitle;
         public override string GraphLabelY => Resources.NumberOfEvents;
         public string OtherEventsLegendTitle => Resources.OtherEvents;
-        protected override Task<List<DashboardGraphEntity>> FetchAsync() => Get<IDashboardService>().GetDrivingEventDetailsAsync(EventId, DetailsQuery);
+        // Nothing to ask for before a bar of the overview chooses an event type.
+        protected override Task<List<DashboardGraphEntity>> FetchAsync() => EventId == 0 ? Task.FromResult(new List<DashboardGraphEntity>())
+            : Get<IDashboardService>().GetDrivingEventDetailsAsync(EventId, DetailsQuery);
         protected override IEnumerable<double> Values(IEnumerable<DashboardGraphEntity> data) => data.Select(d => (double)(d.Value1 + d.Value2));
     }
 }

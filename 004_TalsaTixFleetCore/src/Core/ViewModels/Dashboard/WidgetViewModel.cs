@@ -72,6 +72,7 @@ namespace TalsaTix.Fleet.Core.Base
         {
             SelectedEntityType = entityType;
             await RaisePropertyChanged(nameof(GraphLabelTop));
+            await RaisePropertyChanged(nameof(WidgetTitle));
             IsLoadingGraph = true;
             List<TEntity> data = null;
             await RunAsync(async () => data = await FetchAsync() ?? new List<TEntity>());
@@ -91,7 +92,9 @@ namespace TalsaTix.Fleet.Core.Base
     /// <summary>The details graph of a dashboard page: back to the overview, and most/least first.</summary>
     public abstract class DetailsWidgetViewModel<TEntity> : WidgetViewModel<TEntity>
     {
-        bool _isBackSelected, _isSelectedDateNotSupported, _isViewingLeast;
+        bool _isBackSelected, _isViewingLeast;
+        // Until a bar of the overview is chosen there are no details to show: the page starts on the overview.
+        bool _isSelectedDateNotSupported = true;
         IMvxCommand _toogleCommand;
 
         protected DetailsWidgetViewModel()
