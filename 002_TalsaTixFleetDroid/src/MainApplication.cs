@@ -2,8 +2,10 @@ using System;
 using Android.App;
 using Android.OS;
 using Android.Runtime;
+using MvvmCross;
 using MvvmCross.Core;
 using MvvmCross.Platforms.Android.Core;
+using TalsaTix.Fleet.Core.Helpers.Interfaces;
 
 namespace TalsaTix.Fleet.Droid
 {
@@ -31,6 +33,14 @@ namespace TalsaTix.Fleet.Droid
             RegisterActivityLifecycleCallbacks(this);
             this.RegisterSetupType<Setup>(GetType().Assembly);
             MvxAndroidSetupSingleton.EnsureSingletonAvailable(this).EnsureInitialized();
+            // The app icon's badge shows the same unread count as the notifications tab.
+            var sharedContext = Mvx.IoCProvider.Resolve<ISharedContext>();
+            var badgeService = new BadgeService(this);
+            sharedContext.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(ISharedContext.NotificationCount))
+                    badgeService.BadgeIntent(sharedContext.NotificationCount);
+            };
         }
 
         public void OnActivityStarted(Activity activity) => _startedActivities++;

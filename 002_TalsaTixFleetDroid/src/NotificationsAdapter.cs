@@ -74,8 +74,8 @@ namespace TalsaTix.Fleet.Droid
 
         private void ViewHolderInstance_Click(object sender, EventArgs e)
         {
-            // The command receives null, not the clicked item.
-            base.ItemClick.Execute(null);
+            // The command receives the clicked row's notification.
+            base.ItemClick.Execute(((MvxRecyclerViewHolder)sender).DataContext);
         }
 
         /// <summary>

@@ -45,6 +45,9 @@ namespace AndroidHost
         private int _toastsSeen;
         private Task[] _stale;
         private List<Notification> _notificationsSeen = new List<Notification>();
+        private int _badgeSeen;
+        /// <summary>The device's launcher keeps the app icon's badge count in its badge provider.</summary>
+        private static readonly Android.Net.Uri LauncherBadges = Android.Net.Uri.Parse("content://com.sec.badge/apps");
 
         /// <summary>Every exception the app let out (the output carries one line each).</summary>
         public List<Exception> Errors { get; } = new List<Exception>();
@@ -61,6 +64,7 @@ namespace AndroidHost
             lock (Dialog.Showing) Dialog.Showing.Clear();
             lock (Toast.Shown) Toast.Shown.Clear();
             lock (NotificationManager.Posted) NotificationManager.Posted.Clear();
+            lock (ContentResolver.Rows) ContentResolver.Rows.Clear();
             PopupMenu.Current?.Dismiss();
             if (startServer)
             {
@@ -85,6 +89,8 @@ namespace AndroidHost
                 var settings = Mvx.IoCProvider.Resolve<IUserSettings>();
                 if (settings.ServerUrl != serverUrl.TrimEnd('/'))
                     settings.ServerUrl = serverUrl;
+                // Firebase hands the app's messaging service the device's token when the app first starts.
+                ((FirebaseMessagingService)Create(AppTypes<FirebaseMessagingService>().First())).OnNewToken("host-device-token");
             });
             var intent = new Intent(Application.Context, launcher).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
             Context.PendingActivityStarts.Enqueue(new ActivityStartRequest(intent, null, -1));
@@ -160,6 +166,8 @@ namespace AndroidHost
                 foreach (var n in NotificationManager.Posted.Values.Except(_notificationsSeen)) Say("Notification \"" + Escape(n.Title) + "\" \"" + Escape(n.Text) + "\"");
                 _notificationsSeen = NotificationManager.Posted.Values.ToList();
             }
+            if (ContentResolver.Find(LauncherBadges).FirstOrDefault()?.Values["badgecount"] is int badge && badge != _badgeSeen)
+                Say("App icon badge " + (_badgeSeen = badge));
         }
 
         private string Flush()
@@ -280,6 +288,9 @@ namespace AndroidHost
                 else if (key != null) data[key] += " " + token;
                 else throw new HostError("usage: push KEY=VALUE ...");
             }
+            // The server keeps the new notification the message tells of ("args": its fields as JSON), then sends it.
+            if (_server != null && data.TryGetValue("args", out var notification))
+                FleetServer.FleetServerApp.AddNotification(notification);
             var service = (FirebaseMessagingService)Create(AppTypes<FirebaseMessagingService>().First());
             service.OnCreate();
             MvxWork.Forget(Task.Run(() =>

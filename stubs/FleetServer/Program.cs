@@ -80,6 +80,8 @@ namespace FleetServer
             signedIn.MapGet("account", (HttpContext c) => Results.Json(Account(Me(c))));
             signedIn.MapPost("account/device-token", (HttpContext c, DeviceToken body) =>
             {
+                if (string.IsNullOrWhiteSpace(body?.Token))
+                    return Results.BadRequest();
                 Me(c)["deviceToken"] = body.Token;
                 return Results.Ok();
             });

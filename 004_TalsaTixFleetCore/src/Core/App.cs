@@ -97,10 +97,19 @@ namespace TalsaTix.Fleet.Core.Managers
         public async Task LoginAsync(string userName, string password)
         {
             var result = await _auth.LoginAsync(userName, password);
+            // The device is registered with the new token; the sign-in is kept only once that succeeded too.
             _settings.AccessToken = result.Token;
+            try
+            {
+                await StoreDeviceToken();
+            }
+            catch
+            {
+                _settings.AccessToken = null;
+                throw;
+            }
             _settings.UserName = userName;
             _context.Account = result.Account;
-            await StoreDeviceToken();
         }
 
         public async Task StoreDeviceToken()

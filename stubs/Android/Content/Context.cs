@@ -175,11 +175,42 @@ namespace Android.Content
         public int Which { get; }
     }
 
+    /// <summary>The device's content providers as rows in memory, by uri (the launcher's badge provider among them).</summary>
     public class ContentResolver : Java.Lang.Object
     {
+        public static readonly Dictionary<Net.Uri, List<ContentValues>> Rows = new Dictionary<Net.Uri, List<ContentValues>>();
+
         public string GetType(Net.Uri uri) => null;
-        public Net.Uri Insert(Net.Uri url, ContentValues values) => Net.Uri.WithAppendedPath(url, Guid.NewGuid().ToString("N"));
-        public int Update(Net.Uri uri, ContentValues values, string where, string[] selectionArgs) => 0;
+
+        public Net.Uri Insert(Net.Uri url, ContentValues values)
+        {
+            lock (Rows)
+            {
+                if (!Rows.TryGetValue(url, out var rows)) Rows[url] = rows = new List<ContentValues>();
+                rows.Add(values);
+            }
+            return Net.Uri.WithAppendedPath(url, Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>Sets the values on the rows matching <paramref name="where"/> ("column=? AND ..." with its arguments).</summary>
+        public int Update(Net.Uri uri, ContentValues values, string where, string[] selectionArgs)
+        {
+            var rows = Find(uri, where, selectionArgs);
+            lock (Rows) foreach (var row in rows) foreach (var value in values.Values) row.Values[value.Key] = value.Value;
+            return rows.Count;
+        }
+
+        public static List<ContentValues> Find(Net.Uri uri, string where = null, string[] selectionArgs = null)
+        {
+            var columns = string.IsNullOrEmpty(where) ? new string[0] : where.Split(" AND ");
+            bool Matches(ContentValues row)
+            {
+                for (var i = 0; i < columns.Length; i++)
+                    if (!row.Values.TryGetValue(columns[i].Split('=')[0].Trim(), out var v) || v?.ToString() != selectionArgs[i]) return false;
+                return true;
+            }
+            lock (Rows) return Rows.TryGetValue(uri, out var rows) ? rows.FindAll(Matches) : new List<ContentValues>();
+        }
     }
 
     public interface ISharedPreferences : IJavaObject

@@ -135,7 +135,8 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Manufacturer => "Host";
+        /// <summary>A Samsung: its launcher shows the app icon's badge.</summary>
+        public static string Manufacturer => "samsung";
         public static string Model => "AndroidHost";
         public static string Brand => "host";
 

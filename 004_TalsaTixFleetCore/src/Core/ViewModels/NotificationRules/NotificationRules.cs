@@ -222,7 +222,9 @@ namespace TalsaTix.Fleet.Core.ViewModels.NotificationRules
                 (ServerSideEventType.StartLocation, "LocationStartSelected"), (ServerSideEventType.StopLocation, "LocationStoppedSelected"), (ServerSideEventType.DurationAtLocation, "DurationAtLocationSelected") })
                 checks.Add(new Validation.Rule(field, !Checked(type) || LocationIds(type).Count > 0, Resources.LocationRequired));
             var valid = Validate(checks.ToArray()) && !IsMovementBetweenSelectionInvalid;
-            RaiseAllPropertiesChanged();
+            // Not all properties: raising AppBarButtons while the save runs leaves its button disabled.
+            foreach (var name in new[] { nameof(IsEventSelectionInvalid), nameof(IsMovementBetweenSelectionInvalid), nameof(IsAssetsAndDriversSelectionValid) })
+                RaisePropertyChanged(name);
             return valid;
         }
 

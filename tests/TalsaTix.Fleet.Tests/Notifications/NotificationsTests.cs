@@ -1,0 +1,98 @@
+// Jobs 19 to 21: the notifications list and detail, push messages with both badges, the notification rules list and editor.
+using System.Text.RegularExpressions;
+using FleetServer;
+using MvvmCross;
+using TalsaTix.Fleet.Data.Settings;
+using TalsaTix.Fleet.Tests.Start;
+using Xunit;
+using Res = TalsaTix.Fleet.Language.Resources;
+
+namespace TalsaTix.Fleet.Tests.Notifications
+{
+    public class NotificationsTests : DeviceTest
+    {
+        /// <summary>Signs in and waits for the main container (a slow first sign-in may still be loading).</summary>
+        private void SignInToMainContainer()
+        {
+            SignIn();
+            for (var i = 0; i < 5 && !Run("screen").StartsWith("NavigationActivity"); i++) { }
+        }
+
+        [Fact]
+        public void TappingANotificationShowsItsDetailAndMarksItRead()
+        {
+            SignInToMainContainer();
+            Assert.Contains("#listView items=3", Run("item navigationTabs 1", "screen"));
+
+            Assert.Contains("App icon badge 1", Run("item listView 0"));
+            var detail = Run("screen");
+            Assert.Contains("#notificationEventName \"Harsh braking\"", detail);
+            Assert.Contains("#notificationAddress \"Regent Street, London\"", detail);
+
+            var list = Run("back", "screen");
+            Assert.Contains("#notificationCount \"1\"", list);
+            Assert.Single(Regex.Matches(list, "src=halo_unread"));
+        }
+
+        [Fact]
+        public void PushRaisesBothBadgesAndListsTheNewNotification()
+        {
+            SignInToMainContainer();
+            Run("item navigationTabs 1");
+
+            var pushed = Run("push alert=Car 3: Overspeeding badge=3 args={\"eventName\":\"Overspeeding\",\"address\":\"Mall, London\",\"primaryName\":\"Car 3\"}");
+            Assert.Contains("Notification \"Car 3\" \"Overspeeding\"", pushed);
+            Assert.Contains("App icon badge 3", pushed);
+            var screen = Run("screen");
+            Assert.Contains("#notificationCount \"3\"", screen);
+            Assert.Contains("#listView items=4", screen);
+            Assert.Contains("#address \"Mall, London\"", screen);
+        }
+
+        [Fact]
+        public void RulesListOpensARuleWithItsSelectionsAndSaveIsRefusedWhileTrialExpired()
+        {
+            SignInToMainContainer();
+            var rules = Run("item navigationTabs 3", "tap 2", "screen");
+            Assert.Contains("#listView items=2", rules);
+            Assert.Contains("#notificationEvents \"Harsh braking, Harsh acceleration, Enters a location\"", rules);
+
+            var editor = Run("item listView 1", "screen");
+            Assert.Contains("\"Depot watch\" hint=", editor);
+            Assert.Contains("#readonlyTextView \"2 selected\"", editor);
+            Assert.Contains("#readonlyTextView \"2 locations\"", editor);
+            Assert.Contains(Res.SubscriptionWriteRefused, Run("type ruleName Late", "tap appbarButtonRight1"));
+            Assert.Contains(Res.DiscardChanges, Run("back", "screen"));
+        }
+
+        [Fact]
+        public void NewRuleNeedsItsFieldsAndIsSavedAndListedWithWritesAllowed()
+        {
+            FleetServerApp.SetSubscriptionState("demo", "Licensed");
+            SignInToMainContainer();
+            Run("item navigationTabs 3", "tap 2", "tap appbarButtonRight2");
+            var refused = Run("tap appbarButtonRight1", "screen");
+            Assert.Contains(Res.FieldRequired, refused);
+            Assert.Contains(Res.AssetsOrDriversRequired, refused);
+
+            Run("type ruleName Late deliveries", "tap selectAssets", "item listView 0", "tap appbarButtonRight1",
+                "tap notificationRuleEventsSelection", "item listView 1", "tap appbarButtonRight1");
+            Assert.Contains(Res.SavedMessage, Run("tap appbarButtonRight1"));
+            var list = Run("screen");
+            Assert.Contains("#listView items=3", list);
+            Assert.Contains("#notificationRuleTitle \"Late deliveries\"", list);
+        }
+
+        [Fact]
+        public void FailedDeviceRegistrationLeavesTheUserSignedOut()
+        {
+            var settings = Mvx.IoCProvider.Resolve<IUserSettings>();
+            settings.DeviceToken = " ";
+            SignIn();
+
+            Assert.Contains(Res.LoginFailed, Run("screen"));
+            Assert.StartsWith("LoginActivity", Run("tap button1", "screen"));
+            Assert.False(settings.IsLoggedIn);
+        }
+    }
+}
