@@ -69,10 +69,10 @@ namespace AndroidHost
             };
             if (items >= 0) line.Append(" items=").Append(items);
             if (view is ViewPager p) line.Append(" current=").Append(p.CurrentItem);
+            if (view is VideoView { VideoUri: { } video } player) line.Append(" video=").Append(video).Append(player.IsPlaying ? " playing" : "");
             if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
             if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
-            if (view is VideoView { VideoUri: { } video } player) line.Append(" video=").Append(video).Append(player.IsPlaying ? " playing" : "");
             return line.ToString();
         }
 

@@ -38,6 +38,8 @@ namespace TalsaTix.Fleet.Tests.Trips
 
             var more = Run("scroll list_fav_details 10", "scroll list_fav_details 0", "screen");
             Assert.True(Rows(more) > Rows(trips));
+            Assert.Equal(Rows(more) - 2, Rows(Run("tap btnTripNonEditable", "screen")));
+            Assert.Equal(Rows(more), Rows(Run("tap btnTripNonEditable", "screen")));
 
             var legs = Run("tap subTrips", "screen");
             Assert.Contains("#page_title \"" + Res.SubTripsTitle + "\"", legs);
@@ -77,8 +79,10 @@ namespace TalsaTix.Fleet.Tests.Trips
             var asked = Run("tap edit_trip", "type recordCommentsEdit late", "back", "screen");
             Assert.Contains("TextView #message \"" + Res.DiscardChanges + "\"", asked);
 
-            Assert.Contains(Res.SubscriptionWriteRefused, Run("tap button2", "tap appbarButtonRight1"));
-            Assert.Contains("#page_title \"" + Res.EditTripTitle + "\"", Run("screen"));
+            Run("tap button2");
+            var refused = Run("tap appbarButtonRight1") + Run("screen");
+            Assert.Contains(Res.SubscriptionWriteRefused, refused);
+            Assert.Contains("#page_title \"" + Res.EditTripTitle + "\"", refused);
             Assert.Contains("#page_title \"Alice Brown\"", Run("back", "tap button1", "screen"));
         }
 
