@@ -69,6 +69,8 @@ namespace TalsaTix.Fleet.Tests.Trips
             var saved = Run("tap appbarButtonRight1", "screen");
             Assert.Contains("#page_title \"Alice Brown\"", saved);
             Assert.StartsWith("\"Private\"", saved.Split("#trip_classification_section_name ")[1]);
+            Run("tap trip_details", "item map 0");
+            Assert.Contains("Intent android.intent.action.CHOOSER", Run("tap fragment_route_item_share_button") + Run("screen"));
         }
 
         [Fact]

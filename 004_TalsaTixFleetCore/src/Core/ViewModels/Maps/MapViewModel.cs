@@ -326,6 +326,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Maps
         {
             if (SelectedTrip == null)
                 return;
+            SelectedTrip.ParentMapViewModel = _parent;
             var trips = MvvmCross.Mvx.IoCProvider.Resolve<ITripService>();
             var points = await trips.GetTripPositionsAsync(SelectedTrip.Id) ?? new List<TrailPointDto>();
             var events = await trips.GetTripEventsAsync(SelectedTrip.Id) ?? new List<TripEventDto>();
