@@ -19,14 +19,20 @@ namespace TalsaTix.Fleet.Tests.Transactions
     {
         private const string Orange = "#FFF08A1C";
 
-        private string Open(string entry, bool licensed = true)
+        /// <summary>Signs in (with the subscription state set first where licensed) and waits for the main container: the first data may
+        /// still be loading on a busy machine.</summary>
+        private void SignedIn(bool licensed)
         {
             if (licensed)
                 FleetServerApp.SetSubscriptionState("demo", "Licensed");
             SignIn();
-            // The first data may still be loading on a busy machine.
             for (var i = 0; i < 50 && !Run("screen").StartsWith("NavigationActivity"); i++)
                 Thread.Sleep(100);
+        }
+
+        private string Open(string entry, bool licensed = true)
+        {
+            SignedIn(licensed);
             return Run("item navigationTabs 3", "tap \"" + Res.MenuAssets + "\"", "tap \"" + entry + "\"", "screen");
         }
 
@@ -109,8 +115,7 @@ namespace TalsaTix.Fleet.Tests.Transactions
         [Fact]
         public void ServerAnswersUnknownAssetWithNotFoundAndBadTransactionWithBadRequest()
         {
-            FleetServerApp.SetSubscriptionState("demo", "Licensed");
-            SignIn();
+            SignedIn(licensed: true);
             var service = Mvx.IoCProvider.Resolve<ITransactionService>();
             ApiException Refusal(Func<Task> call) => Assert.ThrowsAny<AggregateException>(() => Task.Run(call).Wait()).InnerExceptions.OfType<ApiException>().Single();
 

@@ -47,8 +47,12 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Transactions
             {
                 _assetName = asset.Name;
                 await RaisePropertyChanged(nameof(AssetName));
+                await AssetChosenAsync();
             }
         }, () => CanSelectAsset);
+
+        /// <summary>What the form takes from the asset once it is chosen.</summary>
+        protected virtual Task AssetChosenAsync() => Task.CompletedTask;
 
         protected Rule AssetRule => new Rule(nameof(AssetId), _assetId > 0, Resources.AssetRequired);
         protected static Rule DateRule(string field, DateTimeOffset? value) => new Rule(field, value.HasValue && value.Value.Date <= DateTime.Today, Resources.DateInvalid);
@@ -166,7 +170,9 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Fuel
         public string LitresLabel => Resources.Litres;
         public string GallonsLabel => Resources.Gallons;
 
-        public override Task Initialize() => AssetId > 0 ? RunAsync(async () => FuelType = (await Get<IAssetService>().GetAssetAsync(AssetId))?.FuelType) : Task.CompletedTask;
+        public override Task Initialize() => AssetId > 0 ? AssetChosenAsync() : Task.CompletedTask;
+
+        protected override Task AssetChosenAsync() => RunAsync(async () => FuelType = (await Get<IAssetService>().GetAssetAsync(AssetId))?.FuelType);
 
         protected override bool Validate() => Validate(DateRule(nameof(PurchaseDate), _date), RequiredRule(nameof(PurchaseTime), _time),
             NumberRule(nameof(TransactionCurrencyValue), _amount), NumberRule(nameof(OdometerValue), _odometer, false), NumberRule(nameof(VolumeString), _volume), AssetRule);
