@@ -9,13 +9,17 @@ namespace TalsaTix.Fleet.Language
         public static void Set(string name, string text) => Overrides[name] = text;
         protected static string T(string text, [System.Runtime.CompilerServices.CallerMemberName] string name = null) => Overrides.TryGetValue(name, out var o) ? o : text;
 
+        public static string AccountNumber => T("Account number");
         public static string AddNotificationRule => T("Add a notification rule");
         public static string AddVehicle => T("Add a vehicle");
+        public static string AdditionalMobileDevice => T("Additional mobile device");
+        public static string AlertThresholds => T("Alert thresholds");
         public static string All => T("All");
         public static string AllSites => T("All sites");
         public static string And => T("and");
         public static string AppName => T("TalsaTix Fleet");
         public static string AssetDescription => T("Asset description");
+        public static string AssetDetails => T("Asset details");
         public static string AssetId => T("Asset ID");
         public static string AssetLabels => T("Asset labels");
         public static string AssetRequired => T("Select an asset.");
@@ -31,6 +35,7 @@ namespace TalsaTix.Fleet.Language
         public static string CameraPermissionSettingsTitle => T("Camera permission");
         public static string Cancel => T("Cancel");
         public static string Clustering => T("Clustering");
+        public static string Colour => T("Colour");
         public static string Comments => T("Comments");
         public static string ConsumptionUnits => T("Consumption units");
         public static string CostsTitle => T("Costs");
@@ -42,6 +47,7 @@ namespace TalsaTix.Fleet.Language
         public static string DateFormat => T("Date format");
         public static string DateInvalid => T("Enter a date that is not in the future.");
         public static string DateRange => T("Date range");
+        public static string DefaultDriver => T("Default driver");
         public static string Delete => T("Delete");
         public static string DeleteNotificationsConfirm => T("Delete {0} notifications?");
         public static string DeleteRulesConfirm => T("Delete {0} notification rules?");
@@ -59,6 +65,7 @@ namespace TalsaTix.Fleet.Language
         public static string EditTripTitle => T("Edit trip");
         public static string EmployeeNumber => T("Employee number");
         public static string End => T("End");
+        public static string EngineNumber => T("Engine number");
         public static string EventSelectionRequired => T("Select at least one event.");
         public static string Events => T("Events");
         public static string EventsCount => T("{0} events");
@@ -80,7 +87,10 @@ namespace TalsaTix.Fleet.Language
         public static string FuelType => T("Fuel type");
         public static string FuelTypeUnknown => T("Not set");
         public static string Gallons => T("gallons");
+        public static string HarshAcceleration => T("Harsh acceleration (g)");
+        public static string HarshBraking => T("Harsh braking (g)");
         public static string IgnitionStatus => T("Ignition status");
+        public static string Imei => T("IMEI");
         public static string ImeiInvalid => T("An IMEI has 15 digits.");
         public static string Imperial => T("Imperial (miles)");
         public static string InProgress => T("In progress");
@@ -109,6 +119,7 @@ namespace TalsaTix.Fleet.Language
         public static string LoginUserName => T("User name");
         public static string Logout => T("Log out");
         public static string LogoutConfirm => T("Do you want to log out?");
+        public static string Make => T("Make");
         public static string MapHybrid => T("Hybrid");
         public static string MapRefreshRate => T("Map refresh rate");
         public static string MapSatellite => T("Satellite");
@@ -120,6 +131,7 @@ namespace TalsaTix.Fleet.Language
         public static string Metric => T("Metric (km)");
         public static string MilesPerGallon => T("Miles per gallon");
         public static string Minutes => T("Minutes");
+        public static string Model => T("Model");
         public static string Monday => T("Mon");
         public static string Most => T("most first");
         public static string MovementBetween => T("Moves between");
@@ -133,6 +145,7 @@ namespace TalsaTix.Fleet.Language
         public static string NoNotificationsTitle => T("No notifications yet");
         public static string NoVehicles => T("No vehicles yet");
         public static string NotFoundError => T("The item was not found on the fleet server.");
+        public static string Notes => T("Notes");
         public static string NotificationEventNumber => T("+{0} more notifications");
         public static string NotificationName => T("Name");
         public static string NotificationNamePlaceholder => T("Name of the rule");
@@ -147,6 +160,7 @@ namespace TalsaTix.Fleet.Language
         public static string On => T("on");
         public static string Organisation => T("Organisation");
         public static string OtherEvents => T("Other events");
+        public static string Overspeeding => T("Overspeeding (km/h)");
         public static string PasswordRequired => T("Enter your password.");
         public static string PermissionLocationRationale => T("Your location is used to show where you are on the map.");
         public static string PermissionLocationRationaleTitle => T("Location");
@@ -163,6 +177,7 @@ namespace TalsaTix.Fleet.Language
         public static string RegionalSettings => T("Regional settings");
         public static string RegionalSettingsTitle => T("Settings");
         public static string RegistrationNumber => T("Registration number");
+        public static string RevertThresholds => T("Revert to defaults");
         public static string Saturday => T("Sat");
         public static string Save => T("Save");
         public static string SavedMessage => T("Saved.");
@@ -183,6 +198,7 @@ namespace TalsaTix.Fleet.Language
         public static string ShareSnapshotBody => T("Map snapshot: {0}");
         public static string ShareSubject => T("TalsaTix Fleet: {0}");
         public static string Showing => T("Showing:");
+        public static string Site => T("Site");
         public static string Sites => T("Sites");
         public static string Speed => T("Speed");
         public static string Start => T("Start");
@@ -197,6 +213,7 @@ namespace TalsaTix.Fleet.Language
         public static string SubscriptionWarningPeriod => T("Your trial ends in {0} days");
         public static string SubscriptionWriteRefused => T("Your trial or subscription has expired: changes are not possible.");
         public static string Sunday => T("Sun");
+        public static string TargetFuelConsumption => T("Target fuel consumption");
         public static string TermsLink => T("Terms and conditions");
         public static string TermsTitle => T("Terms and conditions");
         public static string ThisMonth => T("This month");
@@ -218,12 +235,16 @@ namespace TalsaTix.Fleet.Language
         public static string Tuesday => T("Tue");
         public static string Unclassified => T("Unclassified");
         public static string UnexpectedError => T("Something went wrong.");
+        public static string UnitActivation => T("Unit activation");
+        public static string UnitType => T("Unit type");
         public static string UnsavedChanges => T("Unsaved changes");
         public static string UserNameRequired => T("Enter your user name.");
+        public static string Vin => T("VIN");
         public static string Volume => T("Volume");
         public static string Warning => T("Warning");
         public static string Wednesday => T("Wed");
         public static string WeekdaySelectionRequired => T("Select at least one day.");
+        public static string Year => T("Year");
         public static string Yes => T("Yes");
         public static string Yesterday => T("Yesterday");
     }

@@ -4,6 +4,7 @@ using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding;
 using TalsaTix.Fleet.Core.ViewModels.Favourites.Assets;
 using TalsaTix.Fleet.Droid.Controls;
+using TalsaTix.Fleet.Language;
 
 namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
 {
@@ -91,6 +92,25 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
             }
             _trackingIconContainer.Type = TalsaTixInputField.InputType.Image;
             _assetDescriptionEdit.FieldIsRequired = _assetTypeContainer.FieldIsRequired = true;
+            foreach (var (field, title) in new[]
+            {
+                (_vinNumberEdit, LanguageResolver.Vin), (_assetTypeContainer, LanguageResolver.AssetType), (_assetDescriptionEdit, LanguageResolver.AssetDescription),
+                (_registrationNumberEdit, LanguageResolver.RegistrationNumber), (_fleetNumberEdit, LanguageResolver.FleetNumber), (_makeEdit, LanguageResolver.Make),
+                (_modelEdit, LanguageResolver.Model), (_yearEdit, LanguageResolver.Year), (_colourEdit, LanguageResolver.Colour), (_engineNumberEdit, LanguageResolver.EngineNumber),
+                (_fuelTypeContainer, LanguageResolver.FuelType), (_targetFuelConsumptionEdit, LanguageResolver.TargetFuelConsumption), (_odometerEdit, LanguageResolver.Odometer),
+                (_trackingIconContainer, LanguageResolver.TrackingIconTitle), (_sitecontainer, LanguageResolver.Site), (_defaultUserContainer, LanguageResolver.DefaultDriver),
+                (_countryContainer, LanguageResolver.Country), (_assetNotes, LanguageResolver.Notes), (_overspeedingInput, LanguageResolver.Overspeeding),
+                (_harshBrakingInput, LanguageResolver.HarshBraking), (_harshAccelerationInput, LanguageResolver.HarshAcceleration), (_unitTypeInput, LanguageResolver.UnitType),
+                (_imeiEdit, LanguageResolver.Imei), (_assetIdEdit, LanguageResolver.AssetId), (_talsatixAccountNumberEdit, LanguageResolver.AccountNumber),
+                (_additionalMobileDevice, LanguageResolver.AdditionalMobileDevice),
+            })
+            {
+                field.TitleText = title;
+            }
+            _assetDetailsTab.Text = LanguageResolver.AssetDetails;
+            _unitActivationTab.Text = LanguageResolver.UnitActivation;
+            _checkBoxThresholds.Text = LanguageResolver.AlertThresholds;
+            _revertThresholds.Text = LanguageResolver.RevertThresholds;
             _checkBoxThresholds.CheckedChange += (sender, e) =>
                 _thresholdsUnitContainer.Visibility = e.IsChecked ? ViewStates.Visible : ViewStates.Gone;
         }
