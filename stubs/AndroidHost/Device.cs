@@ -137,8 +137,9 @@ namespace AndroidHost
             return Flush();
         }
 
-        /// <summary>Runs activity starts and finishes, the UI queue and view-model work until all are idle.</summary>
-        private void Settle()
+        /// <summary>Runs activity starts and finishes, the UI queue and view-model work until all are idle
+        /// (work that has not moved for <paramref name="quietTime"/> waits on the user).</summary>
+        private void Settle(TimeSpan? quietTime = null)
         {
             var clock = Stopwatch.StartNew();
             var quiet = Stopwatch.StartNew();
@@ -154,7 +155,7 @@ namespace AndroidHost
                 pending = tasks.Length;
                 if (busy || !Context.PendingActivityStarts.IsEmpty || !_finishing.IsEmpty) continue;
                 // Work still pending with nothing queued and no request out waits on the user (an open alert).
-                if (tasks.Length == 0 && !background || quiet.Elapsed > QuietTime) break;
+                if (tasks.Length == 0 && !background || quiet.Elapsed > (quietTime ?? QuietTime)) break;
                 Task.WaitAny(tasks.Append(Task.Delay(10)).ToArray());
             }
             if (clock.Elapsed >= Timeout) Say("error: the app was still busy after " + Timeout.TotalSeconds + " s");
@@ -310,7 +311,8 @@ namespace AndroidHost
             // The process ends: every activity goes down, none comes back.
             foreach (var a in Enumerable.Reverse(_stack)) Guard(() => TakeDown(a));
             _stack.Clear();
-            Settle();
+            // Work still running would go on in the next start of the app in this process: let it end first.
+            Settle(TimeSpan.FromSeconds(2));
             SynchronizationContext.SetSynchronizationContext(_previousContext);
             _server?.DisposeAsync().AsTask().GetAwaiter().GetResult();
             Looper.MainLooper.Clear();

@@ -83,8 +83,8 @@ namespace TalsaTix.Fleet.Tests.Transactions
         {
             Open(Res.CreateAssetTitle);
             var icon = Run("tap trackingIconContainer", "item trackingIconGrid 2", "item trackingIconColourGrid 3", "screen");
-            Assert.Contains("#trackingIconPreview picture=\"DrawPath " + Orange, icon);
-            Assert.Contains("#readonlyImageView picture=\"DrawPath " + Orange, Run("tap appbarButtonRight1", "screen"));
+            Assert.Matches("#trackingIconPreview picture=\\S+ colours=" + Orange, icon);
+            Assert.Matches("#readonlyImageView picture=\\S+ colours=" + Orange, Run("tap appbarButtonRight1", "screen"));
 
             var form = Run("type assetDescriptionEdit Tipper lorry", "tap assetTypeContainer", "item costtypelist 2", "tap fuelTypeContainer", "item costtypelist 0",
                 "tap siteContainer", "item listView 1", "tap defaultUserContainer", "item listView 1", "tap countryContainer", "item countryList 1",
@@ -97,7 +97,7 @@ namespace TalsaTix.Fleet.Tests.Transactions
             var fleet = Run("item navigationTabs 0", "screen");
             Assert.Contains("#listview items=4", fleet);
             Assert.Contains("#favouriteName \"Tipper lorry\"", fleet);
-            Assert.Contains("#favourite_icon picture=\"DrawPath " + Orange, fleet);
+            Assert.Matches("#favourite_icon picture=\\S+ colours=" + Orange, fleet);
         }
 
         [Fact]
