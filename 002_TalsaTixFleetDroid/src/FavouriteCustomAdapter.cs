@@ -6,6 +6,7 @@ using Android.Widget;
 using Com.Sollaza.Svgandroid;
 using FFImageLoading.Cache;
 using FFImageLoading.Cross;
+using TalsaTix.Fleet.Core.Extensions;
 using TalsaTix.Fleet.Core.ViewModels.Favourites;
 using TalsaTix.Fleet.Droid.Views.Favourites;
 using TalsaTix.Fleet.Utilities;
@@ -86,7 +87,8 @@ namespace TalsaTix.Fleet.Droid
                     moveLiveMapImage.SetImageResource(Resource.Mipmap.positionNotAvailable);
 
                 // Position fetches are started only while the list is at rest, so rows bound
-                // during a fling do not each start a request.
+                // during a fling do not each start a request. Each is tracked as the app's pending
+                // work, so none is left running when the app goes down.
                 if (!_scrolling.IsScrolling)
                 {
                     Task.Run(async () =>
@@ -95,7 +97,7 @@ namespace TalsaTix.Fleet.Droid
                         {
                             await fav.FetchPosition(true);
                         }
-                    });
+                    }).FireAndForget();
                 }
 
                 var icon = view.FindViewById<ImageView>(Resource.Id.favourite_icon);

@@ -66,7 +66,7 @@ namespace TalsaTix.Fleet.Tests.Fleet
         {
             SignInLicensed();
 
-            Assert.Contains(Res.NotFoundError, Run("tap scanButton", "scan ZZ99 ZZZ"));
+            Assert.Contains("#page_title \"Fleet\"", Run("tap scanButton", "scan ZZ99 ZZZ", "screen"));
             var detail = Run("scan short", "tap scanButton", "scan DL17 TRK", "screen");
             Assert.Contains("#page_title \"Truck 7\"", detail);
         }

@@ -78,11 +78,8 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites
                 DriverIds = IsDriver ? new List<long> { FavouriteId } : new List<long>()
             }));
 
-        /// <summary>Gets the last position from the server unless a recent one is held (or force is set); the fetch is
-        /// tracked as pending work, so one the list starts in the background is awaited before the app goes down.</summary>
-        public Task FetchPosition(bool force) => MvvmCross.Base.MvxWork.Track(FetchPositionAsync(force));
-
-        async Task FetchPositionAsync(bool force)
+        /// <summary>Gets the last position from the server unless a recent one is held (or force is set).</summary>
+        public async Task FetchPosition(bool force)
         {
             if (!force && _position != null && DateTime.UtcNow - _fetchedAt < TimeSpan.FromSeconds(Settings.MapRefreshRateSeconds))
                 return;
