@@ -128,6 +128,10 @@ namespace TalsaTix.Fleet.Tests.Fleet
             Assert.Contains("ToggleButton #mapTypeToggle2 \"Satellite\" checked", tools);
             Assert.Contains("CheckBox #Speed \"Speed\" checked", tools);
             Assert.Contains("CheckBox #FleetNumber \"Fleet number\"\n", tools);
+
+            var rule = Run("back", "item map 0", "tap watchButton", "screen");
+            Assert.Contains("#page_title \"" + Res.NewNotificationRule + "\"", rule);
+            Assert.Contains("EditText #TalsaTixTextView \"Van 1\"", rule);
         }
     }
 }
