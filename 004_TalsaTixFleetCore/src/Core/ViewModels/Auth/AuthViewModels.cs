@@ -114,8 +114,6 @@ namespace TalsaTix.Fleet.Core
 
         public override async Task Initialize()
         {
-            // The loading screen is shown first: steps that happen to finish at once must not open the main screen beneath it.
-            await Task.Yield();
             var store = Get<Data.IFavouritesStore>();
             var steps = new System.Func<Task>[]
             {
