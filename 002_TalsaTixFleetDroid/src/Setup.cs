@@ -92,6 +92,9 @@ namespace TalsaTix.Fleet.Droid
             // A field's selector is the selected string of its spinner.
             registry.RegisterCustomBindingFactory<TalsaTixInputField>(MvxSpinnerSelectedStringTargetBinding.BindingName,
                 field => new MvxSpinnerSelectedStringTargetBinding(field.Spinner));
+            // A profile picture's data, drawn as the overflow menu draws it.
+            registry.RegisterCustomBindingFactory<Android.Widget.ImageView>("ProfileImage",
+                view => new MvvmCross.Platforms.Android.Binding.Target.MvxViewSetterBinding<Android.Widget.ImageView, byte[]>(view, (v, data) => v.SetProfileImageDrawable(data, v.Resources)));
         }
     }
 }

@@ -215,6 +215,13 @@ namespace AndroidHost
             var type = intent.Component?.Type;
             if (type == null || !typeof(Activity).IsAssignableFrom(type))
             {
+                if (intent.Action == Intent.ActionPick && Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Gallery")).Order().FirstOrDefault() is string picture)
+                {
+                    // The gallery app: the user picks the first of the device's pictures.
+                    Say("Gallery picked " + Path.GetFileName(picture));
+                    request.Caller?.DispatchActivityResult(request.RequestCode, Result.Ok, new Intent(intent.Action, Android.Net.Uri.Parse(new Uri(picture).AbsoluteUri)));
+                    return;
+                }
                 Say("Intent " + (intent.Action ?? intent.Component?.ClassName) + " " + intent.Data);
                 return;
             }

@@ -83,10 +83,11 @@ namespace FleetServer
                 Me(c)["deviceToken"] = body.Token;
                 return Results.Ok();
             });
-            signedIn.MapGet("settings", () => Results.Json(data["settings"]));
+            signedIn.MapGet("settings", (HttpContext c) => Results.Json(Me(c)["settings"] ?? data["settings"]));
             foreach (var kind in new[] { "assets", "drivers" })
             {
-                signedIn.MapGet(kind, () => Results.Json(new JsonArray(List(kind).Select(f =>
+                // The user's organisation's (organisation 1 where the seed names none).
+                signedIn.MapGet(kind, (HttpContext c) => Results.Json(new JsonArray(List(kind).Where(f => ((long?)f["organisationId"] ?? 1) == (long)Me(c)["organisationId"]).Select(f =>
                 {
                     var entity = (JsonObject)f.DeepClone();
                     entity.Remove("position");

@@ -24,19 +24,43 @@ namespace AndroidX.AppCompat.App
         public void SetSupportActionBar(Widget.Toolbar toolbar) => _actionBar = toolbar == null ? null : new ToolbarActionBar(toolbar, this);
         public virtual bool OnSupportNavigateUp() { OnBackPressed(); return true; }
 
+        public override void InvalidateOptionsMenu()
+        {
+            base.InvalidateOptionsMenu();
+            (_actionBar as ToolbarActionBar)?.ShowItems(OptionsMenu);
+        }
+
         /// <summary>The toolbar's navigation button acts as Home in the options menu.</summary>
         private sealed class ToolbarActionBar : ActionBar
         {
             private readonly Widget.Toolbar _toolbar;
+            private readonly AppCompatActivity _activity;
+            private readonly List<View> _items = new List<View>();
             public ToolbarActionBar(Widget.Toolbar toolbar, AppCompatActivity activity)
             {
                 _toolbar = toolbar;
+                _activity = activity;
                 toolbar.NavigationClick += (s, e) =>
                 {
                     if (!HomeAsUp) return;
                     if (!activity.PerformOptionsItemSelected(new MenuItem(0, Android.Resource.Id.Home, 0, null))) activity.OnSupportNavigateUp();
                 };
             }
+            /// <summary>The options menu's visible items as action buttons on the toolbar, after its own views.</summary>
+            public void ShowItems(MenuImpl menu)
+            {
+                foreach (var old in _items) _toolbar.RemoveView(old);
+                _items.Clear();
+                foreach (var item in menu?.Items ?? new List<MenuItem>())
+                {
+                    if (!item.IsVisible) continue;
+                    var button = new TextView(_toolbar.Context) { Id = item.ItemId, Text = item.TitleFormatted, Enabled = item.IsEnabled };
+                    button.Click += (s, e) => _activity.PerformOptionsItemSelected(item);
+                    _items.Add(button);
+                    _toolbar.AddView(button);
+                }
+            }
+
             public override string Title { get => _toolbar.Title; set => _toolbar.Title = value; }
             public override View CustomView => _toolbar.ChildCount > 0 ? _toolbar.GetChildAt(0) : null;
             public override bool IsShowing => _toolbar.Visibility == ViewStates.Visible;

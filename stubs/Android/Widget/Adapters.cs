@@ -56,7 +56,7 @@ namespace Android.Widget
     public abstract class AdapterView : ViewGroup
     {
         private int _selected = -1;
-        private bool _pending;
+        private bool _pending, _shown;
         private DataSetObserver _observer;
 
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -94,6 +94,7 @@ namespace Android.Widget
         public void Populate()
         {
             _pending = false;
+            _shown |= IsAttachedToWindow;
             RemoveAllViews();
             var adapter = RawAdapter;
             if (adapter == null || adapter.Count == 0) return;
@@ -110,7 +111,14 @@ namespace Android.Widget
         {
             if (_pending) return;
             _pending = true;
-            Post(() => { if (_pending) Populate(); });
+            // Android lays out only views on screen: a list taken off it builds its items when it is shown again.
+            Post(() => { if (_pending && (IsAttachedToWindow || !_shown)) Populate(); });
+        }
+
+        protected internal override void DispatchAttached()
+        {
+            base.DispatchAttached();
+            if (_pending) Populate();
         }
 
         private sealed class Observer : DataSetObserver

@@ -174,6 +174,7 @@ namespace TalsaTix.Fleet.Droid.Views.RegionalSettings
 
             _bindingSet.Bind(_regionalSettingsTab).For(v => v.Text).To(vm => vm.RegionalSettingsLabel);
             _bindingSet.Bind(_regionalSettingsTab).For(v => v.BindClick()).To(vm => vm.RegionalSettingsCommand);
+            _bindingSet.Bind(this).For(v => v.IsPersonalDetailsSelected).To(vm => vm.IsPersonalDetailsSelected);
 
             _bindingSet.Bind(_countryContainer)
                 .For(c => c.BindClick()).To(vm => vm.CountryCommand);

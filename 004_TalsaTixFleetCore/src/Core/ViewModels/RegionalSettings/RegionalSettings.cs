@@ -65,7 +65,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.RegionalSettings
     /// <summary>The user's profile (picture) and regional settings; each choice opens its list and is saved to the server.</summary>
     public class RegionalAndProfileSettingsViewModel : BaseViewModel
     {
-        bool _isPersonalDetailsSelected;
+        bool _isPersonalDetailsSelected = true;
         List<CodeNameDto> _countries = new List<CodeNameDto>(), _languages = new List<CodeNameDto>(), _currencies = new List<CodeNameDto>();
         readonly MvxSubscriptionToken _changes;
         IMvxCommand _personal, _regional, _country, _language, _currency, _measurement, _consumption, _refreshRate, _server, _format, _timezone, _picture;
