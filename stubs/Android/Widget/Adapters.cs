@@ -118,7 +118,9 @@ namespace Android.Widget
         protected internal override void DispatchAttached()
         {
             base.DispatchAttached();
-            if (_pending) Populate();
+            if (!_pending) return;
+            _pending = false;
+            RequestPopulate();
         }
 
         private sealed class Observer : DataSetObserver

@@ -17,7 +17,9 @@ namespace TalsaTix.Fleet.Tests.Settings
         public void UncheckedAssetIsLeftOutOfTheFleetList()
         {
             SignIn();
-            Run("item navigationTabs 3", "tap 0", "item lstSelection 1", "item listView 2", "back", "back");
+            Run("item navigationTabs 3", "tap 0", "item lstSelection 1", "item listView 2", "back");
+            Assert.Contains("#selectionName \"Alice Brown\"", Run("item lstSelection 2", "screen"));
+            Run("back", "back");
 
             var fleet = Run("screen");
             Assert.Contains("#listview items=2", fleet);

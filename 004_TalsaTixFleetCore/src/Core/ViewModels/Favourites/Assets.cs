@@ -23,10 +23,10 @@ using TalsaTix.Fleet.WebApi.Shared.Dto.Common;
 
 namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Assets
 {
-    /// <summary>An asset in a selection list.</summary>
-    public class AssetViewModel : SelectableItem
+    /// <summary>An asset or driver in a selection list.</summary>
+    public abstract class FavouriteItemViewModel : SelectableItem
     {
-        public AssetViewModel(FavouriteEntity entity)
+        protected FavouriteItemViewModel(FavouriteEntity entity)
         {
             Entity = entity;
             Id = entity.Id;
@@ -37,11 +37,17 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Assets
         }
 
         public FavouriteEntity Entity { get; }
+    }
+
+    /// <summary>An asset in a selection list.</summary>
+    public class AssetViewModel : FavouriteItemViewModel
+    {
+        public AssetViewModel(FavouriteEntity entity) : base(entity) { }
         public AssetTypeResponse AssetType => Entity.AssetType;
     }
 
-    /// <summary>A driver in a selection list.</summary>
-    public class DriverViewModel : AssetViewModel
+    /// <summary>A driver in a selection list (the selection adapter tells it from an asset).</summary>
+    public class DriverViewModel : FavouriteItemViewModel
     {
         public DriverViewModel(FavouriteEntity entity) : base(entity) { }
     }
