@@ -62,6 +62,7 @@ namespace TalsaTix.Fleet.Language
         public static string EventSelectionRequired => T("Select at least one event.");
         public static string Events => T("Events");
         public static string EventsCount => T("{0} events");
+        public static string EveryMinute => T("Every minute");
         public static string EveryMinutes => T("Every {0} minutes");
         public static string EverySeconds => T("Every {0} seconds");
         public static string FieldRequired => T("This field is required.");

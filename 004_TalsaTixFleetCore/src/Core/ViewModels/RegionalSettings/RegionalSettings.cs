@@ -242,7 +242,8 @@ namespace TalsaTix.Fleet.Core.ViewModels.RegionalSettings
     public class MapRefreshRatesViewModel : SettingPickerViewModel
     {
         static readonly int[] Seconds = { 10, 30, 60, 120, 300 };
-        public static string Title(int seconds) => seconds < 60 ? string.Format(Resources.EverySeconds, seconds) : string.Format(Resources.EveryMinutes, seconds / 60);
+        public static string Title(int seconds) => seconds < 60 ? string.Format(Resources.EverySeconds, seconds)
+            : seconds == 60 ? Resources.EveryMinute : string.Format(Resources.EveryMinutes, seconds / 60);
         public override string PageTitle => Resources.MapRefreshRate;
         protected override IEnumerable<SelectableItem> Values() => Options(Seconds, Title, s => s == Settings.MapRefreshRateSeconds);
         protected override void Apply(IUserSettings settings, SelectableItem item) => settings.MapRefreshRateSeconds = (int)item.Value;
