@@ -114,6 +114,9 @@ namespace TalsaTix.Fleet.Core
 
         public override async Task Initialize()
         {
+            // The loads can all end at once (a server on this machine); the screen is shown first, so that the
+            // main container opened at the end comes after it.
+            await Task.Yield();
             var store = Get<Data.IFavouritesStore>();
             var steps = new System.Func<Task>[]
             {
