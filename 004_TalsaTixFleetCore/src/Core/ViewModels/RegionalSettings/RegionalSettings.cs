@@ -65,7 +65,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.RegionalSettings
     /// <summary>The user's profile (picture) and regional settings; each choice opens its list and is saved to the server.</summary>
     public class RegionalAndProfileSettingsViewModel : BaseViewModel
     {
-        bool _isPersonalDetailsSelected;
+        bool _isPersonalDetailsSelected = true;
         List<CodeNameDto> _countries = new List<CodeNameDto>(), _languages = new List<CodeNameDto>(), _currencies = new List<CodeNameDto>();
         readonly MvxSubscriptionToken _changes;
         IMvxCommand _personal, _regional, _country, _language, _currency, _measurement, _consumption, _refreshRate, _server, _format, _timezone, _picture;
@@ -242,7 +242,8 @@ namespace TalsaTix.Fleet.Core.ViewModels.RegionalSettings
     public class MapRefreshRatesViewModel : SettingPickerViewModel
     {
         static readonly int[] Seconds = { 10, 30, 60, 120, 300 };
-        public static string Title(int seconds) => seconds < 60 ? string.Format(Resources.EverySeconds, seconds) : string.Format(Resources.EveryMinutes, seconds / 60);
+        public static string Title(int seconds) => seconds < 60 ? string.Format(Resources.EverySeconds, seconds)
+            : seconds == 60 ? Resources.EveryMinute : string.Format(Resources.EveryMinutes, seconds / 60);
         public override string PageTitle => Resources.MapRefreshRate;
         protected override IEnumerable<SelectableItem> Values() => Options(Seconds, Title, s => s == Settings.MapRefreshRateSeconds);
         protected override void Apply(IUserSettings settings, SelectableItem item) => settings.MapRefreshRateSeconds = (int)item.Value;
