@@ -31,6 +31,8 @@ namespace AndroidHost
         /// <summary>Android finds the Application, launcher and services in the app's manifest, made from the attributes in this assembly.</summary>
         public const string AppAssembly = "TalsaTix.Fleet.Droid";
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30), QuietTime = TimeSpan.FromMilliseconds(300);
+        /// <summary>How long nothing must stir before the app counts as idle: a background thread may be about to post to the UI queue.</summary>
+        private static readonly TimeSpan IdleTime = TimeSpan.FromMilliseconds(20);
         private const long VirtualTimeBudget = 10_000;
         private const BindingFlags AnyCtor = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
@@ -155,7 +157,7 @@ namespace AndroidHost
                 pending = tasks.Length;
                 if (busy || !Context.PendingActivityStarts.IsEmpty || !_finishing.IsEmpty) continue;
                 // Work still pending with nothing queued and no request out waits on the user (an open alert).
-                if (tasks.Length == 0 && !background || quiet.Elapsed > (quietTime ?? QuietTime)) break;
+                if (tasks.Length == 0 && !background && quiet.Elapsed > IdleTime || quiet.Elapsed > (quietTime ?? QuietTime)) break;
                 Task.WaitAny(tasks.Append(Task.Delay(10)).ToArray());
             }
             if (clock.Elapsed >= Timeout) Say("error: the app was still busy after " + Timeout.TotalSeconds + " s");

@@ -22,7 +22,7 @@ namespace TalsaTix.Fleet.Tests.Settings
             Run("back", "back");
 
             var fleet = Run("screen");
-            Assert.Contains("#listview items=2", fleet);
+            Assert.Contains("#listview items=3", fleet);
             Assert.Contains("\"Van 1\"", fleet);
             Assert.DoesNotContain("\"Truck 7\"", fleet);
         }

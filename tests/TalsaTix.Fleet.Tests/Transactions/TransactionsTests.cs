@@ -95,7 +95,7 @@ namespace TalsaTix.Fleet.Tests.Transactions
             Assert.Contains(Res.ImeiInvalid, Run("tap unitActivationTab", "type imeiEdit 1234", "tap appbarButtonRight1", "screen"));
             Assert.Contains(Res.SavedMessage, Run("type imeiEdit 356938035643809", "tap appbarButtonRight1"));
             var fleet = Run("item navigationTabs 0", "screen");
-            Assert.Contains("#listview items=4", fleet);
+            Assert.Contains("#listview items=5", fleet);
             Assert.Contains("#favouriteName \"Tipper lorry\"", fleet);
             Assert.Matches("#favourite_icon picture=\\S+ colours=" + Orange, fleet);
         }
