@@ -28,6 +28,9 @@ namespace TalsaTix.Fleet.Tests.Notifications
             var detail = Run("screen");
             Assert.Contains("#notificationEventName \"Harsh braking\"", detail);
             Assert.Contains("#notificationAddress \"Regent Street, London\"", detail);
+            Assert.Contains("camera=(51.5154,-0.1410)", Run("tap notificationShowOnMap", "screen"));
+            Assert.Contains("#page_title \"Truck 7\"", Run("back", "tap notificationShowAsset", "screen"));
+            Run("back");
 
             var list = Run("back", "screen");
             Assert.Contains("#notificationCount \"1\"", list);
@@ -81,6 +84,9 @@ namespace TalsaTix.Fleet.Tests.Notifications
             var list = Run("screen");
             Assert.Contains("#listView items=3", list);
             Assert.Contains("#notificationRuleTitle \"Late deliveries\"", list);
+
+            Run("tap appbarButtonRight1", "item listView 2", "tap appbarButtonRight2", "tap button1");
+            Assert.Contains("#listView items=2", Run("screen"));
         }
 
         [Fact]

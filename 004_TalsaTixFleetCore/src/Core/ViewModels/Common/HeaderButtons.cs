@@ -31,7 +31,8 @@ namespace TalsaTix.Fleet.Core.ViewModels.Common
         public MvxInteraction Interaction { get; } = new MvxInteraction();
         public bool IsVisible { get => _isVisible; set => SetProperty(ref _isVisible, value); }
         public bool CanShow { get => _canShow; set => SetProperty(ref _canShow, value); }
-        public bool IsEnabled { get => _isEnabled; set => SetProperty(ref _isEnabled, value); }
+        /// <summary>Read from the command: the view disposes its buttons (and so their subscription) each time it binds them again.</summary>
+        public bool IsEnabled { get => Command?.CanExecute(null) ?? _isEnabled; set => SetProperty(ref _isEnabled, value); }
 
         public void Dispose()
         {

@@ -11,7 +11,9 @@ using TalsaTix.Fleet.Common.Models;
 using TalsaTix.Fleet.Core.Data;
 using TalsaTix.Fleet.Core.Messenger;
 using TalsaTix.Fleet.Core.Services;
+using TalsaTix.Fleet.Core.ViewModels.Favourites;
 using TalsaTix.Fleet.Core.ViewModels.Favourites.Assets;
+using TalsaTix.Fleet.Core.ViewModels.Maps;
 using TalsaTix.Fleet.Core.ViewModels.NotificationRules;
 using TalsaTix.Fleet.Language;
 using TalsaTix.Fleet.Utilities.Constants;
@@ -25,6 +27,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
     {
         NotificationDto _dto;
         bool _selected, _isFetchingEvent, _eventFetched;
+        IMvxCommand _showAsset, _showOnMap;
 
         public NotificationViewModel() : this(new NotificationDto()) { }
         public NotificationViewModel(NotificationDto dto) { _dto = dto; }
@@ -89,6 +92,17 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
         }
 
         public override string ToString() => $"{EventName} {PrimaryName} {SecondaryName} {Address}";
+
+        // The detail's actions: the asset the notification is about, and that asset on the map.
+        public IMvxCommand ShowAssetCommand => _showAsset ??= new MvxAsyncCommand(() => WithAssetAsync(asset => NavigationService.Navigate<FavouriteDetailViewModel, FavouriteViewModel>(asset)));
+        public IMvxCommand ShowOnMapCommand => _showOnMap ??= new MvxAsyncCommand(() => WithAssetAsync(asset => NavigationService.Navigate<MapViewModel, MapObject>(new MapObject(Fleet.Common.MapContentType.Favourite, asset))));
+
+        async Task WithAssetAsync(Func<FavouriteViewModel, Task> open)
+        {
+            var assets = await Get<IFavouritesStore>().GetAsync(false);
+            if (assets.FirstOrDefault(a => a.Id == _dto.FavouriteId) is Asset.Maps.FavouriteEntity asset)
+                await open(new FavouriteViewModel(asset));
+        }
     }
 
     /// <summary>
