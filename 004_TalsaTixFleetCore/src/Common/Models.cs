@@ -135,6 +135,7 @@ namespace TalsaTix.Fleet.Common.Models
     {
         public long Id { get; set; }
         public long EventId { get; set; }
+        public long EventTypeId { get; set; }
         public string EventName { get; set; }
         public DateTimeOffset EventTime { get; set; }
         public string EventValue { get; set; }

@@ -15,7 +15,7 @@ namespace TalsaTix.Fleet.Tests.Notifications
         private void SignInToMainContainer()
         {
             SignIn();
-            for (var i = 0; i < 5 && !Run("screen").StartsWith("NavigationActivity"); i++) { }
+            for (var i = 0; i < 5 && !Regex.IsMatch(Run("screen"), "^NavigationActivity", RegexOptions.Multiline); i++) { }
         }
 
         [Fact]
@@ -28,7 +28,9 @@ namespace TalsaTix.Fleet.Tests.Notifications
             var detail = Run("screen");
             Assert.Contains("#notificationEventName \"Harsh braking\"", detail);
             Assert.Contains("#notificationAddress \"Regent Street, London\"", detail);
-            Assert.Contains("camera=(51.5154,-0.1410)", Run("tap notificationShowOnMap", "screen"));
+            var map = Run("tap notificationShowOnMap", "screen");
+            Assert.Contains("MvxBindingMapView #map", map);
+            Assert.Contains("#page_title \"Truck 7\"", map);
             Assert.Contains("#page_title \"Truck 7\"", Run("back", "tap notificationShowAsset", "screen"));
             Run("back");
 

@@ -187,7 +187,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
         IEnumerable<NotificationViewModel> Filtered()
         {
             var events = Settings.SelectedEventIds;
-            return _loaded.Where(n => events.Count == 0 || events.Contains(n.Dto.EventId));
+            return _loaded.Where(n => events.Count == 0 || events.Contains(n.Dto.EventTypeId));
         }
 
         public void FilterNotificationsList() => SetItems(Filtered());
