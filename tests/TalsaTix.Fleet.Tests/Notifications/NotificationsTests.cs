@@ -15,7 +15,7 @@ namespace TalsaTix.Fleet.Tests.Notifications
         private void SignInToMainContainer()
         {
             SignIn();
-            for (var i = 0; i < 5 && !Run("screen").StartsWith("NavigationActivity"); i++) { }
+            for (var i = 0; i < 5 && !Regex.IsMatch(Run("screen"), "^NavigationActivity", RegexOptions.Multiline); i++) { }
         }
 
         [Fact]
@@ -28,6 +28,11 @@ namespace TalsaTix.Fleet.Tests.Notifications
             var detail = Run("screen");
             Assert.Contains("#notificationEventName \"Harsh braking\"", detail);
             Assert.Contains("#notificationAddress \"Regent Street, London\"", detail);
+            var map = Run("tap notificationShowOnMap", "screen");
+            Assert.Contains("MvxBindingMapView #map", map);
+            Assert.Contains("#page_title \"Truck 7\"", map);
+            Assert.Contains("#page_title \"Truck 7\"", Run("back", "tap notificationShowAsset", "screen"));
+            Run("back");
 
             var list = Run("back", "screen");
             Assert.Contains("#notificationCount \"1\"", list);
@@ -81,6 +86,9 @@ namespace TalsaTix.Fleet.Tests.Notifications
             var list = Run("screen");
             Assert.Contains("#listView items=3", list);
             Assert.Contains("#notificationRuleTitle \"Late deliveries\"", list);
+
+            Run("tap appbarButtonRight1", "item listView 2", "tap appbarButtonRight2", "tap button1");
+            Assert.Contains("#listView items=2", Run("screen"));
         }
 
         [Fact]
