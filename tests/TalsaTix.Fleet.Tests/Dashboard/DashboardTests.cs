@@ -35,10 +35,6 @@ namespace TalsaTix.Fleet.Tests.Dashboard
                 Assert.Contains(part, screen);
         }
 
-        /// <summary>The id of the view showing exactly <paramref name="text"/>.</summary>
-        private static string IdOf(string screen, string text) =>
-            Regex.Match(screen.Split('\n').First(l => l.EndsWith("\"" + text + "\"")), "#(\\S+)").Groups[1].Value;
-
         [Fact]
         public void DashboardShowsSiteDateAndPagedWidgetsWhoseEditButtonSwitchesToDrivers()
         {

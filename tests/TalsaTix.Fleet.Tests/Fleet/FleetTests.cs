@@ -12,13 +12,6 @@ namespace TalsaTix.Fleet.Tests.Fleet
 {
     public class FleetTests : DeviceTest
     {
-        /// <summary>What lies behind the subscription check: the state this test's own call sets.</summary>
-        private void SignInLicensed()
-        {
-            FleetServerApp.SetSubscriptionState("demo", "Licensed");
-            SignIn();
-        }
-
         [Fact]
         public void FleetListSwitchesBetweenAssetsAndDriversAndFilters()
         {

@@ -11,17 +11,10 @@ namespace TalsaTix.Fleet.Tests.Notifications
 {
     public class NotificationsTests : DeviceTest
     {
-        /// <summary>Signs in and waits for the main container (a slow first sign-in may still be loading).</summary>
-        private void SignInToMainContainer()
-        {
-            SignIn();
-            for (var i = 0; i < 5 && !Regex.IsMatch(Run("screen"), "^NavigationActivity", RegexOptions.Multiline); i++) { }
-        }
-
         [Fact]
         public void TappingANotificationShowsItsDetailAndMarksItRead()
         {
-            SignInToMainContainer();
+            SignIn();
             Assert.Contains("#listView items=3", Run("item navigationTabs 1", "screen"));
 
             Assert.Contains("App icon badge 1", Run("item listView 0"));
@@ -42,7 +35,7 @@ namespace TalsaTix.Fleet.Tests.Notifications
         [Fact]
         public void PushRaisesBothBadgesAndListsTheNewNotification()
         {
-            SignInToMainContainer();
+            SignIn();
             Run("item navigationTabs 1");
 
             var pushed = Run("push alert=Car 3: Overspeeding badge=3 args={\"eventName\":\"Overspeeding\",\"address\":\"Mall, London\",\"primaryName\":\"Car 3\"}");
@@ -57,7 +50,7 @@ namespace TalsaTix.Fleet.Tests.Notifications
         [Fact]
         public void RulesListOpensARuleWithItsSelectionsAndSaveIsRefusedWhileTrialExpired()
         {
-            SignInToMainContainer();
+            SignIn();
             var rules = Run("item navigationTabs 3", "tap 2", "screen");
             Assert.Contains("#listView items=2", rules);
             Assert.Contains("#notificationEvents \"Harsh braking, Harsh acceleration, Enters a location\"", rules);
@@ -73,8 +66,7 @@ namespace TalsaTix.Fleet.Tests.Notifications
         [Fact]
         public void NewRuleNeedsItsFieldsAndIsSavedAndListedWithWritesAllowed()
         {
-            FleetServerApp.SetSubscriptionState("demo", "Licensed");
-            SignInToMainContainer();
+            SignInLicensed();
             Run("item navigationTabs 3", "tap 2", "tap appbarButtonRight2");
             var refused = Run("tap appbarButtonRight1", "screen");
             Assert.Contains(Res.FieldRequired, refused);

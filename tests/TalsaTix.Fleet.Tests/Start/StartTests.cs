@@ -39,6 +39,17 @@ namespace TalsaTix.Fleet.Tests.Start
         protected string SignIn(string user = "demo", string password = "demo123") =>
             Run("type userNameInput " + user, "type passwordInput " + password, "tap loginButton");
 
+        /// <summary>What lies behind the subscription check: the state this test's own call sets.</summary>
+        protected string SignInLicensed()
+        {
+            FleetServerApp.SetSubscriptionState("demo", "Licensed");
+            return SignIn();
+        }
+
+        /// <summary>The id of the view showing exactly <paramref name="text"/>.</summary>
+        protected static string IdOf(string screen, string text) =>
+            Regex.Match(screen.Split('\n').FirstOrDefault(l => l.EndsWith("\"" + text + "\"")) ?? "", "#(\\S+)").Groups[1].Value;
+
         public void Dispose()
         {
             _device.Dispose();
@@ -134,9 +145,5 @@ namespace TalsaTix.Fleet.Tests.Start
             Assert.Contains(Res.LogoutConfirm, confirm);
             Assert.StartsWith("LoginActivity", Run("tap button1", "screen"));
         }
-
-        /// <summary>The id of the view showing exactly <paramref name="text"/>.</summary>
-        private static string IdOf(string screen, string text) =>
-            Regex.Match(screen.Split('\n').FirstOrDefault(l => l.EndsWith("\"" + text + "\"")) ?? "", "#(\\S+)").Groups[1].Value;
     }
 }

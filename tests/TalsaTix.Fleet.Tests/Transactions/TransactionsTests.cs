@@ -19,20 +19,9 @@ namespace TalsaTix.Fleet.Tests.Transactions
     {
         private const string Orange = "#FFF08A1C";
 
-        /// <summary>Signs in (with the subscription state set first where licensed) and waits for the main container: the first data may
-        /// still be loading on a busy machine.</summary>
-        private void SignedIn(bool licensed)
-        {
-            if (licensed)
-                FleetServerApp.SetSubscriptionState("demo", "Licensed");
-            SignIn();
-            for (var i = 0; i < 50 && !Run("screen").StartsWith("NavigationActivity"); i++)
-                Thread.Sleep(100);
-        }
-
         private string Open(string entry, bool licensed = true)
         {
-            SignedIn(licensed);
+            if (licensed) SignInLicensed(); else SignIn();
             return Run("item navigationTabs 3", "tap \"" + Res.MenuAssets + "\"", "tap \"" + entry + "\"", "screen");
         }
 
@@ -115,7 +104,7 @@ namespace TalsaTix.Fleet.Tests.Transactions
         [Fact]
         public void ServerAnswersUnknownAssetWithNotFoundAndBadTransactionWithBadRequest()
         {
-            SignedIn(licensed: true);
+            SignInLicensed();
             var service = Mvx.IoCProvider.Resolve<ITransactionService>();
             ApiException Refusal(Func<Task> call) => Assert.ThrowsAny<AggregateException>(() => Task.Run(call).Wait()).InnerExceptions.OfType<ApiException>().Single();
 

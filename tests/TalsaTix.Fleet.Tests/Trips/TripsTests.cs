@@ -18,8 +18,7 @@ namespace TalsaTix.Fleet.Tests.Trips
         /// <summary>Signs in with the state this test's own call sets and opens the first driver's trips.</summary>
         private string OpenDriverTrips()
         {
-            FleetServerApp.SetSubscriptionState("demo", "Licensed");
-            SignIn();
+            SignInLicensed();
             return Run("tap driversTab", "item listview 0", "screen");
         }
 
