@@ -132,6 +132,7 @@ namespace AndroidHost
                 case "back": Guard(Back); break;
                 case "push": Guard(() => Push(rest)); break;
                 case "scan": Guard(() => ZXing.Mobile.BarcodeCamera.Show(rest)); break;
+                case "notification": Guard(() => OpenNotification(int.TryParse(rest, out var posted) ? posted : throw new HostError("usage: notification N"))); break;
                 case "quit": return "";
                 default: Say("error: unknown command: " + parts[0]); break;
             }
@@ -310,6 +311,14 @@ namespace AndroidHost
                 service.OnMessageReceived(new RemoteMessage(data));
                 service.OnDestroy();
             }));
+        }
+
+        /// <summary>A tap on notification N (from 0) of the device's panel: its content intent is sent.</summary>
+        private static void OpenNotification(int n)
+        {
+            Notification notification;
+            lock (NotificationManager.Posted) notification = NotificationManager.Posted.Values.ElementAtOrDefault(n);
+            (notification ?? throw new HostError("no notification " + n)).ContentIntent?.Send();
         }
 
         public void Dispose()

@@ -33,15 +33,15 @@ namespace TalsaTix.Fleet.Tests.Notifications
         }
 
         [Fact]
-        public void PushRaisesBothBadgesAndListsTheNewNotification()
+        public void PushRaisesBothBadgesAndItsTapOpensTheListWithTheNewNotification()
         {
             SignIn();
-            Run("item navigationTabs 1");
 
             var pushed = Run("push alert=Car 3: Overspeeding badge=3 args={\"eventName\":\"Overspeeding\",\"address\":\"Mall, London\",\"primaryName\":\"Car 3\"}");
             Assert.Contains("Notification \"Car 3\" \"Overspeeding\"", pushed);
             Assert.Contains("App icon badge 3", pushed);
-            var screen = Run("screen");
+            var screen = Run("notification 0", "screen");
+            Assert.Contains("#page_title \"" + Res.NotificationsTitle + "\"", screen);
             Assert.Contains("#notificationCount \"3\"", screen);
             Assert.Contains("#listView items=4", screen);
             Assert.Contains("#address \"Mall, London\"", screen);

@@ -94,8 +94,11 @@ namespace MvvmCross.Droid.Support.V7.AppCompat
         protected override void OnResume()
         {
             base.OnResume();
+            // An app already started goes on where it is: the splash only steps aside.
             if (Mvx.IoCProvider.TryResolve<IMvxAppStart>(out var start) && !start.IsStarted)
                 MvxWork.Forget(start.StartAsync(GetAppStartHint()));
+            else
+                Finish();
         }
 
         protected virtual object GetAppStartHint(object hint = null) => hint;
