@@ -229,11 +229,21 @@ namespace AndroidHost
             var type = intent.Component?.Type;
             if (type == null || !typeof(Activity).IsAssignableFrom(type))
             {
-                if (intent.Action == Intent.ActionPick && Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Gallery")).Order().FirstOrDefault() is string picture)
+                var picture = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Gallery")).Order().FirstOrDefault();
+                if (intent.Action == Intent.ActionPick && picture != null)
                 {
                     // The gallery app: the user picks the first of the device's pictures.
                     Say("Gallery picked " + Path.GetFileName(picture));
                     request.Caller?.DispatchActivityResult(request.RequestCode, Result.Ok, new Intent(intent.Action, Android.Net.Uri.Parse(new Uri(picture).AbsoluteUri)));
+                    return;
+                }
+                if (intent.Action == Android.Provider.MediaStore.ActionImageCapture && picture != null && intent.Extras?.Get(Android.Provider.MediaStore.ExtraOutput) is Android.Net.Uri output)
+                {
+                    // The camera app: the picture it takes is that same first picture, written where the app asked.
+                    Directory.CreateDirectory(Path.GetDirectoryName(output.Path));
+                    File.Copy(picture, output.Path, true);
+                    Say("Camera took " + Path.GetFileName(picture));
+                    request.Caller?.DispatchActivityResult(request.RequestCode, Result.Ok, null);
                     return;
                 }
                 Say("Intent " + (intent.Action ?? intent.Component?.ClassName) + " " + intent.Data);

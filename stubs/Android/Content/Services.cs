@@ -201,7 +201,8 @@ namespace Android.Provider
         {
             public static class Media
             {
-                public static Net.Uri ExternalContentUri => Net.Uri.Parse("content://media/external/images/media");
+                /// <summary>The device's shared pictures: a folder on this machine, so a picture written there can be read back.</summary>
+                public static Net.Uri ExternalContentUri => Net.Uri.Parse(new System.Uri(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "device-media")).AbsoluteUri);
             }
         }
     }

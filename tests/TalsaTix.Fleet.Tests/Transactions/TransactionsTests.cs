@@ -75,9 +75,10 @@ namespace TalsaTix.Fleet.Tests.Transactions
             Assert.Matches("#trackingIconPreview picture=\\S+ colours=" + Orange, icon);
             Assert.Matches("#readonlyImageView picture=\\S+ colours=" + Orange, Run("tap appbarButtonRight1", "screen"));
 
-            var form = Run("type assetDescriptionEdit Tipper lorry", "tap assetTypeContainer", "item costtypelist 2", "tap fuelTypeContainer", "item costtypelist 0",
+            var form = Run("type assetDescriptionEdit Tipper lorry", "tap assetTypeContainer", "item costtypelist 2", "tap createAssetImageCamera", "tap ccmiCrop", "tap fuelTypeContainer", "item costtypelist 0",
                 "tap siteContainer", "item listView 1", "tap defaultUserContainer", "item listView 1", "tap countryContainer", "item countryList 1",
                 "type overspeedingInput 90", "tap revertThresholds", "screen");
+            Assert.Contains("ImageView #createAssetImage bitmap=", form);
             foreach (var shown in new[] { "\"Truck\"", "\"Diesel\"", "\"South depot\"", "\"Ben Carter\"", "\"Ireland\"", "\"120\"" })
                 Assert.Contains(shown, form);
 

@@ -149,7 +149,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Assets
         {
             Asset.Dto.Image = null;
             Asset.IsDeletedAssetImage = true;
-            Changed(nameof(Asset.SelectedAssetImage));
+            Changed(nameof(Asset.AssetTypeImage)); // the view redraws its picture when the image it binds changes
         });
         public IMvxCommand ScanImeiCommand => _scanImei ??= new MvxAsyncCommand(async () =>
         {
@@ -190,7 +190,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Favourites.Assets
             {
                 Asset.Dto.Image = image;
                 Asset.IsDeletedAssetImage = false;
-                Changed(nameof(Asset.SelectedAssetImage));
+                Changed(nameof(Asset.AssetTypeImage)); // the view redraws its picture when the image it binds changes
             }
         }
 
