@@ -85,7 +85,7 @@ namespace AndroidHost
         {
             static string At(Android.Gms.Maps.Model.LatLng p) => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:0.0000},{1:0.0000})", p.Latitude, p.Longitude);
             var c = map.CameraPosition;
-            return " markers=" + map.Markers.Count + string.Concat(map.Markers.Select(m => " " + At(m.Position)))
+            return " markers=" + map.Markers.Count + string.Concat(map.Markers.Select(m => " " + At(m.Position) + string.Concat(m.Icon?.Bitmap?.Pictures.Take(1).Select(p => "[" + PictureLine(p).Trim() + "]") ?? new string[0])))
                 + " polylines=" + map.Polylines.Count + string.Concat(map.Polylines.Select(l => " [" + string.Join(" ", l.Points.Select(At)) + "]"))
                 + " camera=" + At(c.Target) + string.Format(System.Globalization.CultureInfo.InvariantCulture, " zoom={0:0.#}", c.Zoom);
         }

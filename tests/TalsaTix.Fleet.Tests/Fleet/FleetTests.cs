@@ -107,7 +107,7 @@ namespace TalsaTix.Fleet.Tests.Fleet
         {
             SignInLicensed();
             var map = Run("item listview 0", "tap ll_background_status", "screen");
-            Assert.Contains("#map markers=1 (51.5072,-0.1276) polylines=0 camera=(51.5072,-0.1276)", map);
+            Assert.Matches(@"#map markers=1 \(51\.5072,-0\.1276\)\[picture=Icons/van\.svg colours=#FF1F6FD1\S*\] polylines=0 camera=\(51\.5072,-0\.1276\)", map);
 
             var overlay = Run("item map 0", "tap followImageView", "screen");
             Assert.Contains("TextView #nameText \"Van 1\"", overlay);
