@@ -15,13 +15,11 @@ namespace FleetServer
             // The trail: the positions of the favourite's trips on the last day it drove, in time order.
             foreach (var kind in new[] { "assets", "drivers" })
             {
-                var key = kind == "assets" ? "assetId" : "driverId";
                 signedIn.MapGet(kind + "/{id:long}/trail", (long id) =>
                 {
                     if (fleet.Find(kind, id) == null)
                         return Results.NotFound();
-                    var trips = fleet.List("trips").OfType<JsonObject>()
-                        .Where(t => (long?)t[key] == id && t["parentTripId"] == null && t["positions"] is JsonArray)
+                    var trips = fleet.TripsOf(kind, id).Where(t => t["positions"] is JsonArray)
                         .Select(t => (Trip: t, Start: (DateTimeOffset)t["startTime"])).ToList();
                     var lastDay = trips.Select(t => t.Start.Date).DefaultIfEmpty().Max();
                     return Results.Json(new JsonArray(trips.Where(t => t.Start.Date == lastDay).OrderBy(t => t.Start)
@@ -39,9 +37,7 @@ namespace FleetServer
                 var asset = fleet.List("assets").OfType<JsonObject>().FirstOrDefault(a => Plain(a["assetCode"]) == wanted || Plain(a["registrationNumber"]) == wanted);
                 if (asset == null)
                     return Results.NotFound();
-                var entity = (JsonObject)asset.DeepClone();
-                entity.Remove("position");
-                return Results.Json(entity);
+                return Results.Json(Fleet.WithoutPosition(asset));
             });
         }
     }

@@ -2,6 +2,7 @@
 // its data held in memory and seeded from seed.json beside it.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -89,12 +90,7 @@ namespace FleetServer
             foreach (var kind in new[] { "assets", "drivers" })
             {
                 // The user's organisation's (organisation 1 where the seed names none).
-                signedIn.MapGet(kind, (HttpContext c) => Results.Json(new JsonArray(List(kind).Where(f => ((long?)f["organisationId"] ?? 1) == (long)Me(c)["organisationId"]).Select(f =>
-                {
-                    var entity = (JsonObject)f.DeepClone();
-                    entity.Remove("position");
-                    return (JsonNode)entity;
-                }).ToArray())));
+                signedIn.MapGet(kind, (HttpContext c) => Results.Json(new JsonArray(List(kind).Where(f => ((long?)f["organisationId"] ?? 1) == (long)Me(c)["organisationId"]).Select(f => (JsonNode)Fleet.WithoutPosition(f)).ToArray())));
                 signedIn.MapGet(kind + "/{id:long}/position", (long id) =>
                 {
                     var position = List(kind).FirstOrDefault(f => (long)f["id"] == id)?["position"]?.DeepClone();
@@ -148,6 +144,18 @@ namespace FleetServer
             public JsonObject Find(string list, long id) => List(list).OfType<JsonObject>().FirstOrDefault(o => (long)o["id"] == id);
 
             public long NextId(string list) => List(list).OfType<JsonObject>().Select(o => (long)o["id"]).DefaultIfEmpty(0).Max() + 1;
+
+            /// <summary>The trips (not their legs) of an asset or driver ("assets" or "drivers").</summary>
+            public IEnumerable<JsonObject> TripsOf(string kind, long id) => List("trips").OfType<JsonObject>()
+                .Where(t => t["parentTripId"] == null && (long?)t[kind == "drivers" ? "driverId" : "assetId"] == id);
+
+            /// <summary>An asset or driver as the lists answer it: without its position, which has an endpoint of its own.</summary>
+            public static JsonObject WithoutPosition(JsonNode favourite)
+            {
+                var entity = (JsonObject)favourite.DeepClone();
+                entity.Remove("position");
+                return entity;
+            }
 
             /// <summary>The signed-in user of the call.</summary>
             public static JsonObject Me(HttpContext c) => (JsonObject)c.Items["user"];

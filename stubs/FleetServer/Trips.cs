@@ -44,7 +44,7 @@ namespace FleetServer
                         return Results.NotFound();
                     if (skip < 0 || take < 0)
                         return Results.BadRequest();
-                    return Results.Json(new JsonArray(Trips().Where(t => t["parentTripId"] == null && (long?)t[driver ? "driverId" : "assetId"] == id)
+                    return Results.Json(new JsonArray(fleet.TripsOf(kind, id)
                         .OrderByDescending(t => (DateTimeOffset)t["startTime"]).Skip(skip ?? 0).Take(take ?? int.MaxValue).Select(t => TripDto(t, driver)).ToArray()));
                 });
             }
