@@ -59,6 +59,8 @@ namespace TalsaTix.Fleet.Tests.Notifications
             Assert.Contains("\"Depot watch\" hint=", editor);
             Assert.Contains("#readonlyTextView \"2 selected\"", editor);
             Assert.Contains("#readonlyTextView \"2 locations\"", editor);
+            Assert.Contains("#count_display \"2 selected\"", Run("tap notificationLocationEntrySelection", "screen"));
+            Run("back");
             Assert.Contains(Res.SubscriptionWriteRefused, Run("type ruleName Late", "tap appbarButtonRight1"));
             Assert.Contains(Res.DiscardChanges, Run("back", "screen"));
         }

@@ -100,6 +100,7 @@ namespace TalsaTix.Fleet.Core.ViewModels
         public void Prepare(bool pickOne) => PickOne = pickOne;
         public IEnumerable<TItem> Selected => Items.Where(i => i.IsSelected && !i.AllOption);
         public string SelectedCount => string.Format(Resources.SelectedCount, Selected.Count());
+        protected override void OnFiltered() => RaisePropertyChanged(nameof(SelectedCount));
 
         protected override async Task OnSelectedAsync(TItem item)
         {
