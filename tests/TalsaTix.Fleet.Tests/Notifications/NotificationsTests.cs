@@ -1,4 +1,6 @@
 // Jobs 19 to 21: the notifications list and detail, push messages with both badges, the notification rules list and editor.
+using System;
+using System.IO;
 using System.Text.RegularExpressions;
 using FleetServer;
 using MvvmCross;
@@ -45,6 +47,32 @@ namespace TalsaTix.Fleet.Tests.Notifications
             Assert.Contains("#notificationCount \"3\"", screen);
             Assert.Contains("#listView items=4", screen);
             Assert.Contains("#address \"Mall, London\"", screen);
+        }
+
+        [Fact]
+        public void PushesAfterTheListWasLeftForADetailReachOnlyTheListShownAgain()
+        {
+            SignIn();
+            Run("item navigationTabs 1", "item listView 1", "back");
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                Run("push alert=Car 3: Ignition off badge=2 args={\"eventName\":\"Ignition off\",\"primaryName\":\"Car 3\"}",
+                    "item navigationTabs 0",
+                    "push alert=Van 1: Harsh braking badge=3 args={\"eventName\":\"Harsh braking\",\"primaryName\":\"Van 1\"}",
+                    "notification 0");
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+
+            var screen = Run("screen");
+            Assert.Contains("#listView items=5", screen);
+            Assert.Contains("#notificationCount \"3\"", screen);
+            Assert.DoesNotContain("failed", errors.ToString());
         }
 
         [Fact]

@@ -24,9 +24,8 @@ namespace MvvmCross.Droid.Support.V4
     // What MvxFragment and MvxDialogFragment share (they derive from different Android bases).
     public static class MvxFragmentLifecycle
     {
-        // A list of a fragment that is detached for now (another screen over it) may still refresh its rows: they inflate in the application's context.
         public static IMvxAndroidBindingContext NewBindingContext(AndroidX.Fragment.App.Fragment fragment)
-            => new MvxAndroidBindingContext(null, new MvxFuncLayoutInflaterHolder(() => LayoutInflater.From(fragment.Activity ?? Android.App.Application.Context)));
+            => new MvxAndroidBindingContext(null, new MvxFuncLayoutInflaterHolder(() => LayoutInflater.From(fragment.Activity)));
 
         public static void Created(IMvxView view, Type viewModelType)
         {
@@ -87,10 +86,19 @@ namespace MvvmCross.Droid.Support.V4
         public override void OnPause() { ViewModel?.ViewDisappearing(); base.OnPause(); }
         public override void OnStop() { ViewModel?.ViewDisappeared(); base.OnStop(); }
 
+        // A fragment's bindings end with its view; shown again, it binds afresh in OnCreateView.
+        public override void OnDestroyView() { base.OnDestroyView(); BindingContext?.ClearAllBindings(); }
+
         public override void OnDestroy()
         {
             base.OnDestroy();
             ViewModel?.ViewDestroy(IsRemoving || (Activity?.IsFinishing ?? true));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) BindingContext?.ClearAllBindings();
+            base.Dispose(disposing);
         }
     }
 
@@ -132,10 +140,19 @@ namespace MvvmCross.Droid.Support.V4
         public override void OnPause() { ViewModel?.ViewDisappearing(); base.OnPause(); }
         public override void OnStop() { ViewModel?.ViewDisappeared(); base.OnStop(); }
 
+        // A fragment's bindings end with its view; shown again, it binds afresh in OnCreateView.
+        public override void OnDestroyView() { base.OnDestroyView(); BindingContext?.ClearAllBindings(); }
+
         public override void OnDestroy()
         {
             base.OnDestroy();
             ViewModel?.ViewDestroy(IsRemoving || (Activity?.IsFinishing ?? true));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) BindingContext?.ClearAllBindings();
+            base.Dispose(disposing);
         }
     }
 }
