@@ -93,11 +93,20 @@ namespace AndroidHost
         /// <summary>A picture drawable from the SVG parser: its asset and the colours it draws with.</summary>
         private static string PictureLine(Android.Graphics.Picture picture) =>
             " picture=" + (picture.Source ?? "?") + " colours=" + string.Join(",", picture.Calls.SelectMany(c => System.Text.RegularExpressions.Regex.Matches(c, "#[0-9A-F]{8}").Select(m => m.Value)).Distinct());
-        /// <summary>A chart's series: each one's legend title, if it has one in the legend, and its points as category=value.</summary>
+        /// <summary>A chart's series: each one's legend title, if it has one in the legend, and its points as category=value; then the labels its renderers drew.</summary>
         private static string ChartLine(Com.Telerik.Widget.Chart.Visualization.Common.RadChartViewBase chart) =>
             " series=" + chart.Series.Size() + string.Concat(chart.Series.OfType<Com.Telerik.Widget.Chart.Visualization.CartesianChart.Series.Categorical.BarSeries>().Select(s =>
                 " [" + (s.IsVisibleInLegend && s.LegendTitle != null ? "\"" + Escape(s.LegendTitle) + "\" " : "")
-                + string.Join(", ", s.DataPoints.Select(p => p.Category + "=" + p.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))) + "]"));
+                + string.Join(", ", s.DataPoints.Select(p => p.Category + "=" + p.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture))) + "]"))
+            + (chart is Com.Telerik.Widget.Chart.Visualization.CartesianChart.RadCartesianChartView cartesian ? DrawnLabels(cartesian) : "");
+
+        /// <summary>Draws the chart and gives the texts its label renderers drew: the series' labels, then the category axis's.</summary>
+        private static string DrawnLabels(Com.Telerik.Widget.Chart.Visualization.CartesianChart.RadCartesianChartView chart)
+        {
+            chart.Draw(new Android.Graphics.Canvas());
+            static string Texts(string name, IReadOnlyList<string> texts) => texts.Count == 0 ? "" : " " + name + "=" + string.Join(", ", texts.Select(t => "\"" + Escape(t) + "\""));
+            return Texts("labels", chart.DrawnLabels) + Texts("axis", chart.DrawnAxisLabels);
+        }
 
         private static string Escape(string s) => (s ?? "").Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "").Replace("\"", "\\\"");
 

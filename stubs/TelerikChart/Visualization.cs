@@ -1,4 +1,4 @@
-// Stands in for the Telerik chart views for Xamarin.Android: the cartesian chart holding axes, series (data points made from their data), behaviours and renderers; nothing is drawn.
+// Stands in for the Telerik chart views for Xamarin.Android: the cartesian chart holding axes, series (data points made from their data), behaviours and renderers; a draw lays out plain slots and runs the label renderers on the canvas, nothing else is drawn.
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -132,6 +132,63 @@ namespace Com.Telerik.Widget.Chart.Visualization.CartesianChart
 
         public Common.CartesianAxis VerticalAxis { get; set; }
         public Common.CartesianAxis HorizontalAxis { get; set; }
+
+        /// <summary>The texts the series' label renderers and the category axis's label renderer drew at the last draw (for hosts and tests).</summary>
+        public IReadOnlyList<string> DrawnLabels { get; private set; } = new List<string>();
+        public IReadOnlyList<string> DrawnAxisLabels { get; private set; } = new List<string>();
+
+        /// <summary>
+        /// Lays out plain proportional slots (a column per category on the horizontal axis, its labels under the plot, bars from
+        /// zero or stacked on the series before them), then has the label renderers measure and draw: the series' labels, then the axis's.
+        /// </summary>
+        protected override void OnDraw(Canvas canvas)
+        {
+            var bars = Series.OfType<BarSeries>().ToList();
+            var axis = HorizontalAxis;
+            var labels = bars.SelectMany(s => s.DataPoints).Where(p => p.Category != null).GroupBy(p => p.Category.ToString())
+                .Select((g, i) => new AxisLabelModel(g.First().Category) { IndexInParent = i }).ToList();
+            var column = labels.ToDictionary(l => l.Content.ToString(), l => l.IndexInParent);
+            var showAxis = axis != null && axis.ShowLabels && axis.LabelRenderer != null;
+            var sizes = labels.Select(l => showAxis ? axis.LabelRenderer.MeasureLabel(l, l.Content) : new RadSize(0, 0)).ToList();
+
+            double width = Width > 0 ? Width : Resources.DisplayMetrics.WidthPixels, height = Height > 0 ? Height : width / 2;
+            var band = sizes.Select(z => z.Height).DefaultIfEmpty(0).Max() + (axis?.LabelMargin ?? 0);
+            var plot = height - band;
+            var columnWidth = labels.Count == 0 ? 0 : width / labels.Count;
+            var stacked = new double[labels.Count];
+            var bases = new List<(BarSeries Series, CategoricalDataPoint Point, int Column, double From)>();
+            foreach (var series in bars)
+                foreach (var point in series.DataPoints.Where(p => p.Category != null))
+                {
+                    var i = column[point.Category.ToString()];
+                    var stack = series.CombineMode == ChartSeriesCombineMode.Stack;
+                    bases.Add((series, point, i, stack ? stacked[i] : 0));
+                    if (stack) stacked[i] += point.Value;
+                }
+            var highest = bases.Select(b => b.From + b.Point.Value).DefaultIfEmpty(0).Max();
+            var scale = highest > 0 ? plot / highest : 0;
+            foreach (var (series, point, i, from) in bases)
+            {
+                var barWidth = series.MaxBarWidth > 0 ? System.Math.Min(series.MaxBarWidth, columnWidth * 0.6) : columnWidth * 0.6;
+                point.LayoutSlot = new RadRect(i * columnWidth + (columnWidth - barWidth) / 2, plot - (from + point.Value) * scale, barWidth, point.Value * scale);
+            }
+            foreach (var label in labels)
+                label.LayoutSlot = new RadRect(label.IndexInParent * columnWidth, plot + (axis?.LabelMargin ?? 0), columnWidth, sizes[label.IndexInParent].Height);
+
+            var start = canvas.Calls.Count;
+            foreach (var series in bars.Where(b => b.ShowLabels && b.LabelRenderer != null))
+                foreach (var point in series.DataPoints)
+                    series.LabelRenderer.RenderLabel(canvas, point);
+            var middle = canvas.Calls.Count;
+            if (showAxis)
+                foreach (var label in labels)
+                    axis.LabelRenderer.RenderLabel(canvas, label);
+            DrawnLabels = Texts(canvas, start, middle);
+            DrawnAxisLabels = Texts(canvas, middle, canvas.Calls.Count);
+        }
+
+        static List<string> Texts(Canvas canvas, int from, int to) =>
+            canvas.Calls.Skip(from).Take(to - from).Where(c => c.StartsWith("DrawText ")).Select(c => c.Substring(9, c.LastIndexOf(' ') - 9)).ToList();
     }
 }
 

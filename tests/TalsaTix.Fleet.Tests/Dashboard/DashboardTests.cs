@@ -54,7 +54,7 @@ namespace TalsaTix.Fleet.Tests.Dashboard
         }
 
         [Fact]
-        public void DrivingEventsByTypeOpenDetailsPerAssetWhoseToggleReversesTheOrder()
+        public void DrivingEventsByTypeOpenLabelledDetailsPerAssetWhoseToggleReversesTheOrder()
         {
             var screen = Dashboard();
             Assert.Contains("series=1 [Overspeeding=2, Harsh braking=2, Harsh acceleration=2]", screen);
@@ -62,7 +62,9 @@ namespace TalsaTix.Fleet.Tests.Dashboard
             var details = TapBar(screen, "DrivingEventsGraph", 0);
             Shows(details, "#toolbarTitle \"Overspeeding\"",
                 "legend=\"Overspeeding\", \"" + Res.OtherEvents + "\"",
-                "[\"Overspeeding\" Van 1=2, Truck 7=0, Car 3=0] [\"" + Res.OtherEvents + "\" Van 1=1, Truck 7=2, Car 3=1]");
+                "[\"Overspeeding\" Van 1=2, Truck 7=0, Car 3=0] [\"" + Res.OtherEvents + "\" Van 1=1, Truck 7=2, Car 3=1]",
+                // Bars of 0 get no label, the label series above the stacks shows each column's sum, long names are cut.
+                "labels=\"2\", \"1\", \"2\", \"1\", \"3\", \"2\", \"1\" axis=\"Van 1\", \"Truck...\", \"Car 3\"");
 
             var least = Run("tap " + IdOf(details, Res.Most), "screen");
             Shows(least, "\"" + Res.Least + "\"", "[\"Overspeeding\" Car 3=0, Truck 7=0, Van 1=2]");
