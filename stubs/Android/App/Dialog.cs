@@ -56,8 +56,12 @@ namespace Android.App
             lock (Showing) Showing.Remove(this);
             OnStop();
             ViewGroup.DetachFromWindow(Window.DecorView);
-            _dismissListener?.OnDismiss(this);
-            DismissEvent?.Invoke(this, EventArgs.Empty);
+            // As on a device, the dismiss listeners hear of it through the main queue.
+            new Handler().Post(() =>
+            {
+                _dismissListener?.OnDismiss(this);
+                DismissEvent?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public virtual void Cancel()

@@ -182,14 +182,28 @@ namespace Android.Content
 
         public string GetType(Net.Uri uri) => null;
 
+        /// <summary>Adds the row to the collection at <paramref name="url"/>; the row is also found under the uri returned.</summary>
         public Net.Uri Insert(Net.Uri url, ContentValues values)
         {
+            var item = Net.Uri.WithAppendedPath(url, Guid.NewGuid().ToString("N"));
             lock (Rows)
             {
                 if (!Rows.TryGetValue(url, out var rows)) Rows[url] = rows = new List<ContentValues>();
                 rows.Add(values);
+                Rows[item] = new List<ContentValues> { values };
             }
-            return Net.Uri.WithAppendedPath(url, Guid.NewGuid().ToString("N"));
+            return item;
+        }
+
+        /// <summary>Removes the row inserted at <paramref name="uri"/> from its collection.</summary>
+        public int Delete(Net.Uri uri, string where, string[] selectionArgs)
+        {
+            lock (Rows)
+            {
+                if (!Rows.Remove(uri, out var removed)) return 0;
+                foreach (var rows in Rows.Values) rows.RemoveAll(removed.Contains);
+                return removed.Count;
+            }
         }
 
         /// <summary>Sets the values on the rows matching <paramref name="where"/> ("column=? AND ..." with its arguments).</summary>

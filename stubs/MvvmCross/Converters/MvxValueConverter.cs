@@ -68,7 +68,7 @@ namespace MvvmCross.Converters
 
         public void AddOrOverwrite(string name, IMvxValueConverter converter) => _converters[name] = converter;
 
-        // Registers each converter under its class name without the "ValueConverter" or "Converter" ending, and under the full name.
+        // Registers each converter under its class name without an "Mvx" start and the "ValueConverter" or "Converter" ending, and under the full name.
         public void AddOrOverwriteFrom(Type converterType)
         {
             var converter = (IMvxValueConverter)Activator.CreateInstance(converterType);
@@ -78,7 +78,7 @@ namespace MvvmCross.Converters
 
         public static string NameOf(Type converterType)
         {
-            var name = converterType.Name;
+            var name = converterType.Name.StartsWith("Mvx", StringComparison.Ordinal) ? converterType.Name.Substring(3) : converterType.Name;
             foreach (var end in new[] { "ValueConverter", "Converter" })
                 if (name.EndsWith(end, StringComparison.Ordinal) && name.Length > end.Length)
                     return name.Substring(0, name.Length - end.Length);
