@@ -70,7 +70,13 @@ namespace TalsaTix.Fleet.Core.ViewModels
 
         public override Task Initialize() => LoadAsync(false);
 
-        public Task<bool> LoadAsync(bool refresh) => RunAsync(async () => SetItems(await FetchAsync(refresh)), refresh);
+        /// <summary>Fetches and filters the items; once loading is over the filtered state is announced again, so an empty list shows as such.</summary>
+        public async Task<bool> LoadAsync(bool refresh)
+        {
+            var loaded = await RunAsync(async () => SetItems(await FetchAsync(refresh)), refresh);
+            OnFiltered();
+            return loaded;
+        }
 
         protected void SetItems(IEnumerable<TItem> items)
         {
