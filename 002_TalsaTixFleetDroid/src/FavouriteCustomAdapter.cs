@@ -173,6 +173,8 @@ namespace TalsaTix.Fleet.Droid
             }
 
             UpdateGroupedList();
+            // The list shows the new grouped rows and counts.
+            base.NotifyDataSetChanged();
         }
 
         public override void NotifyDataSetChanged()
@@ -225,15 +227,15 @@ namespace TalsaTix.Fleet.Droid
 
         /// <summary>
         /// ElementAt walks the sequence; position must be below Count of the grouped list, not the
-        /// count of ItemsSource.
+        /// count of ItemsSource. Until a favourites source is grouped the list is empty.
         /// </summary>
         public override object GetRawItem(int position)
         {
-            return _sortedSource.ElementAt(position);
+            return _sortedSource?.ElementAt(position);
         }
 
 
-        public override int Count => _sortedSource.Count();
+        public override int Count => _sortedSource?.Count() ?? 0;
 
     }
 }

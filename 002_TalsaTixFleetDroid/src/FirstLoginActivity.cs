@@ -29,14 +29,8 @@ namespace TalsaTix.Fleet.Droid
 
 
             _progressBar = FindViewById<ProgressBar>(Resource.Id.progressBar);
-        }
 
-        protected override void OnResume()
-        {
-            base.OnResume();
-
-            // Bound in OnResume, so the progress bar follows the view model every time the screen
-            // comes back.
+            // Bound once, so the progress bar follows the view model for the activity's life.
             this.CreateBinding(this).For("ProgressBarValue").To<FirstLoginViewModel>(model => model.ProgressBarValue).Apply();
         }
 

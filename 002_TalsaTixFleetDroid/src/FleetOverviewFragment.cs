@@ -41,7 +41,7 @@ namespace TalsaTix.Fleet.Droid
         MvxListView _listview;
         float _scrollDistance = 0;
         bool _isScrollingDown = false;
-        bool _searchBarIsVisible = false;
+        bool _searchBarIsVisible = true;
         bool _isFetchingPositions = false;
         Button _assetsTab;
         Button _driversTab;
@@ -94,13 +94,12 @@ namespace TalsaTix.Fleet.Droid
             _view = base.OnCreateView(inflater, container, savedInstanceState);
 
             FindViewElements();
-            BindViewElements();
 
-            // The adapter is created after the bindings are applied, so any binding that fires
-            // during Apply and reaches _adapter (RefreshDataSet, FetchPositions) runs before it
-            // exists.
+            // The adapter is created before the bindings are applied, so any binding that fires
+            // during Apply and reaches _adapter (RefreshDataSet, FetchPositions) finds it.
             _adapter = new FavouriteCustomAdapter(Activity, (IMvxAndroidBindingContext)BindingContext,this);
             _listview.Adapter = _adapter;
+            BindViewElements();
 
             _listview.ScrollStateChanged += HandleScrollStateChanged;
             _listview.Scroll += HandleScroll;

@@ -205,7 +205,10 @@ namespace TalsaTix.Fleet.Droid
 					double x3 = center - (DpToPx(movementIndicatorSize) / 2) + Math.Cos(angle * Math.PI / 180) * radius;
 					double y3 = center - (DpToPx(movementIndicatorSize) / 2) + Math.Sin(angle * Math.PI / 180) * radius;
 
-					canvas.DrawBitmap(Rotate(model.HeadingDegrees, scaledBitmapWho), (float)x3, (float)y3, paint);
+					var rotatedBitmapWho = Rotate(model.HeadingDegrees, scaledBitmapWho);
+					canvas.DrawBitmap(rotatedBitmapWho, (float)x3, (float)y3, paint);
+
+					rotatedBitmapWho.Dispose();
 
 					scaledBitmapWho.Dispose();
 					scaledBitmapWho = null;

@@ -279,16 +279,18 @@ namespace TalsaTix.Fleet.Droid
                 }
                 else
                 {
-                    // Any refusal resets the toggle. This raises CheckedChange with false, which
-                    // toggles the map's position display through the else branch.
+                    // Any refusal resets the toggle. This raises CheckedChange with false, and the
+                    // else branch leaves the map's position display off.
                     Activity.RunOnUiThread(() => _myPositionToggleButton.Checked = false);
                 }
             }
             else
             {
-                // Switching the toggle off flips the map state without a permission check. This
-                // branch also runs when the toggle is reset after a refusal.
-                _mapController.ToggleShowMyPosition();
+                // Switching the toggle off turns the map's position display off without a
+                // permission check. This branch also runs when the toggle is reset after a
+                // refusal, while the display is still off.
+                if (_mapController.GetMyLocationEnabled())
+                    _mapController.ToggleShowMyPosition();
             }
         }
 

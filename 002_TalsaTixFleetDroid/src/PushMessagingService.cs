@@ -124,7 +124,7 @@ namespace TalsaTix.Fleet.Droid
         }
 
         // "Title: body" splits at the first colon; for "Truck 7: arrived", the title is "Truck 7"
-        // and the body "arrived", skipping the colon and the one space after it.
+        // and the body "arrived", skipping the colon and the spaces after it.
         void PresentNotificationInPanel(string fullmessage, string noti, Int32 number)
         {
 
@@ -137,9 +137,8 @@ namespace TalsaTix.Fleet.Droid
             if (colonIndex > 0)
             {
                 title = fullmessage.Substring(0, colonIndex);
-                // Throws when the colon is the last character, because the start index passes the
-                // end of the string.
-                messageContent = fullmessage.Substring(colonIndex + 2, fullmessage.Length - colonIndex - 2);
+                // A colon at the end leaves an empty body.
+                messageContent = fullmessage.Substring(colonIndex + 1).TrimStart();
             }
             else
             {

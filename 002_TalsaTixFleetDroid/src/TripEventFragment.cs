@@ -75,8 +75,8 @@ namespace TalsaTix.Fleet.Droid
 
             mapSelectedShareBtn.Click += (a, b) => ShareClick();
 
-            // The set is built and applied once per fragment instance; later calls to OnCreateView
-            // reuse it instead of binding again.
+            // The set is built and applied once per view; OnDestroyView drops it, so a view
+            // created again, e.g. on returning from the back stack, is bound again.
             if (this._bindingSet == null)
             {
                 _bindingSet = this.CreateBindingSet<TripEventFragment, TripEventViewModel>();
@@ -101,6 +101,12 @@ namespace TalsaTix.Fleet.Droid
                 _bindingSet.Apply();
             }
             return _view;
+        }
+
+        public override void OnDestroyView()
+        {
+            base.OnDestroyView();
+            _bindingSet = null;
         }
 
         /// <summary>

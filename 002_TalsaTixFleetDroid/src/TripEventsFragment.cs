@@ -46,7 +46,8 @@ namespace TalsaTix.Fleet.Droid
             View view = base.OnCreateView(inflater, container, savedInstanceState);
             _searchText = view.FindViewById<EditText>(Resource.Id.fs_event_filterhidden_searchbar);
             _listView = view.FindViewById<MvxListView>(Resource.Id.list_item_event);
-
+            _listView.ScrollStateChanged += HandleScrollStateChanged;
+            _listView.Scroll += HandleScroll;
 
             return view;
         }

@@ -45,9 +45,9 @@ namespace TalsaTix.Fleet.Droid.Bindings
 
         private void OnFocusChanged(object sender, View.FocusChangeEventArgs e)
         {
-            // The focus state is passed as the command parameter. SetValueImpl must have stored a
-            // command before the first focus change.
-            _command.Execute(e.HasFocus);
+            // The focus state is passed as the command parameter. A focus change before
+            // SetValueImpl has stored a command, or with a null one bound, runs nothing.
+            _command?.Execute(e.HasFocus);
         }
 
         protected override void SetValueImpl(TalsaTixInputField target, ICommand value)

@@ -401,13 +401,24 @@ namespace TalsaTix.Fleet.Droid.Controls
                     // The asterisk shows only when the field is both required and enabled.
                     // FieldIsRequired on its own ignores the enabled state.
                     RequiredFieldAsterisk.Visibility = FieldIsRequired && value ? ViewStates.Visible : ViewStates.Invisible;
-                    // Only Date fields attach or detach their click handlers here. Time and
-                    // TimeOnly fields keep their picker handlers whether or not they are enabled.
+                    // Date, Time and TimeOnly fields attach their picker's click handlers while
+                    // enabled and detach them while disabled.
                     if (Type == InputType.Date)
                     {
                         if (value)
                         {
                             SetUpDatePicker();
+                        }
+                        else
+                        {
+                            DisableDatePicker();
+                        }
+                    }
+                    else if (Type == InputType.Time || Type == InputType.TimeOnly)
+                    {
+                        if (value)
+                        {
+                            SetUpTimePicker();
                         }
                         else
                         {
@@ -433,14 +444,13 @@ namespace TalsaTix.Fleet.Droid.Controls
                 _readOnly = value;
                 if (_readOnly)
                 {
-                    // ShowNext and ShowPrevious move relative to the current child rather than
-                    // picking one. Setting the same ReadOnly value twice still moves the switcher
-                    // again.
-                    _viewSwitcher.ShowNext();
+                    // The second child is the read-only view and the first the editable one, so
+                    // setting the same ReadOnly value twice keeps the same child.
+                    _viewSwitcher.DisplayedChild = 1;
                 }
                 else
                 {
-                    _viewSwitcher.ShowPrevious();
+                    _viewSwitcher.DisplayedChild = 0;
                 }
             }
         }
@@ -644,8 +654,8 @@ namespace TalsaTix.Fleet.Droid.Controls
                 }
 
                 // Zero on either bound means "no limit", so a single bound such as MinValue 5
-                // becomes the range 5 up to int.MaxValue. The range filter is added after
-                // SetFilters has already run.
+                // becomes the range 5 up to int.MaxValue. The range filter is applied with the
+                // others.
                 if (MinValue != 0 || MaxValue != 0)
                 {
                     if (MinValue == 0)
@@ -659,6 +669,7 @@ namespace TalsaTix.Fleet.Droid.Controls
                         MaxValue = int.MaxValue;
                     }
                     filters.Add(new CustomRangeInputFilter(MinValue, MaxValue));
+                    _editTextView.SetFilters(filters.ToArray());
                 }
             }
         }
@@ -666,12 +677,13 @@ namespace TalsaTix.Fleet.Droid.Controls
         private void DisableDatePicker()
         {
             _editTextView.Focusable = true;
-            // Only ShowDatePicker is detached here, but the flag is cleared for time pickers too,
-            // so a time handler can stay attached after this returns.
+            // The flag is shared by the date and time pickers, so both handlers are detached.
             if (_datePickerIsRegistered)
             {
                 this.Click -= ShowDatePicker;
                 ActionIcon.Click -= ShowDatePicker;
+                this.Click -= ShowTimePicker;
+                ActionIcon.Click -= ShowTimePicker;
                 _datePickerIsRegistered = false;
             }
         }
@@ -713,15 +725,16 @@ namespace TalsaTix.Fleet.Droid.Controls
             }
             else
             {
-                // When there is no error text, the underline is reset to the default colour only
-                // for read-only or focus-command fields. Otherwise it keeps its current colour.
+                // When there is no error text, the underline is reset to the default colour for
+                // read-only or focus-command fields, and for any field still showing the error
+                // colour. Otherwise it keeps its current colour.
                 if (_hasUnderline && EditTextView.HasFocus && _enabled)
                 {
                     UnderlineColor = _focusedUnderlineColor;
                 }
                 else if (_hasUnderline)
                 {
-                    if (_readOnly || HasFocusCommand)
+                    if (_readOnly || HasFocusCommand || UnderlineColor == _errorUnderlineColor)
                     {
                         UnderlineColor = _defaultUnderlineColor;
                     }

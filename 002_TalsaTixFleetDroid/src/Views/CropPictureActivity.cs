@@ -138,9 +138,8 @@ namespace TalsaTix.Fleet.Droid.Views
 
             try
             {
-                // OpenOrCreate does not truncate, so a smaller new JPEG can leave trailing bytes
-                // from an older, larger file.
-                using (var outStream = new FileStream(imageFile, FileMode.OpenOrCreate))
+                // Create truncates, so no bytes of an older, larger file are left behind.
+                using (var outStream = new FileStream(imageFile, FileMode.Create))
                 {
                     // Quality 70 on a scale of 0 to 100 trades size for detail.
                     await bitmap.CompressAsync(Bitmap.CompressFormat.Jpeg, 70, outStream);
@@ -149,9 +148,10 @@ namespace TalsaTix.Fleet.Droid.Views
             catch (Exception ex)
             {
                 ErrorHandler.HandleError("Unable to save image", ex, nameof(CropPictureActivity), nameof(TempStoreFileImage), false);
+                // No path when saving failed, so the caller reads no image.
+                return null;
             }
 
-            // The path is returned even when saving failed, so the file may be missing or stale.
             return imageFile;
         }
 

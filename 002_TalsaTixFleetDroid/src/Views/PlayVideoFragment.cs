@@ -44,14 +44,14 @@ namespace TalsaTix.Fleet.Droid.Views
 			Activity.RequestedOrientation = Android.Content.PM.ScreenOrientation.SensorPortrait;
 			view.SystemUiVisibility = Android.Views.StatusBarVisibility.Hidden;
 			_videoView = view.FindViewById<VideoView>(Resource.Id.videoView1);
-			// Only the first view creation builds the controller, so a recreated view reuses the
+			// Only the first view creation builds the controller; a recreated view is given the
 			// existing instance.
 			if (_mediaControls == null)
 			{
 				// creating an object of media controller class
 				_mediaControls = new MediaController(Context);
-				_videoView.SetMediaController(_mediaControls);
 			}
+			_videoView.SetMediaController(_mediaControls);
 			var maximizeButton = view.FindViewById<ImageView>(Resource.Id.maximize_btn);
 			maximizeButton.Click += (a, b) =>
 			{

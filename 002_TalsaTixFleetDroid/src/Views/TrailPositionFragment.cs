@@ -79,17 +79,17 @@ namespace TalsaTix.Fleet.Droid.Views
 
             set.Bind(typeName)
                 .For(v => v.Text)
-                .To(vm => vm.DisplaySpeed);
+                .To(vm => vm.DisplayDirection);
             set.Bind(speed)
                 .For(v => v.Text)
-                .To(vm => vm.DisplayDirection);
+                .To(vm => vm.DisplaySpeed);
 
             set.Bind(direction)
                 .For(v => v.BindClick())
-                .To(vm => vm.ShareCommand);
+                .To(vm => vm.ToggleActiveTrailCommand);
             set.Bind(shareIcon)
                 .For(v => v.BindClick())
-                .To(vm => vm.ToggleActiveTrailCommand);
+                .To(vm => vm.ShareCommand);
 
 
             set.Apply();

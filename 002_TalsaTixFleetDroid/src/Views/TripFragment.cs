@@ -85,8 +85,8 @@ namespace TalsaTix.Fleet.Droid.Views
             set.Bind(title).For(v => v.Text).To(tripvm => tripvm.TripStartTime);
             set.Bind(driverName).For(v => v.Text).To(tripvm => tripvm.TripEndTime);
             set.Bind(driverKm).For(v => v.Text).To(tripvm => tripvm.DisplayDistance);
-            set.Bind(odometer).For(v => v.Text).To(tripvm => tripvm.DisplayMaxSpeed);
-            set.Bind(speed).For(v => v.Text).To(tripvm => tripvm.DisplayOdometer);
+            set.Bind(odometer).For(v => v.Text).To(tripvm => tripvm.DisplayOdometer);
+            set.Bind(speed).For(v => v.Text).To(tripvm => tripvm.DisplayMaxSpeed);
             set.Bind(duration).For(v => v.Text).To(tripvm => tripvm.Duration);
             set.Bind(startLocation).For(v => v.Text).To(tripvm => tripvm.StartAddress);
             set.Bind(endLocation).For(v => v.Text).To(tripvm => tripvm.EndAddress);

@@ -95,6 +95,7 @@ namespace TalsaTix.Fleet.Tests.Dashboard
 
             var details = TapBar(screen, "AverageTripDurationGraph", 6);
             Assert.Contains("series=1 [Alice Brown=70, Ben Carter=50]", details);
+            Assert.Contains("#toolbarTitle \"" + Day(0) + "\"", details);
         }
 
         [Fact]

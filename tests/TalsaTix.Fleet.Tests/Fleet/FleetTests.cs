@@ -115,6 +115,8 @@ namespace TalsaTix.Fleet.Tests.Fleet
 
             var trail = Run("tap LastSeenButton", "screen");
             Assert.Contains("polylines=1 [(51.5390,-0.1426) (51.5230,-0.1350) (51.5072,-0.1276) (51.5072,-0.1276) (51.5010,-0.1420) (51.5072,-0.1276)]", trail);
+            Assert.Contains("TextView #typename \"S\"\n        TextView #speed \"68 km/h\"", Run("item map 2", "screen"));
+            Assert.Contains("Intent android.intent.action.CHOOSER", Run("tap shareIcon"));
             Assert.DoesNotContain("#nameText", Run("tap map", "screen"));
 
             var tools = Run("tap appbarButtonRight1", "tap mapTypeToggle2", "tap RegistrationNumber", "tap Speed", "tap FleetNumber", "screen");
@@ -125,6 +127,23 @@ namespace TalsaTix.Fleet.Tests.Fleet
             var rule = Run("back", "item map 0", "tap watchButton", "screen");
             Assert.Contains("#page_title \"" + Res.NewNotificationRule + "\"", rule);
             Assert.Contains("EditText #TalsaTixTextView \"Van 1\"", rule);
+        }
+
+        [Fact]
+        public void RefusedLocationLeavesTheMapsPositionOff()
+        {
+            SignInLicensed();
+            var permissions = Plugin.Permissions.PermissionsImplementation.Current;
+            permissions.Statuses[Plugin.Permissions.Abstractions.Permission.LocationWhenInUse] = Plugin.Permissions.Abstractions.PermissionStatus.Denied;
+            try
+            {
+                Run("item listview 0", "tap ll_background_status", "tap appbarButtonRight1", "tap togglePosition", "tap button1", "tap button2", "back");
+                Assert.Contains("ToggleButton #togglePosition\n", Run("tap appbarButtonRight1", "screen"));
+            }
+            finally
+            {
+                permissions.Statuses.Clear();
+            }
         }
     }
 }

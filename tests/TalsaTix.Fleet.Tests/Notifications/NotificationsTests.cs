@@ -47,6 +47,19 @@ namespace TalsaTix.Fleet.Tests.Notifications
             Assert.Contains("#notificationCount \"3\"", screen);
             Assert.Contains("#listView items=4", screen);
             Assert.Contains("#address \"Mall, London\"", screen);
+
+            // The body starts after the colon, with or without a space.
+            Assert.Contains("Notification \"Van 1\" \"Harsh braking\"", Run("push alert=Van 1:Harsh braking badge=4 args={\"eventName\":\"Harsh braking\",\"primaryName\":\"Van 1\"}"));
+        }
+
+        [Fact]
+        public void NoNotificationOfTheChosenEventsShowsTheEmptyViewWithItsTitles()
+        {
+            SignIn();
+            Run("item navigationTabs 3", "tap 0", "item lstSelection 4", "item listView 0", "item listView 3", "back", "back");
+            var empty = Run("item navigationTabs 1", "screen");
+            Assert.Contains("#noEventsTitle \"" + Res.NoNotificationsTitle + "\"", empty);
+            Assert.Contains("TextView #trackAssetsTitle\n", empty);
         }
 
         [Fact]

@@ -53,7 +53,9 @@ namespace TalsaTix.Fleet.Tests.Trips
             OpenDriverTrips();
             var map = Run("tap trip_details", "screen");
             Assert.Contains("markers=3 (51.5072,-0.1276) (51.5072,-0.1276) (51.5045,-0.1265) polylines=1 [(51.5072,-0.1276) (51.5010,-0.1420) (51.5072,-0.1276)]", map);
-            Assert.Contains("TextView #fragment_route_item_driver_km \"6.1 km\"", Run("item map 0", "screen"));
+            var trip = Run("item map 0", "screen");
+            Assert.Contains("TextView #fragment_route_item_driver_km \"6.1 km\"", trip);
+            Assert.Contains("TextView #fragment_route_item_odometer \"48216.6 km\"\n          TextView #fragment_route_item_speed \"48 km/h\"", trip);
             var detail = Run("item map 2", "screen");
             Assert.Contains("TextView #DocEye_Text_View \"Harsh braking\"", detail);
             Assert.Contains("TextView #Vehicle_Driver_Rob_Button \"Whitehall, London\"", detail);

@@ -39,7 +39,7 @@ namespace TalsaTix.Fleet.Droid.Classes.Bindings
             // "Truck-Large.jpg" becomes "truck_large".
             if(value.IsDriver)
                 imageName = "avatar_big";
-            else if (value.AssetType != null && !string.IsNullOrWhiteSpace(value.AssetType.Name))
+            else if (value.AssetType != null && !string.IsNullOrWhiteSpace(value.AssetType.Image))
                 imageName = value.AssetType.Image.ToLower().Replace("-", "_").Replace(".jpg", "");
             
             // Placeholder paths are set and reloaded on the current top activity's UI thread.

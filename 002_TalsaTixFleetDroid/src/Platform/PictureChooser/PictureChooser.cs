@@ -168,6 +168,11 @@ namespace TalsaTix.Fleet.Droid.Platform.PictureChooser
             }
             else
             {
+                // A cancelled camera took no picture, so the row made for it is removed.
+                if (result.RequestCode == PickFromCameraResult && _cachedUriLocation != null)
+                {
+                    Mvx.Resolve<IMvxAndroidGlobals>().ApplicationContext.ContentResolver.Delete(_cachedUriLocation, null, null);
+                }
                 Cancel();
             }
         }

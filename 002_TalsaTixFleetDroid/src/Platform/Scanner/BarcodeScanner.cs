@@ -86,9 +86,12 @@ namespace TalsaTix.Fleet.Droid.Platform.Scanner
 
         public void CancelScan()
         {
-            if (!_tcs.Task.IsCompleted)
+            // Stops the camera too; a result arriving at the same moment may complete the task
+            // first.
+            _scanner?.Cancel();
+            if (_tcs != null && !_tcs.Task.IsCompleted)
             {
-                _tcs.SetResult(string.Empty);
+                _tcs.TrySetResult(string.Empty);
             }
         }
 

@@ -61,6 +61,7 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
                 {
                     if (CurrentActivity == null)
                     {
+                        answer?.Invoke(false);
                         return;
                     }
                     new AlertDialog.Builder(CurrentActivity)
@@ -73,6 +74,7 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
                         })
                         .SetNegativeButton(cancelButton, (a, b) =>
                         {
+                            cancelClicked?.Invoke();
                             answer?.Invoke(false);
                         })
                         .SetCancelable(false)
@@ -122,6 +124,7 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
                         {
                             answer?.Invoke(ConfirmThreeButtonsResponse.Neutral);
                         })
+                        .SetCancelable(false)
                         .Show();
                 },
                 null);
@@ -145,6 +148,7 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
                 {
                     if (CurrentActivity == null)
                     {
+                        done?.Invoke();
                         return;
                     }
                     new AlertDialog.Builder(CurrentActivity)
@@ -228,6 +232,7 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
                         {
                             answer?.Invoke(false, input.Text);
                         })
+                        .SetCancelable(false)
                         .Show();
                 },
                 null);
@@ -305,6 +310,8 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
             var uri = Android.Net.Uri.Parse(url);
             var intent = new Intent(Intent.ActionView);
             intent.SetData(uri);
+            // Started from the application context, so the activity needs a task of its own.
+            intent.AddFlags(ActivityFlags.NewTask);
             Android.App.Application.Context.StartActivity(intent);
         }
 

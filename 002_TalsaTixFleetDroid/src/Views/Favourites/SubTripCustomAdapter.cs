@@ -58,10 +58,8 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
             var startAddressEndFav = view.FindViewById<LinearLayout>(Resource.Id.subtrip_endLocation);
             var viewChevron = view.FindViewById<LinearLayout>(Resource.Id.subtrip_viewChevron);
 
-            // This value is kept in a field and set only when parsing succeeds, so a row whose
-            // distance does not parse uses the result from the last row that did.
-            if (float.TryParse(model.Distance, out float dist))
-                _hasDistance = dist > 0;
+            // A row whose distance does not parse counts as having none, whatever the row before it had.
+            _hasDistance = float.TryParse(model.Distance, out float dist) && dist > 0;
 
             // Foot steps and a clickable start row need both addresses known and a distance above
             // zero.

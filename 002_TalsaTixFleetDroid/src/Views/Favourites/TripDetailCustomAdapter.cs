@@ -90,10 +90,8 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 var viewChevron = view.FindViewById<LinearLayout>(Resource.Id.trip_viewChevron);
                 var overSpeed = view.FindViewById<TextView>(Resource.Id.trip_stats_maxSpeed_over);
 
-                // This value is kept in a field and set only when parsing succeeds, so a row whose
-                // distance does not parse uses the result from the last row that did.
-                if (float.TryParse(model.Distance, out float dist))
-                    _hasDistance = dist > 0;
+                // A row whose distance does not parse counts as having none, whatever the row before it had.
+                _hasDistance = float.TryParse(model.Distance, out float dist) && dist > 0;
 
                 if (model != null && model.HasStartPosition && model.HasEndPosition && _hasDistance)
                 {

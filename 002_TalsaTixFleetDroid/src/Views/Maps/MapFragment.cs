@@ -821,6 +821,10 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                 ViewModel.IsSharing = true;
                 _map.GoogleMap.Snapshot(this);
             }
+            else
+            {
+                ViewModel.IsShowingNetworkActivity = false;
+            }
 
             this._isCheckingPermission = false;
         }
@@ -901,13 +905,12 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
 
                     smallerWidth = Math.Abs(modelPoints.X - displayModelPoints.X) < compareSpace;
                     smallerHeight = Math.Abs(modelPoints.Y - displayModelPoints.Y) < compareSpace;
-
-                    tcs.SetResult(true);
                 }
+
+                tcs.SetResult(true);
             });
 
-            // This awaits a result that is set only when GoogleMap is non-null. If the map is not
-            // created yet, the task never completes and the caller waits indefinitely.
+            // Before the map is created the pins are not compared, so they are not clustered.
             await tcs.Task;
 
             if (smallerWidth && smallerHeight)

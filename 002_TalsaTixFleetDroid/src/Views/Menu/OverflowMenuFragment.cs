@@ -46,8 +46,21 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
             _navigationFragment = navigationFragment;
         }
 
+        /// <summary>
+        /// Used by the framework to make the menu again when its activity is restored; with no view
+        /// model to show, that menu closes at once.
+        /// </summary>
+        public OverflowMenuFragment()
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
+            if (ViewModel == null)
+            {
+                DismissAllowingStateLoss();
+                return null;
+            }
             this.EnsureBindingContextIsSet();
             _view = this.BindingInflate(Resource.Layout.fragment_overflow_menu, null);
             _overflowMenu = _view.FindViewById<LinearLayout>(Resource.Id.uxll_mainLayout);
@@ -99,9 +112,8 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 // A width of -1 is MATCH_PARENT, so on phones the dialog fills the width. Tablets
                 // are capped at the side-fragment width and pinned to the top left.
                 int width = -1; 
-                // The height is shortened by the top inset of the visible frame so the menu stays
-                // below the status bar.
-                var height = displayRectangle.Height() - displayRectangle.Top;
+                // The visible frame already leaves out the status bar, so its height is the menu's.
+                var height = displayRectangle.Height();
                 if (this.IsTablet())
                 {
                     width = (int)Resources.GetDimension(Resource.Dimension.side_fragment_max_width);
@@ -419,11 +431,13 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
 
         /// <summary>
         /// Clearing the expanded flag on every dismissal, however it happens, keeps the navigation
-        /// fragment's state in step with the dialog.
+        /// fragment's state in step with the dialog. A menu made again on restore has no
+        /// navigation fragment to tell.
         /// </summary>
         public override void OnDismiss(IDialogInterface dialog)
         {
-            _navigationFragment.IsMenuExpanded = false;
+            if (_navigationFragment != null)
+                _navigationFragment.IsMenuExpanded = false;
             base.OnDismiss(dialog);
         }
     }

@@ -189,7 +189,9 @@ namespace TalsaTix.Fleet.Droid.Views.Navigation
             {
                 if (showPrevious)
                 {
+                    // Leaving the menu tab already closes the menu, through SetTabAsInactive.
                     SetMenuToPrevious();
+                    return;
                 }
 
                 _overflowMenu.DismissAllowingStateLoss();

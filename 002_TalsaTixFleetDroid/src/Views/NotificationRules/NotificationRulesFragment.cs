@@ -75,7 +75,7 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 
             // Responsible for when a notification rule is selected
             bindingSetOwner.Bind(ListView)
-                .For(x => x.Selected)
+                .For(x => x.SelectedItem)
                 .To(vm => vm.SelectedItem);
 
             // Responsible for when the user clicks on a notification rule

@@ -26,7 +26,7 @@ using MvvmCross.Plugin.Visibility;
 
 namespace TalsaTix.Fleet.Droid.Views.Notifications
 {
-    [MvxFragmentPresentation(FragmentHostViewType = typeof(NavigationFragment), FragmentContentId = 2131231625)]
+    [MvxFragmentPresentation(FragmentHostViewType = typeof(NavigationFragment), FragmentContentId = Resource.Id.tabContentFrame)]
     public class NotificationsFragment : BaseFragment<NotificationsViewModel>, IScrolling
     {
         private EditText _searchText;
@@ -231,6 +231,8 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
             _addRuleText = _view.FindViewById<TextView>(Resource.Id.addRuleText);
             _noNotificationsImage = _view.FindViewById<ImageView>(Resource.Id.no_notifications_image);
 
+            _noEventsTitle = _view.FindViewById<TextView>(Resource.Id.noEventsTitle);
+            _trackAssetsTitle = _view.FindViewById<TextView>(Resource.Id.trackAssetsTitle);
             _trackAssetsSubTitle = _view.FindViewById<TextView>(Resource.Id.trackAssetsSubTitle);
             _trackAssetsSubTitle.Text = LanguageResolver.TrackVehicleTitle;
             _trackAssetsSubSubTitle = _view.FindViewById<TextView>(Resource.Id.trackAssetsSubSubTitle);

@@ -61,13 +61,12 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
                 set.Bind(eventValue)
                 .To(vm => vm.EventValue);
 
-                // Runs after the text binding on the same view; visibility goes through the
-                // visibility converter, so whether the value shows depends on how HideEventValues
-                // converts.
+                // Runs after the text binding on the same view; the inverted converter hides the
+                // value when HideEventValues is true.
                 set.Bind(eventValue)
                  .For(c => c.BindVisible())
                  .To(vm => vm.HideEventValues)
-                 .WithConversion<MvxVisibilityValueConverter>();
+                 .WithConversion<MvxInvertedVisibilityValueConverter>();
 
                 set.Bind(address)
                   .To(vm => vm.Address)

@@ -15,11 +15,7 @@ using TalsaTix.Fleet.Core.ViewModels.Navigation;
 
 namespace TalsaTix.Fleet.Droid.Views.RegionalSettings
 {
-    /// <summary>
-    /// The integer is used as a raw resource id for the fragment's host view; it only stays correct
-    /// while the generated resource ids keep this value.
-    /// </summary>
-    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), 2131230963, true)]
+    [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.content_frame, true)]
     public class RegionalAndProfileSettingsFragment : BaseFragment<RegionalAndProfileSettingsViewModel>, IOnBackListener
     {
         TalsaTixInputField _countryContainer;
@@ -101,12 +97,8 @@ namespace TalsaTix.Fleet.Droid.Views.RegionalSettings
 
             _personalDetailsTab = _view.FindViewById<Button>(Resource.Id.personal_details_tab);
             _regionalSettingsTab = _view.FindViewById<Button>(Resource.Id.regional_settings_tab);
-            // These two panels are looked up by raw integer id rather than a Resource.Id constant,
-            // so they only resolve while the generated resource ids keep these values; a null here
-            // surfaces as a NullReferenceException the first time IsPersonalDetailsSelected is
-            // set.
-            _regionalSettingsContentView = _view.FindViewById<LinearLayout>(2131231481);
-            _personalDetailsContentView = _view.FindViewById<LinearLayout>(2131231453);
+            _regionalSettingsContentView = _view.FindViewById<LinearLayout>(Resource.Id.regional_settings_content);
+            _personalDetailsContentView = _view.FindViewById<LinearLayout>(Resource.Id.personal_details_content);
 
             _dateFormatLabel = _view.FindViewById<TextView>(Resource.Id.date_format_label);
             _dateFormatValue = _view.FindViewById<TextView>(Resource.Id.date_format_value);

@@ -207,9 +207,18 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
                     }
                     else if (!string.IsNullOrWhiteSpace(ViewModel.Asset.ImageUrl) && !ViewModel.Asset.IsDeletedAssetImage)
                     {
-                        var imageBitmap = GetImageBitmapFromUrl(ViewModel.Asset.ImageUrl);
-                        _editAssetImage.SetImageBitmap(imageBitmap);
-                        _createAssetImage.SetImageBitmap(imageBitmap);
+                        // Downloaded off the UI thread and shown once it arrives; a failed download
+                        // is reported and leaves the images as they are.
+                        var imageUrl = ViewModel.Asset.ImageUrl;
+                        System.Threading.Tasks.Task.Run(() =>
+                        {
+                            var imageBitmap = GetImageBitmapFromUrl(imageUrl);
+                            Activity?.RunOnUiThread(() =>
+                            {
+                                _editAssetImage.SetImageBitmap(imageBitmap);
+                                _createAssetImage.SetImageBitmap(imageBitmap);
+                            });
+                        }).FireAndForget();
                     }
                     else if (!string.IsNullOrEmpty(ViewModel.Asset.AssetTypeImage))
                     {

@@ -40,8 +40,8 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
         public string EventTimeDisplay => FormatUtil.Time(_dto.EventTime, "g");
         public string EventTimeIsoDTStr => _dto.EventTime.ToString("o");
         public string EventValue => _dto.EventValue;
-        /// <summary>Whether the event carries a value to show.</summary>
-        public bool HideEventValues => !string.IsNullOrEmpty(_dto.EventValue);
+        /// <summary>Whether the event carries no value to show.</summary>
+        public bool HideEventValues => string.IsNullOrEmpty(_dto.EventValue);
         public string Address => _dto.Address;
         public string PrimaryName => _dto.PrimaryName;
         public string SecondaryName => _dto.SecondaryName;

@@ -130,8 +130,8 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance.Main
                 if (dataPoint.DataItem is DataEntity item)
                 {
                     viewModel.EventId = item.Id;
-                    // EventName takes Category, not the DateCategory label set in ProcessData.
-                    viewModel.EventName = item.Category;
+                    // EventName takes the DateCategory label set in ProcessData.
+                    viewModel.EventName = item.DateCategory;
                     viewModel.DayStart = item.DayStart;
                     viewModel.DayEnd = item.DayEnd;
                 }

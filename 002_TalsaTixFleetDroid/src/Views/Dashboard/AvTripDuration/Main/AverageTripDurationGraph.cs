@@ -134,8 +134,8 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDuration.Main
 				if (info != null)
 				{
 					viewModel.EventId = info.Id;
-					// This graph only fills DateCategory, so Category may carry nothing here.
-					viewModel.EventName = info.Category;
+					// This graph fills DateCategory, the bar's day label.
+					viewModel.EventName = info.DateCategory;
 					viewModel.DayStart = info.DayStart;
 					viewModel.DayEnd = info.DayEnd;
 				}
