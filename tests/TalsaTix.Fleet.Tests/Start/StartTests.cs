@@ -136,6 +136,7 @@ namespace TalsaTix.Fleet.Tests.Start
             SignIn();
             var menu = Run("item navigationTabs 3", "screen");
             Assert.Contains("\"" + Res.Logout + "\"", menu);
+            Assert.Contains("\"" + Res.Logout + "\"", Run("back", "item navigationTabs 3", "screen"));
 
             var terms = Run("tap " + IdOf(menu, Res.TermsTitle), "screen");
             Assert.StartsWith("TermsActivity", terms);

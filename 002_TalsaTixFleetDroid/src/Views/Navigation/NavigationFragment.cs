@@ -219,9 +219,11 @@ namespace TalsaTix.Fleet.Droid.Views.Navigation
 
         private void SetMenuToPrevious()
         {
+            // Read first: selecting the previous tab makes the menu the previous one.
+            var previousTab = ViewModel.TabsRouter.PreviousTab;
             SetTabAsInactive(ViewModel.TabsRouter.ActiveTab.Key, ViewModel.TabsRouter.ActiveTab.Value);
-            SetTabAsActive(ViewModel.TabsRouter.PreviousTab.Key, ViewModel.TabsRouter.PreviousTab.Value);
-            ViewModel.TabsRouter.SelectTabCommand.Execute(ViewModel.TabsRouter.PreviousTab.Key);
+            SetTabAsActive(previousTab.Key, previousTab.Value);
+            ViewModel.TabsRouter.SelectTabCommand.Execute(previousTab.Key);
         }
 
         private void CreateTab(TabRoute tabRoute, int position)
