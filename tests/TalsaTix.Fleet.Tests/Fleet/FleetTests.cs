@@ -124,26 +124,22 @@ namespace TalsaTix.Fleet.Tests.Fleet
             Assert.Contains("CheckBox #Speed \"Speed\" checked", tools);
             Assert.Contains("CheckBox #FleetNumber \"Fleet number\"\n", tools);
 
-            var rule = Run("back", "item map 0", "tap watchButton", "screen");
-            Assert.Contains("#page_title \"" + Res.NewNotificationRule + "\"", rule);
-            Assert.Contains("EditText #TalsaTixTextView \"Van 1\"", rule);
-        }
-
-        [Fact]
-        public void RefusedLocationLeavesTheMapsPositionOff()
-        {
-            SignInLicensed();
+            // A refused location leaves the map's position off.
             var permissions = Plugin.Permissions.PermissionsImplementation.Current;
             permissions.Statuses[Plugin.Permissions.Abstractions.Permission.LocationWhenInUse] = Plugin.Permissions.Abstractions.PermissionStatus.Denied;
             try
             {
-                Run("item listview 0", "tap ll_background_status", "tap appbarButtonRight1", "tap togglePosition", "tap button1", "tap button2", "back");
-                Assert.Contains("ToggleButton #togglePosition\n", Run("tap appbarButtonRight1", "screen"));
+                Run("tap togglePosition", "tap button1", "tap button2", "back");
             }
             finally
             {
                 permissions.Statuses.Clear();
             }
+            Assert.Contains("ToggleButton #togglePosition\n", Run("tap appbarButtonRight1", "screen"));
+
+            var rule = Run("back", "item map 0", "tap watchButton", "screen");
+            Assert.Contains("#page_title \"" + Res.NewNotificationRule + "\"", rule);
+            Assert.Contains("EditText #TalsaTixTextView \"Van 1\"", rule);
         }
     }
 }
