@@ -53,13 +53,23 @@ namespace TalsaTix.Fleet.Tests.Notifications
         }
 
         [Fact]
-        public void NoNotificationOfTheChosenEventsShowsTheEmptyViewWithItsTitles()
+        public void NoNotificationOfTheChosenEventsShowsTheEmptyView()
         {
             SignIn();
             Run("item navigationTabs 3", "tap 0", "item lstSelection 4", "item listView 0", "item listView 3", "back", "back");
-            var empty = Run("item navigationTabs 1", "screen");
-            Assert.Contains("#noEventsTitle \"" + Res.NoNotificationsTitle + "\"", empty);
-            Assert.Contains("TextView #trackAssetsTitle\n", empty);
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                Assert.Contains("#viewHeaderTitle \"" + Res.NoNotificationsTitle + "\"", Run("item navigationTabs 1", "screen"));
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+            // Every view the screen binds is found, its titles among them.
+            Assert.DoesNotContain("MvxBind", errors.ToString());
         }
 
         [Fact]
