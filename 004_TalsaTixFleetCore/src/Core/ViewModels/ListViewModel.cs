@@ -70,11 +70,13 @@ namespace TalsaTix.Fleet.Core.ViewModels
 
         public override Task Initialize() => LoadAsync(false);
 
-        /// <summary>Fetches and filters the items; once loading is over the filtered state is announced again, so an empty list shows as such.</summary>
+        /// <summary>Fetches the items, then filters them once loading is over, so an empty list shows as such.</summary>
         public async Task<bool> LoadAsync(bool refresh)
         {
-            var loaded = await RunAsync(async () => SetItems(await FetchAsync(refresh)), refresh);
-            OnFiltered();
+            IEnumerable<TItem> items = null;
+            var loaded = await RunAsync(async () => items = await FetchAsync(refresh), refresh);
+            if (loaded)
+                SetItems(items);
             return loaded;
         }
 
