@@ -13,6 +13,23 @@ namespace TalsaTix.Fleet.Tests.Notifications
 {
     public class NotificationsTests : DeviceTest
     {
+        /// <summary>What the app wrote to standard error while <paramref name="action"/> ran.</summary>
+        private static string ErrorsOf(Action action)
+        {
+            var errors = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+            return errors.ToString();
+        }
+
         [Fact]
         public void TappingANotificationShowsItsDetailAndMarksItRead()
         {
@@ -57,19 +74,12 @@ namespace TalsaTix.Fleet.Tests.Notifications
         {
             SignIn();
             Run("item navigationTabs 3", "tap 0", "item lstSelection 4", "item listView 0", "item listView 3", "back", "back");
-            var errors = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(errors);
-            try
-            {
-                Assert.Contains("#viewHeaderTitle \"" + Res.NoNotificationsTitle + "\"", Run("item navigationTabs 1", "screen"));
-            }
-            finally
-            {
-                Console.SetError(stderr);
-            }
+            var screen = "";
+            var errors = ErrorsOf(() => screen = Run("item navigationTabs 1", "screen"));
+
+            Assert.Contains("#viewHeaderTitle \"" + Res.NoNotificationsTitle + "\"", screen);
             // Every view the screen binds is found, its titles among them.
-            Assert.DoesNotContain("MvxBind", errors.ToString());
+            Assert.DoesNotContain("MvxBind", errors);
         }
 
         [Fact]
@@ -77,25 +87,15 @@ namespace TalsaTix.Fleet.Tests.Notifications
         {
             SignIn();
             Run("item navigationTabs 1", "item listView 1", "back");
-            var errors = new StringWriter();
-            var stderr = Console.Error;
-            Console.SetError(errors);
-            try
-            {
-                Run("push alert=Car 3: Ignition off badge=2 args={\"eventName\":\"Ignition off\",\"primaryName\":\"Car 3\"}",
-                    "item navigationTabs 0",
-                    "push alert=Van 1: Harsh braking badge=3 args={\"eventName\":\"Harsh braking\",\"primaryName\":\"Van 1\"}",
-                    "notification 0");
-            }
-            finally
-            {
-                Console.SetError(stderr);
-            }
+            var errors = ErrorsOf(() => Run("push alert=Car 3: Ignition off badge=2 args={\"eventName\":\"Ignition off\",\"primaryName\":\"Car 3\"}",
+                "item navigationTabs 0",
+                "push alert=Van 1: Harsh braking badge=3 args={\"eventName\":\"Harsh braking\",\"primaryName\":\"Van 1\"}",
+                "notification 0"));
 
             var screen = Run("screen");
             Assert.Contains("#listView items=5", screen);
             Assert.Contains("#notificationCount \"3\"", screen);
-            Assert.DoesNotContain("failed", errors.ToString());
+            Assert.DoesNotContain("failed", errors);
         }
 
         [Fact]
