@@ -135,13 +135,13 @@ namespace Calrario.MaterialDateTimePicker.Date {
 		// Helpers of this partial class: every Java call below goes through one of them.
 		unsafe void CallVoid (string __id, JniArgumentValue* __args) => _members.InstanceMethods.InvokeVirtualVoidMethod (__id, this, __args);
 		unsafe T CallObject<T> (string __id, JniArgumentValue* __args) where T : class, IJavaObject => global::Java.Lang.Object.GetObject<T> (_members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, __args).Handle, JniHandleOwnership.TransferLocalRef);
-		static IntPtr H (IJavaObject o) => o == null ? IntPtr.Zero : o.Handle;
+		static IntPtr HandleOf (IJavaObject o) => o == null ? IntPtr.Zero : o.Handle;
 
 		[Register ("initialize", "(Lcom/calrario/materialdatetimepicker/date/DatePickerDialog$OnDateSetListener;III)V", "")]
 		public virtual unsafe void Initialize (global::Calrario.MaterialDateTimePicker.Date.DatePickerDialog.IOnDateSetListener callBack, int year, int monthOfYear, int dayOfMonth)
 		{
 			JniArgumentValue* __args = stackalloc JniArgumentValue [4];
-			__args [0] = new JniArgumentValue (H (callBack));
+			__args [0] = new JniArgumentValue (HandleOf (callBack));
 			__args [1] = new JniArgumentValue (year);
 			__args [2] = new JniArgumentValue (monthOfYear);
 			__args [3] = new JniArgumentValue (dayOfMonth);
@@ -152,7 +152,7 @@ namespace Calrario.MaterialDateTimePicker.Date {
 		public virtual unsafe void SetVersion (global::Calrario.MaterialDateTimePicker.Date.DatePickerDialog.Version version)
 		{
 			JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue (H (version));
+			__args [0] = new JniArgumentValue (HandleOf (version));
 			CallVoid ("setVersion.(Lcom/calrario/materialdatetimepicker/date/DatePickerDialog$Version;)V", __args);
 		}
 
@@ -182,7 +182,7 @@ namespace Calrario.MaterialDateTimePicker.Date {
 		public virtual unsafe void SetDateRangeLimiter (global::Calrario.MaterialDateTimePicker.Date.IDateRangeLimiter dateRangeLimiter)
 		{
 			JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue (H (dateRangeLimiter));
+			__args [0] = new JniArgumentValue (HandleOf (dateRangeLimiter));
 			CallVoid ("setDateRangeLimiter.(Lcom/calrario/materialdatetimepicker/date/DateRangeLimiter;)V", __args);
 		}
 
@@ -190,9 +190,9 @@ namespace Calrario.MaterialDateTimePicker.Date {
 		public override unsafe global::Android.Views.View OnCreateView (global::Android.Views.LayoutInflater inflater, global::Android.Views.ViewGroup container, global::Android.OS.Bundle savedInstanceState)
 		{
 			JniArgumentValue* __args = stackalloc JniArgumentValue [3];
-			__args [0] = new JniArgumentValue (H (inflater));
-			__args [1] = new JniArgumentValue (H (container));
-			__args [2] = new JniArgumentValue (H (savedInstanceState));
+			__args [0] = new JniArgumentValue (HandleOf (inflater));
+			__args [1] = new JniArgumentValue (HandleOf (container));
+			__args [2] = new JniArgumentValue (HandleOf (savedInstanceState));
 			return CallObject<global::Android.Views.View> ("onCreateView.(Landroid/view/LayoutInflater;Landroid/view/ViewGroup;Landroid/os/Bundle;)Landroid/view/View;", __args);
 		}
 	}

@@ -87,13 +87,13 @@ namespace Calrario.MaterialDateTimePicker.Time {
 			_members.InstanceMethods.FinishCreateInstance (__id, this, null);
 		}
 
-		static IntPtr H (IJavaObject o) => o == null ? IntPtr.Zero : o.Handle;
+		static IntPtr HandleOf (IJavaObject o) => o == null ? IntPtr.Zero : o.Handle;
 
 		[Register ("initialize", "(Lcom/calrario/materialdatetimepicker/time/TimePickerDialog$OnTimeSetListener;IIIZ)V", "")]
 		public virtual unsafe void Initialize (global::Calrario.MaterialDateTimePicker.Time.TimePickerDialog.IOnTimeSetListener callback, int hourOfDay, int minute, int second, bool is24HourMode)
 		{
 			JniArgumentValue* __args = stackalloc JniArgumentValue [5];
-			__args [0] = new JniArgumentValue (H (callback));
+			__args [0] = new JniArgumentValue (HandleOf (callback));
 			__args [1] = new JniArgumentValue (hourOfDay);
 			__args [2] = new JniArgumentValue (minute);
 			__args [3] = new JniArgumentValue (second);
@@ -107,7 +107,7 @@ namespace Calrario.MaterialDateTimePicker.Time {
 			[Register ("setVersion", "(Lcom/calrario/materialdatetimepicker/time/TimePickerDialog$Version;)V", "")]
 			set {
 				JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-				__args [0] = new JniArgumentValue (H (value));
+				__args [0] = new JniArgumentValue (HandleOf (value));
 				_members.InstanceMethods.InvokeVirtualVoidMethod ("setVersion.(Lcom/calrario/materialdatetimepicker/time/TimePickerDialog$Version;)V", this, __args);
 			}
 		}
@@ -116,7 +116,7 @@ namespace Calrario.MaterialDateTimePicker.Time {
 		public virtual unsafe void SetTimepointLimiter (global::Calrario.MaterialDateTimePicker.Time.ITimepointLimiter limiter)
 		{
 			JniArgumentValue* __args = stackalloc JniArgumentValue [1];
-			__args [0] = new JniArgumentValue (H (limiter));
+			__args [0] = new JniArgumentValue (HandleOf (limiter));
 			_members.InstanceMethods.InvokeVirtualVoidMethod ("setTimepointLimiter.(Lcom/calrario/materialdatetimepicker/time/TimepointLimiter;)V", this, __args);
 		}
 
@@ -124,9 +124,9 @@ namespace Calrario.MaterialDateTimePicker.Time {
 		public override unsafe global::Android.Views.View OnCreateView (global::Android.Views.LayoutInflater inflater, global::Android.Views.ViewGroup container, global::Android.OS.Bundle savedInstanceState)
 		{
 			JniArgumentValue* __args = stackalloc JniArgumentValue [3];
-			__args [0] = new JniArgumentValue (H (inflater));
-			__args [1] = new JniArgumentValue (H (container));
-			__args [2] = new JniArgumentValue (H (savedInstanceState));
+			__args [0] = new JniArgumentValue (HandleOf (inflater));
+			__args [1] = new JniArgumentValue (HandleOf (container));
+			__args [2] = new JniArgumentValue (HandleOf (savedInstanceState));
 			var __rm = _members.InstanceMethods.InvokeVirtualObjectMethod ("onCreateView.(Landroid/view/LayoutInflater;Landroid/view/ViewGroup;Landroid/os/Bundle;)Landroid/view/View;", this, __args);
 			return global::Java.Lang.Object.GetObject<global::Android.Views.View> (__rm.Handle, JniHandleOwnership.TransferLocalRef)!;
 		}
