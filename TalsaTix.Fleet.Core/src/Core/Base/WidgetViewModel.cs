@@ -95,7 +95,7 @@ namespace TalsaTix.Fleet.Core.Base
         bool _isBackSelected, _isViewingLeast;
         // Until a bar of the overview is chosen there are no details to show: the page starts on the overview.
         bool _isSelectedDateNotSupported = true;
-        IMvxCommand _toogleCommand;
+        IMvxCommand _toggleCommand;
 
         protected DetailsWidgetViewModel()
         {
@@ -111,7 +111,7 @@ namespace TalsaTix.Fleet.Core.Base
         public bool IsViewingLeast { get => _isViewingLeast; private set { if (SetProperty(ref _isViewingLeast, value)) RaisePropertyChanged(nameof(ToogleLabelHighlighted)); } }
         public string ToogleLabel => Resources.Showing;
         public string ToogleLabelHighlighted => IsViewingLeast ? Resources.Least : Resources.Most;
-        public IMvxCommand ToogleCommand => _toogleCommand ??= new MvxAsyncCommand(() =>
+        public IMvxCommand ToogleCommand => _toggleCommand ??= new MvxAsyncCommand(() =>
         {
             IsViewingLeast = !IsViewingLeast;
             return RefreshWidgetDataAsync(SelectedEntityType);

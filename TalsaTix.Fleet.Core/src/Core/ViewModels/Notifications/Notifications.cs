@@ -113,7 +113,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
     {
         readonly List<NotificationViewModel> _loaded = new List<NotificationViewModel>();
         readonly MvxSubscriptionToken _received;
-        bool _editMode, _notificationRecieved, _isListSet, _hasMore = true, _noAssets;
+        bool _editMode, _notificationReceived, _isListSet, _hasMore = true, _noAssets;
         IMvxCommand _clickable;
 
         public NotificationsViewModel()
@@ -138,10 +138,10 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
         }
         public bool NotificationRecieved
         {
-            get => _notificationRecieved;
+            get => _notificationReceived;
             set
             {
-                if (SetProperty(ref _notificationRecieved, value) && value)
+                if (SetProperty(ref _notificationReceived, value) && value)
                     LoadAsync(true).FireAndForget();
             }
         }
@@ -177,7 +177,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
         protected override async Task<IEnumerable<NotificationViewModel>> FetchAsync(bool refresh)
         {
             _loaded.Clear();
-            _notificationRecieved = false;
+            _notificationReceived = false;
             _noAssets = (await Get<IFavouritesStore>().GetAsync(false)).Count == 0;
             await LoadPageAsync();
             await Get<Managers.IAuthenticationManager>().RefreshAccountAsync();
