@@ -218,8 +218,8 @@ namespace TalsaTix.Fleet.Core.ViewModels.NotificationRules
                 new Validation.Rule("EventIds", !IsEventSelectionInvalid, Resources.EventSelectionRequired),
                 new Validation.Rule(nameof(DurationAtLocationInMinutes), !DurationAtLocationSelected || _dto.DurationAtLocationMinutes > 0, Resources.NumberInvalid)
             };
-            foreach (var (type, field) in new[] { (ServerSideEventType.EnterLocation, "LocationEntrySelected"), (ServerSideEventType.ExitLocation, "LocationExitSelected"),
-                (ServerSideEventType.StartLocation, "LocationStartSelected"), (ServerSideEventType.StopLocation, "LocationStoppedSelected"), (ServerSideEventType.DurationAtLocation, "DurationAtLocationSelected") })
+            foreach (var (type, field) in new[] { (ServerSideEventType.EnterLocation, nameof(LocationEntrySelected)), (ServerSideEventType.ExitLocation, nameof(LocationExitSelected)),
+                (ServerSideEventType.StartLocation, nameof(LocationStartSelected)), (ServerSideEventType.StopLocation, nameof(LocationStoppedSelected)), (ServerSideEventType.DurationAtLocation, nameof(DurationAtLocationSelected)) })
                 checks.Add(new Validation.Rule(field, !Checked(type) || LocationIds(type).Count > 0, Resources.LocationRequired));
             var valid = Validate(checks.ToArray()) && !IsMovementBetweenSelectionInvalid;
             // Not all properties: raising AppBarButtons while the save runs leaves its button disabled.
