@@ -67,7 +67,7 @@ namespace TalsaTix.Fleet.Data.Settings
         }
 
         List<T> GetList<T>(Func<string, T> parse, [CallerMemberName] string key = null) =>
-            (Get(string.Empty, key)).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(parse).ToList();
+            Get(string.Empty, key).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(parse).ToList();
 
         static IDataSecurityProvider Security => Mvx.IoCProvider != null && Mvx.IoCProvider.TryResolve<IDataSecurityProvider>(out var s) ? s : null;
 
