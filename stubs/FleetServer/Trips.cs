@@ -61,14 +61,14 @@ namespace FleetServer
                     .Where(p => Within(trip, (DateTimeOffset)p["timestamp"])).ToArray();
                 if (recorded?.Length > 0)
                     return Results.Json(Array(recorded));
-                return Results.Json(new JsonArray(new[] { ("start", trip["startTime"]), ("end", trip["endTime"]) }
-                    .Where(p => trip[p.Item1 + "Latitude"] != null && p.Item2 != null)
+                return Results.Json(new JsonArray(new[] { (End: "start", Time: trip["startTime"]), (End: "end", Time: trip["endTime"]) }
+                    .Where(p => trip[p.End + "Latitude"] != null && p.Time != null)
                     .Select(p => (JsonNode)new JsonObject
                     {
-                        ["latitude"] = trip[p.Item1 + "Latitude"].DeepClone(),
-                        ["longitude"] = trip[p.Item1 + "Longitude"].DeepClone(),
-                        ["timestamp"] = p.Item2.DeepClone(),
-                        ["address"] = trip[p.Item1 + "Address"]?.DeepClone()
+                        ["latitude"] = trip[p.End + "Latitude"].DeepClone(),
+                        ["longitude"] = trip[p.End + "Longitude"].DeepClone(),
+                        ["timestamp"] = p.Time.DeepClone(),
+                        ["address"] = trip[p.End + "Address"]?.DeepClone()
                     }).ToArray()));
             });
             signedIn.MapPut("trips/{id:long}", (HttpContext ctx, long id, TripUpdate body) =>
