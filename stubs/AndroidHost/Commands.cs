@@ -70,7 +70,7 @@ namespace AndroidHost
             if (items >= 0) line.Append(" items=").Append(items);
             if (view is ViewPager p) line.Append(" current=").Append(p.CurrentItem);
             if (view is VideoView { VideoUri: { } video } player) line.Append(" video=").Append(video).Append(player.IsPlaying ? " playing" : "");
-            if (view is ProgressBar { Indeterminate: false } bar2) line.Append(" progress=").Append(bar2.Progress).Append('/').Append(bar2.Max);
+            if (view is ProgressBar { Indeterminate: false } progressBar) line.Append(" progress=").Append(progressBar.Progress).Append('/').Append(progressBar.Max);
             if (view is ImageView { ImageResourceId: not 0 } image && Resources.System.Lookup(image.ImageResourceId) is { } src) line.Append(" src=").Append(src.Name);
             else if (view is ImageView { Drawable: Android.Graphics.Drawables.BitmapDrawable { Bitmap: { } bitmap } }) line.Append(" bitmap=").Append(bitmap.Width).Append('x').Append(bitmap.Height);
             if (view is Android.Gms.Maps.MapView { Map: { } map }) line.Append(MapLine(map));
