@@ -1,4 +1,4 @@
-// Jobs 1 and 2: the SVG parser (Svgandroid) and the date picker (MaterialDateTimePicker), called through their bindings as the app calls them.
+// The SVG parser (Svgandroid) and the date picker (MaterialDateTimePicker), called through their bindings as the app calls them.
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;

@@ -1,4 +1,4 @@
-// Jobs 14 to 18: the dashboard tab, its three widgets with their details, and its date and site selection, on the seed's trips and events.
+// The dashboard tab, its three widgets with their details, and its date and site selection, on the seed's trips and events.
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Jobs 7, 8, 24 and the asset detail's header: the fleet list, its rows and icons, the barcode scan, the detail header
+// The fleet list, its rows and icons, the barcode scan, the asset detail's header
 // and the map with its marker overlay and trail, driven by the host's commands.
 using System.Collections.Generic;
 using FleetServer;

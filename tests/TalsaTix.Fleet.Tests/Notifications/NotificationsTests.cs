@@ -1,4 +1,4 @@
-// Jobs 19 to 21: the notifications list and detail, push messages with both badges, the notification rules list and editor.
+// The notifications list and detail, push messages with both badges, the notification rules list and editor.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;

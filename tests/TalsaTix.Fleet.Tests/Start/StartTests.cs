@@ -1,5 +1,5 @@
-// Jobs 3 to 6: the program starts on the host in-process against the fleet server replacement on a free port,
-// and is driven only by the host's commands.
+// Start, sign-in and the main container: the program starts on the host in-process against the fleet server
+// replacement on a free port, and is driven only by the host's commands.
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;

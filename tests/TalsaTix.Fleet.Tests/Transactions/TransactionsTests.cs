@@ -1,4 +1,4 @@
-// Jobs 11, 12 and 13, and job 2 in use: fuel purchase, costs and a new asset with its tracking icon, reached from the
+// Fuel purchase (with the date and time pickers), costs and a new asset with its tracking icon, reached from the
 // overflow menu's Assets entries; while the trial has expired their saves are refused.
 using System;
 using System.Linq;

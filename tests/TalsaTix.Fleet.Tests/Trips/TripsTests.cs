@@ -1,4 +1,4 @@
-// Jobs 9 and 10: a favourite's trips by day with show more and sub-trips; the trip on the map, its events, an event's
+// A favourite's trips by day with show more and sub-trips; the trip on the map, its events, an event's
 // video and the edit of its classification, driven by the host's commands.
 using System;
 using System.Linq;
