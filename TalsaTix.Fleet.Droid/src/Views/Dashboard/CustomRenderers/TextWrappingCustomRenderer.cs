@@ -37,10 +37,10 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.CustomRenderers
             // further down. The rest is never truncated.
             if (labelText.Length > maxLabelCharacters)
             {
-                var text1 = labelText.Substring(0, maxLabelCharacters);
-                var text2 = labelText.Substring(maxLabelCharacters, (labelText.Length - maxLabelCharacters));
-                canvas.DrawText (text1, xPosition, yPosition, LabelPaint);
-                canvas.DrawText (text2, xPosition, (yPosition + textBounds.GetLineBaseline (0)), LabelPaint);
+                var firstLine = labelText.Substring(0, maxLabelCharacters);
+                var secondLine = labelText.Substring(maxLabelCharacters, (labelText.Length - maxLabelCharacters));
+                canvas.DrawText (firstLine, xPosition, yPosition, LabelPaint);
+                canvas.DrawText (secondLine, xPosition, (yPosition + textBounds.GetLineBaseline (0)), LabelPaint);
                 
             }
             else
