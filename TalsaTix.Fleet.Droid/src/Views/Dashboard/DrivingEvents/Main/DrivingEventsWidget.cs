@@ -69,20 +69,20 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Main
             graphBarLayoutParams.AddRule(LayoutRules.AlignParentRight);
             graphBarLayoutParams.AddRule(LayoutRules.CenterVertical);
 
-            var yAxixGraphLabelLayoutParams = (LayoutParams)yAxisGraphLabel.LayoutParameters;
-            yAxixGraphLabelLayoutParams.AddRule(LayoutRules.AlignParentLeft);
-            yAxixGraphLabelLayoutParams.AddRule(LayoutRules.Below, Header.Id);
-            yAxixGraphLabelLayoutParams.AddRule(LayoutRules.CenterVertical);
-            yAxixGraphLabelLayoutParams.LeftMargin = 10;
+            var yAxisGraphLabelLayoutParams = (LayoutParams)yAxisGraphLabel.LayoutParameters;
+            yAxisGraphLabelLayoutParams.AddRule(LayoutRules.AlignParentLeft);
+            yAxisGraphLabelLayoutParams.AddRule(LayoutRules.Below, Header.Id);
+            yAxisGraphLabelLayoutParams.AddRule(LayoutRules.CenterVertical);
+            yAxisGraphLabelLayoutParams.LeftMargin = 10;
             // The caption column is a fixed 80 wide, stretched between top and bottom.
-            yAxixGraphLabelLayoutParams.Width = 80;
-            yAxixGraphLabelLayoutParams.AddRule(LayoutRules.AlignParentBottom);
-            yAxixGraphLabelLayoutParams.AddRule(LayoutRules.AlignParentTop);
+            yAxisGraphLabelLayoutParams.Width = 80;
+            yAxisGraphLabelLayoutParams.AddRule(LayoutRules.AlignParentBottom);
+            yAxisGraphLabelLayoutParams.AddRule(LayoutRules.AlignParentTop);
             // If the anchor view is missing, the parent is used as the anchor instead.
-            yAxixGraphLabelLayoutParams.AlignWithParent = true;
+            yAxisGraphLabelLayoutParams.AlignWithParent = true;
 
             Graph.LayoutParameters = graphBarLayoutParams;
-            yAxisGraphLabel.LayoutParameters = yAxixGraphLabelLayoutParams;
+            yAxisGraphLabel.LayoutParameters = yAxisGraphLabelLayoutParams;
         }
 
         protected override void BindViewElements()
