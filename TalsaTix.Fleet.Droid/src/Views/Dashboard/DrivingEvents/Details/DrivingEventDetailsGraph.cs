@@ -67,8 +67,8 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
                 StrokeWidth = 0,
                 CanApplyPalette = false,
                 ShowLabels = true,
-                FillColor = (int)SharedColors.DrivingEventsBarGraph.ToPlatformColor().ToArgb(),
-                StrokeColor = (int)SharedColors.DrivingEventsBarGraph.ToPlatformColor().ToArgb(),
+                FillColor = SharedColors.DrivingEventsBarGraph.ToPlatformColor().ToArgb(),
+                StrokeColor = SharedColors.DrivingEventsBarGraph.ToPlatformColor().ToArgb(),
                 CombineMode = ChartSeriesCombineMode.Stack,
                 LegendTitle = ViewModel.EventName
             };
@@ -81,8 +81,8 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
                 CanApplyPalette = false,
                 ShowLabels = true,
                 LabelTextColor = (int)Android.Graphics.Color.White,
-                FillColor = (int)SharedColors.DrivingOtherEventsBarGraph.ToPlatformColor().ToArgb(),
-                StrokeColor = (int)SharedColors.DrivingOtherEventsBarGraph.ToPlatformColor().ToArgb(),
+                FillColor = SharedColors.DrivingOtherEventsBarGraph.ToPlatformColor().ToArgb(),
+                StrokeColor = SharedColors.DrivingOtherEventsBarGraph.ToPlatformColor().ToArgb(),
                 CombineMode = ChartSeriesCombineMode.Stack,
                 LegendTitle = ViewModel.OtherEventsLegendTitle
             };
@@ -101,7 +101,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
                 IsVisibleInLegend = false
             };
 
-            var nLinearAxis = new LinearAxis
+            var linearAxis = new LinearAxis
             {
                 ShowLabels = false,
                 ShowLine = false,
@@ -119,7 +119,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
             // names from overlapping.
             categoricalAxis.LabelRenderer = new TextTruncatingCustomRenderer(categoricalAxis, 5);
 
-            ChartView.VerticalAxis = nLinearAxis;
+            ChartView.VerticalAxis = linearAxis;
             ChartView.HorizontalAxis = categoricalAxis;
 
             barSeries.Data = new Java.Util.ArrayList(dataSelectedEvent);
