@@ -155,9 +155,9 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
 
         protected virtual void LayoutViewElements()
         {
-            LayoutParams toolbar = (LayoutParams)Header.LayoutParameters;
-            toolbar.AddRule(LayoutRules.AlignParentTop);
-            Header.LayoutParameters = toolbar;
+            LayoutParams headerLayoutParams = (LayoutParams)Header.LayoutParameters;
+            headerLayoutParams.AddRule(LayoutRules.AlignParentTop);
+            Header.LayoutParameters = headerLayoutParams;
             
             // The cover spans from below the header to the parent bottom, hiding the chart area
             // while the title stays visible.
