@@ -122,7 +122,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance
             // start visible until a flag changes.
             mainWidget = new AverageTripDistanceWidget(Activity)
             {
-                ViewModel = (AverageTripDistanceViewModel)ViewModel.MainWidget,
+                ViewModel = ViewModel.MainWidget,
                 LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
             };
             mainWidget.BindingContext.DataContext = ViewModel.MainWidget;
@@ -132,7 +132,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance
             ViewModel.MainWidget.SetupWidget();
             detailsWidget = new AverageTripDistanceDetailsWidget(Activity)
             {
-                ViewModel = (AverageTripDistanceDetailsViewModel)ViewModel.DetailsWidget,
+                ViewModel = ViewModel.DetailsWidget,
                 LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
             };
             detailsWidget.BindingContext.DataContext = ViewModel.DetailsWidget;
