@@ -81,24 +81,24 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDuration.Main
             graphParams.AddRule(LayoutRules.AlignParentRight);
             graphParams.AddRule(LayoutRules.CenterVertical);
 
-            var layoutParams = (RelativeLayout.LayoutParams)yAxisGraphLabel.LayoutParameters;
-            layoutParams.AddRule(LayoutRules.AlignParentLeft);
-            layoutParams.AddRule(LayoutRules.Below, headingGraphLabel.Id);
-            layoutParams.AddRule(LayoutRules.CenterVertical);
-            layoutParams.LeftMargin = 10;
+            var yAxisGraphLabelParams = (RelativeLayout.LayoutParams)yAxisGraphLabel.LayoutParameters;
+            yAxisGraphLabelParams.AddRule(LayoutRules.AlignParentLeft);
+            yAxisGraphLabelParams.AddRule(LayoutRules.Below, headingGraphLabel.Id);
+            yAxisGraphLabelParams.AddRule(LayoutRules.CenterVertical);
+            yAxisGraphLabelParams.LeftMargin = 10;
             // Width and margin are raw pixels, not dp, so the caption column is narrower on dense
             // screens.
-            layoutParams.Width = 80;
+            yAxisGraphLabelParams.Width = 80;
             // Top and bottom alignment stretch the caption over the full height; the earlier Below
             // rule still keeps it under the heading.
-            layoutParams.AddRule(LayoutRules.AlignParentBottom);
-            layoutParams.AddRule(LayoutRules.AlignParentTop);
-            layoutParams.AlignWithParent = true;
+            yAxisGraphLabelParams.AddRule(LayoutRules.AlignParentBottom);
+            yAxisGraphLabelParams.AddRule(LayoutRules.AlignParentTop);
+            yAxisGraphLabelParams.AlignWithParent = true;
 
             // The parameters are assigned back so the views pick up the changed rules.
             Graph.LayoutParameters = graphParams;
             headingGraphLabel.LayoutParameters = graphHeadingLabelParams;
-            yAxisGraphLabel.LayoutParameters = layoutParams;
+            yAxisGraphLabel.LayoutParameters = yAxisGraphLabelParams;
         }
 
         protected override void BindViewElements()
