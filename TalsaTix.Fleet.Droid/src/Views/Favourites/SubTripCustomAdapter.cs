@@ -39,10 +39,10 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
             model.MovementStatus = model.MovementStatus;
 
             // A TripId of -10 marks a date header row.
-            var resourceId = model.TripId == -10 ? Resource.Layout.list_subtrip_item_header : Resource.Layout.list_subtrip_item;
+            var resourceId = model.TripId == SubTripViewModel.HeaderId ? Resource.Layout.list_subtrip_item_header : Resource.Layout.list_subtrip_item;
             var view = base.GetBindableView(convertView, dataContext, parent, resourceId);
 
-            if (model.TripId == -10)
+            if (model.TripId == SubTripViewModel.HeaderId)
             {
                 var headerText = view.FindViewById<TextView>(Resource.Id.list_subtrip_item_header_text);
                 // When parsing fails the date becomes DateTime.MinValue and that date is
