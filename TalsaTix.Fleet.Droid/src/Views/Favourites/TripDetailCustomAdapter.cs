@@ -30,21 +30,21 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
         {
           // Reads from the fragment's Trips list directly, so it has to match the adapter's items
           // position by position.
-          ITripDataModel cm =  _favView.ViewModel.Trips[position];
+          ITripDataModel item =  _favView.ViewModel.Trips[position];
 
-            if (cm is TripHeaderViewModel)
+            if (item is TripHeaderViewModel)
                 return 0;
 
-            if (cm is TripViewModel)
+            if (item is TripViewModel)
                 return 1;
 
-            if (cm is TripEventViewModel)
+            if (item is TripEventViewModel)
                 return 2;
 
-            if (cm is CostViewModel)
+            if (item is CostViewModel)
                 return 3;
 
-            if (cm is FuelPurchaseItemViewModel)
+            if (item is FuelPurchaseItemViewModel)
                 return 4;
 
             // Unknown item types share the trip row view type.
@@ -86,7 +86,7 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 var endAddressStartFav = view.FindViewById<LinearLayout>(Resource.Id.trip_endLocation);
                 var viewStaticMap = view.FindViewById<LinearLayout>(Resource.Id.trip_viewStaticMap);
                 var viewStaticMapBottomLine = view.FindViewById<View>(Resource.Id.trip_tripstat_tileview_trip_stats_bottom_line);
-                var currentView = viewStaticMap.LayoutParameters;
+                var staticMapLayoutParams = viewStaticMap.LayoutParameters;
                 var viewChevron = view.FindViewById<LinearLayout>(Resource.Id.trip_viewChevron);
                 var overSpeed = view.FindViewById<TextView>(Resource.Id.trip_stats_maxSpeed_over);
 
@@ -130,18 +130,18 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                     viewStaticMap.Visibility = ViewStates.Gone;
                     viewStaticMapBottomLine.Visibility = ViewStates.Gone;
                     viewStaticMap.WeightSum = 0.66f;
-                    currentView.Height = 0;
+                    staticMapLayoutParams.Height = 0;
                 }
                 else
                 {
-                    currentView.Height = ViewGroup.LayoutParams.MatchParent;
+                    staticMapLayoutParams.Height = ViewGroup.LayoutParams.MatchParent;
                     viewStaticMap.Visibility = ViewStates.Visible;
                     viewStaticMapBottomLine.Visibility = ViewStates.Visible;
                     viewStaticMap.WeightSum = 0.99f;
                 }
 
                 // The layout params are assigned back so that the height change takes effect.
-                viewStaticMap.LayoutParameters = currentView;
+                viewStaticMap.LayoutParameters = staticMapLayoutParams;
 
                 if (model != null && model.NumberOfEvents > 0)
                 {
