@@ -168,21 +168,21 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
         public void OnCheckedChanged(FloatingActionButton fabView, bool isChecked)
         {
             ViewModel.UserInteraction.Vibrate();
-            int innerLayoutViewWidth, parentLayoutViewWidth;
+            int startWidth, endWidth;
             if (fabView.Id == Resource.Id.fab_fav_details)
             {
                 // Opening widens the bar from its current width to the full width of the
                 // fragment's view.
-                innerLayoutViewWidth = _costFuelBar.Width;
-                parentLayoutViewWidth = View.Width;
+                startWidth = _costFuelBar.Width;
+                endWidth = View.Width;
                 _fabFavDetails.Visibility = ViewStates.Gone;
                 _fabFavDetailsClose.Visibility = ViewStates.Visible;
             }
             else if (fabView.Id == Resource.Id.fab_fav_details_close)
             {
                 // Closing shrinks the bar from the full width down to zero.
-                innerLayoutViewWidth = View.Width;
-                parentLayoutViewWidth = 0;
+                startWidth = View.Width;
+                endWidth = 0;
                 _fabFavDetailsClose.Visibility = ViewStates.Gone;
                 _fabFavDetails.Visibility = ViewStates.Visible;
             }
@@ -190,20 +190,20 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
             {
                 // An unknown button gives a zero-to-zero animation, which leaves the bar at width
                 // zero.
-                parentLayoutViewWidth = 0;
-                innerLayoutViewWidth = 0;
+                endWidth = 0;
+                startWidth = 0;
             }
 
-            ValueAnimator animatorWidth = ValueAnimator.OfInt(innerLayoutViewWidth, parentLayoutViewWidth);
+            ValueAnimator animatorWidth = ValueAnimator.OfInt(startWidth, endWidth);
             animatorWidth.SetDuration(250);
 
             // Each frame writes the width back through LayoutParameters; assigning them again is
             // what makes the layout remeasure.
             animatorWidth.Update += (s, ev) =>
             {
-                int val = (int)animatorWidth.AnimatedValue;
+                int width = (int)animatorWidth.AnimatedValue;
                 ViewGroup.LayoutParams layoutParams = _costFuelBar.LayoutParameters;
-                layoutParams.Width = val;
+                layoutParams.Width = width;
                 _costFuelBar.LayoutParameters = layoutParams;
             };
 
@@ -292,14 +292,14 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
 
             // A key with no match falls back to the default icon and colour rather than failing.
             var filename = AssetIcon.AssetIcons().Where(s => s.Key == favIconKey).Select(s => s.Value).FirstOrDefault() ?? AssetIcon.DefaultAssetIcon.Value;
-            var coloribuff = AssetIcon.AssetIconColours().Where(s => s.Key == favIconColorKey).Select(s => s.Value).FirstOrDefault() ?? AssetIcon.DefaultAssetIconColour.Value;
+            var fillColorHex = AssetIcon.AssetIconColours().Where(s => s.Key == favIconColorKey).Select(s => s.Value).FirstOrDefault() ?? AssetIcon.DefaultAssetIconColour.Value;
 
             // Stroke colour is fixed; the fill comes from the colour table and must be a hex
             // string, or Parse throws.
-            var strokeColorIntench = int.Parse("FF231f20", NumberStyles.HexNumber);
-            var fillColorIntench = int.Parse(coloribuff, NumberStyles.HexNumber);
+            var strokeColor = int.Parse("FF231f20", NumberStyles.HexNumber);
+            var fillColor = int.Parse(fillColorHex, NumberStyles.HexNumber);
 
-            var mySVG = Com.Sollaza.Svgandroid.SVGParser.GetSVGFromAsset(Activity.Assets, filename, strokeColorIntench, fillColorIntench);
+            var svg = Com.Sollaza.Svgandroid.SVGParser.GetSVGFromAsset(Activity.Assets, filename, strokeColor, fillColor);
 
             // Drivers get a 55 by 55 icon, but the phone check below runs after it and sets 30 by
             // 30, so on a phone the driver size is replaced.
@@ -320,7 +320,7 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 _carPic.LayoutParameters = carParams;
             }
 
-            _carPic.SetImageDrawable(mySVG.CreatePictureDrawable());
+            _carPic.SetImageDrawable(svg.CreatePictureDrawable());
         }
         /// <summary>
         /// Only the flag changes here; no view is shown or hidden.
