@@ -161,12 +161,12 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
                         // Both values are parsed as hex ARGB strings into signed ints; an
                         // eight-digit value with a high first digit overflows Int32 and makes
                         // int.Parse throw, so the colour table must hold values that fit.
-                        var white = int.Parse("FF231f20", NumberStyles.HexNumber);
-                        var origColour = int.Parse(colour, NumberStyles.HexNumber);
+                        var searchColour = int.Parse("FF231f20", NumberStyles.HexNumber);
+                        var replaceColour = int.Parse(colour, NumberStyles.HexNumber);
 
                         // The parser swaps the first colour for the second while rendering the
                         // asset SVG, recolouring the shared icon artwork.
-                        var svg = SVGParser.GetSVGFromAsset(Context.Assets, imageName, white, origColour);
+                        var svg = SVGParser.GetSVGFromAsset(Context.Assets, imageName, searchColour, replaceColour);
 
                         // Picture drawables need a software layer; hardware acceleration cannot
                         // draw them reliably.
