@@ -214,7 +214,7 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Fuel
             _purchaseDateInput.Type = TalsaTixInputField.InputType.Date;
             _purchaseDateInput.SetActionIconSource(Resource.Drawable.calendar);
             // The formats are set directly before binding so the fields display correctly on first
-            // layout; the bindings at 109 and 111 then keep them in step with the view model.
+            // layout; the DateFormat bindings then keep them in step with the view model.
             _purchaseDateInput.DateFormat = ViewModel.DateDisplayFormat;
 
             _purchaseTimeInput = _view.FindViewById<TalsaTixInputField>(Resource.Id.purchaseTimeInput);
