@@ -1003,34 +1003,32 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                                 var overlay = OverlaySource.ElementAt(i);
                                 if (overlay != null)
                                 {
-                                    var ibindingOverlay = overlay as IBindingMapOverlay;
-
-                                    var javaObject = AddBindingMapOverlay(ibindingOverlay);
+                                    var javaObject = AddBindingMapOverlay(overlay);
 
                                     if (javaObject != null)
                                     {
-                                        var overlayObject2 = AddOverlay(javaObject);
+                                        var overlayObject = AddOverlay(javaObject);
                                         // Each added overlay is tracked so ClearOverlays can
                                         // remove it on the next source change.
-                                        _overlayList.Add((Java.Lang.Object)overlayObject2);
+                                        _overlayList.Add(overlayObject);
 
-                                        if (overlayObject2 is Circle circle)
+                                        if (overlayObject is Circle circle)
                                         {
                                             // The tag links the map shape back to its binding
                                             // overlay.
-                                            circle.Tag = new AnnotationTag { Annotation = ibindingOverlay };
+                                            circle.Tag = new AnnotationTag { Annotation = overlay };
                                         }
-                                        else if (overlayObject2 is Polygon polygon)
+                                        else if (overlayObject is Polygon polygon)
                                         {
-                                            polygon.Tag = new AnnotationTag { Annotation = ibindingOverlay };
+                                            polygon.Tag = new AnnotationTag { Annotation = overlay };
                                         }
-                                        else if (overlayObject2 is Polyline polyline)
+                                        else if (overlayObject is Polyline polyline)
                                         {
-                                            polyline.Tag = new AnnotationTag { Annotation = ibindingOverlay };
+                                            polyline.Tag = new AnnotationTag { Annotation = overlay };
                                         }
-                                        else if (overlayObject2 is GroundOverlay groundOverlay)
+                                        else if (overlayObject is GroundOverlay groundOverlay)
                                         {
-                                            groundOverlay.Tag = new AnnotationTag { Annotation = ibindingOverlay };
+                                            groundOverlay.Tag = new AnnotationTag { Annotation = overlay };
                                         }
                                     }
                                 }
