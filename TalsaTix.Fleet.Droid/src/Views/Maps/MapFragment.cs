@@ -433,7 +433,7 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                     }
                     else
                     {
-                        var list = ViewModel.ContextViewModel?.MapSource?.Where(item => item.Location != null && Utility.IsValidLatLng(item.Location.Latitude, item.Location.Longitude)).ToList();
+                        var locatedItems = ViewModel.ContextViewModel?.MapSource?.Where(item => item.Location != null && Utility.IsValidLatLng(item.Location.Latitude, item.Location.Longitude)).ToList();
                         // Sharing with a selected item frames that item, or its trail, rather than
                         // the whole map source.
                         if (_isSharing && ViewModel.SelectedItem != null)
@@ -503,14 +503,14 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                                 }
                             }
                         }
-                        else if (list?.Count == 1)
+                        else if (locatedItems?.Count == 1)
                         {
                             _isAutoMoving = true;
-                            Activity.RunOnUiThread(() => _map.GoogleMap?.AnimateCamera(CameraUpdateFactory.NewLatLngZoom(list.First().Location.ToLatLng(), 16.9f), new MapScrollEnd(() => ViewModel.MapCameraAutoMoveCompletedCommand.Execute())));
+                            Activity.RunOnUiThread(() => _map.GoogleMap?.AnimateCamera(CameraUpdateFactory.NewLatLngZoom(locatedItems.First().Location.ToLatLng(), 16.9f), new MapScrollEnd(() => ViewModel.MapCameraAutoMoveCompletedCommand.Execute())));
                         }
-                        else if (list?.Count > 0)
+                        else if (locatedItems?.Count > 0)
                         {
-                            foreach (var position in list)
+                            foreach (var position in locatedItems)
                             {
                                 latLngBounds.Include(position.Location.ToLatLng());
                             }
@@ -870,10 +870,10 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
             //  Hide the progress indicator
             ProgressIndicator.Visibility = ViewStates.Gone;
 
-            FrameLayout flMain = Activity.FindViewById<FrameLayout>(Resource.Id.map_overlay);
+            FrameLayout mapOverlay = Activity.FindViewById<FrameLayout>(Resource.Id.map_overlay);
 
             // When a detail panel is open, Back closes it instead of leaving the map.
-            if (flMain.ChildCount > 0)
+            if (mapOverlay.ChildCount > 0)
             {
                 ViewModel.UnselectAnnotation();
 
@@ -1118,9 +1118,9 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
 
                     foreach (var position in trailOverlay.Points)
                     {
-                        var ll = position.Location;
-                        latLngBounds.Include(ll.ToLatLng());
-                        trailOptions.Add(ll.ToLatLng());
+                        var location = position.Location;
+                        latLngBounds.Include(location.ToLatLng());
+                        trailOptions.Add(location.ToLatLng());
                     }
                 }
 
@@ -1327,9 +1327,9 @@ namespace TalsaTix.Fleet.Droid.Views.Maps
                                         break;
                                 }
                             }
-                            else if (model is TripEventViewModel evnt)
+                            else if (model is TripEventViewModel tripEvent)
                             {
-                                Icon = GetEventIcon(evnt);
+                                Icon = GetEventIcon(tripEvent);
                                 ZIndex = 2f;
                                 Anchor = new PointF(.5f, .5f);
                             }
