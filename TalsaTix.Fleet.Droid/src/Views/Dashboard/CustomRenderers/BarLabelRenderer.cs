@@ -47,11 +47,9 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.CustomRenderers
         
         private StaticLayout CreateTextInfo (string labelText, CategoricalDataPoint dataPoint)
         {
-            StaticLayout textBounds;
             // The layout is used only for measuring; its width is the bar slot width, so the text
             // is centred within the bar.
-            textBounds = new StaticLayout (labelText, 0, labelText.Length, paint, (int)Math.Round((float)dataPoint.LayoutSlot.Width), Android.Text.Layout.Alignment.AlignCenter, 1.0f, 1.0f, false);
-            return textBounds;
+            return new StaticLayout (labelText, 0, labelText.Length, paint, (int)Math.Round((float)dataPoint.LayoutSlot.Width), Android.Text.Layout.Alignment.AlignCenter, 1.0f, 1.0f, false);
         }
 
         private void RenderLabel (Canvas canvas, RadRect dataPointSlot, string labelText, StaticLayout textBounds)

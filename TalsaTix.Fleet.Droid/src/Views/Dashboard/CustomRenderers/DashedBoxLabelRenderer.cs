@@ -79,9 +79,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.CustomRenderers
 
         private StaticLayout CreateTextInfo (string labelText, CategoricalDataPoint dataPoint)
         {
-            StaticLayout textBounds;
-            textBounds = new StaticLayout (labelText, 0, labelText.Length, paint, (int)Math.Round((float)dataPoint.LayoutSlot.Width), Android.Text.Layout.Alignment.AlignCenter, 1.0f, 1.0f, false);
-            return textBounds;
+            return new StaticLayout (labelText, 0, labelText.Length, paint, (int)Math.Round((float)dataPoint.LayoutSlot.Width), Android.Text.Layout.Alignment.AlignCenter, 1.0f, 1.0f, false);
         }
 
 
