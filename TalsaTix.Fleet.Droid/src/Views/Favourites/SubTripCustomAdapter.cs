@@ -54,8 +54,8 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
 
             var subTripStartLocation = view.FindViewById<LinearLayout>(Resource.Id.subtrip_item_startLocation);
             var footStepImg = view.FindViewById<ImageView>(Resource.Id.subtrip_foot_steps_image);
-            var startAddressStartFav = view.FindViewById<LinearLayout>(Resource.Id.subtrip_startLocation);
-            var startAddressEndFav = view.FindViewById<LinearLayout>(Resource.Id.subtrip_endLocation);
+            var startLocation = view.FindViewById<LinearLayout>(Resource.Id.subtrip_startLocation);
+            var endLocation = view.FindViewById<LinearLayout>(Resource.Id.subtrip_endLocation);
             var viewChevron = view.FindViewById<LinearLayout>(Resource.Id.subtrip_viewChevron);
 
             // A row whose distance does not parse counts as having none, whatever the row before it had.
@@ -70,8 +70,8 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 subTripStartLocation.Clickable = true;
                 subTripStartLocation.SetBackgroundResource(Resource.Drawable.list_ripple_ts);
 
-                startAddressStartFav.Clickable = true;
-                startAddressEndFav.Clickable = true;
+                startLocation.Clickable = true;
+                endLocation.Clickable = true;
             }
             else
             {
@@ -80,17 +80,17 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 subTripStartLocation.Clickable = false;
                 subTripStartLocation.SetBackgroundColor(Color.ParseColor("#FCFCFC"));
 
-                startAddressStartFav.Clickable = false;
-                startAddressEndFav.Clickable = false;
+                startLocation.Clickable = false;
+                endLocation.Clickable = false;
 
                 // Even without a route, each known address stays clickable on its own.
                 if (model != null && model.StartAddress != LanguageResolver.NoAddress)
                 {
-                    startAddressStartFav.Clickable = true;
+                    startLocation.Clickable = true;
                 }
                 if (model != null && model.EndAddress != LanguageResolver.NoAddress)
                 {
-                    startAddressEndFav.Clickable = true;
+                    endLocation.Clickable = true;
                 }
             }
 

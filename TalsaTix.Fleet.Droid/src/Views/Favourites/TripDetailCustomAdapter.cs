@@ -78,12 +78,12 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 model.ImageUrl = _favView.ViewModel.Favourite.ImageUrl;
                 model.MovementStatus = _favView.ViewModel.Favourite.MovementStatus;
 
-                var startAddressStartFav = view.FindViewById<LinearLayout>(Resource.Id.trip_item_startLocation);
+                var tripItemStartLocation = view.FindViewById<LinearLayout>(Resource.Id.trip_item_startLocation);
                 var footStepImg = view.FindViewById<ImageView>(Resource.Id.trip_foot_steps_image);
                 var chevImg = view.FindViewById<ImageView>(Resource.Id.trip_item_chevron);
                 chevImg.SetImageResource(model.IsDriver ? Resource.Mipmap.driver_chev : Resource.Mipmap.chevron);
-                var startAddressEndFav = view.FindViewById<LinearLayout>(Resource.Id.trip_startLocation);
-                var endAddressStartFav = view.FindViewById<LinearLayout>(Resource.Id.trip_endLocation);
+                var startLocation = view.FindViewById<LinearLayout>(Resource.Id.trip_startLocation);
+                var endLocation = view.FindViewById<LinearLayout>(Resource.Id.trip_endLocation);
                 var viewStaticMap = view.FindViewById<LinearLayout>(Resource.Id.trip_viewStaticMap);
                 var viewStaticMapBottomLine = view.FindViewById<View>(Resource.Id.trip_tripstat_tileview_trip_stats_bottom_line);
                 var staticMapLayoutParams = viewStaticMap.LayoutParameters;
@@ -97,29 +97,29 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 {
                     footStepImg.Visibility = ViewStates.Visible;
 
-                    startAddressStartFav.Clickable = true;
-                    startAddressStartFav.SetBackgroundResource(Resource.Drawable.list_ripple_ts);
+                    tripItemStartLocation.Clickable = true;
+                    tripItemStartLocation.SetBackgroundResource(Resource.Drawable.list_ripple_ts);
 
-                    startAddressEndFav.Clickable = true;
-                    endAddressStartFav.Clickable = true;
+                    startLocation.Clickable = true;
+                    endLocation.Clickable = true;
                 }
                 else
                 {
                     footStepImg.Visibility = ViewStates.Gone;
 
-                    startAddressStartFav.Clickable = false;
-                    startAddressStartFav.SetBackgroundColor(Color.ParseColor("#FCFCFC"));
+                    tripItemStartLocation.Clickable = false;
+                    tripItemStartLocation.SetBackgroundColor(Color.ParseColor("#FCFCFC"));
 
-                    startAddressEndFav.Clickable = false;
-                    endAddressStartFav.Clickable = false;
+                    startLocation.Clickable = false;
+                    endLocation.Clickable = false;
 
                     if (model != null && model.HasStartPosition)
                     {
-                        startAddressEndFav.Clickable = true;
+                        startLocation.Clickable = true;
                     }
                     if (model != null && model.HasEndPosition)
                     {
-                        endAddressStartFav.Clickable = true;
+                        endLocation.Clickable = true;
                     }
                 }
 
