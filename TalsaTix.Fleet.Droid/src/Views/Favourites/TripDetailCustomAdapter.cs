@@ -30,21 +30,21 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
         {
           // Reads from the fragment's Trips list directly, so it has to match the adapter's items
           // position by position.
-          ITripDataModel cm =  _favView.ViewModel.Trips[position];
+          ITripDataModel item =  _favView.ViewModel.Trips[position];
 
-            if (cm is TripHeaderViewModel)
+            if (item is TripHeaderViewModel)
                 return 0;
 
-            if (cm is TripViewModel)
+            if (item is TripViewModel)
                 return 1;
 
-            if (cm is TripEventViewModel)
+            if (item is TripEventViewModel)
                 return 2;
 
-            if (cm is CostViewModel)
+            if (item is CostViewModel)
                 return 3;
 
-            if (cm is FuelPurchaseItemViewModel)
+            if (item is FuelPurchaseItemViewModel)
                 return 4;
 
             // Unknown item types share the trip row view type.
@@ -78,15 +78,15 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 model.ImageUrl = _favView.ViewModel.Favourite.ImageUrl;
                 model.MovementStatus = _favView.ViewModel.Favourite.MovementStatus;
 
-                var startAddressStartFav = view.FindViewById<LinearLayout>(Resource.Id.trip_item_startLocation);
+                var tripItemStartLocation = view.FindViewById<LinearLayout>(Resource.Id.trip_item_startLocation);
                 var footStepImg = view.FindViewById<ImageView>(Resource.Id.trip_foot_steps_image);
                 var chevImg = view.FindViewById<ImageView>(Resource.Id.trip_item_chevron);
                 chevImg.SetImageResource(model.IsDriver ? Resource.Mipmap.driver_chev : Resource.Mipmap.chevron);
-                var startAddressEndFav = view.FindViewById<LinearLayout>(Resource.Id.trip_startLocation);
-                var endAddressStartFav = view.FindViewById<LinearLayout>(Resource.Id.trip_endLocation);
+                var startLocation = view.FindViewById<LinearLayout>(Resource.Id.trip_startLocation);
+                var endLocation = view.FindViewById<LinearLayout>(Resource.Id.trip_endLocation);
                 var viewStaticMap = view.FindViewById<LinearLayout>(Resource.Id.trip_viewStaticMap);
                 var viewStaticMapBottomLine = view.FindViewById<View>(Resource.Id.trip_tripstat_tileview_trip_stats_bottom_line);
-                var currentView = viewStaticMap.LayoutParameters;
+                var staticMapLayoutParams = viewStaticMap.LayoutParameters;
                 var viewChevron = view.FindViewById<LinearLayout>(Resource.Id.trip_viewChevron);
                 var overSpeed = view.FindViewById<TextView>(Resource.Id.trip_stats_maxSpeed_over);
 
@@ -97,29 +97,29 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 {
                     footStepImg.Visibility = ViewStates.Visible;
 
-                    startAddressStartFav.Clickable = true;
-                    startAddressStartFav.SetBackgroundResource(Resource.Drawable.list_ripple_ts);
+                    tripItemStartLocation.Clickable = true;
+                    tripItemStartLocation.SetBackgroundResource(Resource.Drawable.list_ripple_ts);
 
-                    startAddressEndFav.Clickable = true;
-                    endAddressStartFav.Clickable = true;
+                    startLocation.Clickable = true;
+                    endLocation.Clickable = true;
                 }
                 else
                 {
                     footStepImg.Visibility = ViewStates.Gone;
 
-                    startAddressStartFav.Clickable = false;
-                    startAddressStartFav.SetBackgroundColor(Color.ParseColor("#FCFCFC"));
+                    tripItemStartLocation.Clickable = false;
+                    tripItemStartLocation.SetBackgroundColor(Color.ParseColor("#FCFCFC"));
 
-                    startAddressEndFav.Clickable = false;
-                    endAddressStartFav.Clickable = false;
+                    startLocation.Clickable = false;
+                    endLocation.Clickable = false;
 
                     if (model != null && model.HasStartPosition)
                     {
-                        startAddressEndFav.Clickable = true;
+                        startLocation.Clickable = true;
                     }
                     if (model != null && model.HasEndPosition)
                     {
-                        endAddressStartFav.Clickable = true;
+                        endLocation.Clickable = true;
                     }
                 }
 
@@ -130,18 +130,18 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                     viewStaticMap.Visibility = ViewStates.Gone;
                     viewStaticMapBottomLine.Visibility = ViewStates.Gone;
                     viewStaticMap.WeightSum = 0.66f;
-                    currentView.Height = 0;
+                    staticMapLayoutParams.Height = 0;
                 }
                 else
                 {
-                    currentView.Height = ViewGroup.LayoutParams.MatchParent;
+                    staticMapLayoutParams.Height = ViewGroup.LayoutParams.MatchParent;
                     viewStaticMap.Visibility = ViewStates.Visible;
                     viewStaticMapBottomLine.Visibility = ViewStates.Visible;
                     viewStaticMap.WeightSum = 0.99f;
                 }
 
                 // The layout params are assigned back so that the height change takes effect.
-                viewStaticMap.LayoutParameters = currentView;
+                viewStaticMap.LayoutParameters = staticMapLayoutParams;
 
                 if (model != null && model.NumberOfEvents > 0)
                 {
