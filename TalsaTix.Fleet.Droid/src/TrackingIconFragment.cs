@@ -112,12 +112,12 @@ namespace TalsaTix.Fleet.Droid
                 // FindViewById on the result finds the template's children.
                 var view = Inflate(Context, templateId, this);
                 var imageViewIconPreview = view.FindViewById<ImageView>(Resource.Id.iconImage);
-                var linearLayoutTrackingPallate = view.FindViewById<LinearLayout>(Resource.Id.iconSelectorLayout);
+                var selectionHighlight = view.FindViewById<LinearLayout>(Resource.Id.iconSelectorLayout);
 
                 var set = this.CreateBindingSet<IconSelectorView, TrackingIconEntityViewModel>();
 
                 // The selection highlight shows and hides with the item's Selected flag.
-                set.Bind(linearLayoutTrackingPallate).For(v => v.BindAnimatedVisibility()).To(vm => vm.Selected);
+                set.Bind(selectionHighlight).For(v => v.BindAnimatedVisibility()).To(vm => vm.Selected);
 
                 set.Bind(imageViewIconPreview).For(v => v.BindIconPreview()).To(vm => vm.Instance);
 
@@ -145,25 +145,25 @@ namespace TalsaTix.Fleet.Droid
         protected override View GetBindableView(View convertView, object dataContext, ViewGroup parent, int templateId)
         {
             // Like the icon cells, every colour cell is built fresh with its own binding context.
-            return new ColourPallateView(Context, dataContext, templateId);
+            return new ColourPaletteView(Context, dataContext, templateId);
         }
 
-        private class ColourPallateView : FrameLayout, IMvxBindingContextOwner
+        private class ColourPaletteView : FrameLayout, IMvxBindingContextOwner
         {
             public IMvxBindingContext BindingContext { get; set; }
 
-            public ColourPallateView(Android.Content.Context context, object dataContext, int templateId) : base(context)
+            public ColourPaletteView(Android.Content.Context context, object dataContext, int templateId) : base(context)
             {
                 this.CreateBindingContext();
                 BindingContext.DataContext = dataContext;
 
                 var view = Inflate(Context, templateId, this);
                 var layoutButton = view.FindViewById<LinearLayout>(Resource.Id.btnColourPallatePreview);
-                var linearLayoutTrackingPallate = view.FindViewById<LinearLayout>(Resource.Id.iconSelectorLayout);
+                var selectionHighlight = view.FindViewById<LinearLayout>(Resource.Id.iconSelectorLayout);
 
-                var set = this.CreateBindingSet<ColourPallateView, TrackingColourEntityViewModel>();
+                var set = this.CreateBindingSet<ColourPaletteView, TrackingColourEntityViewModel>();
 
-                set.Bind(linearLayoutTrackingPallate).For(v => v.BindAnimatedVisibility()).To(vm => vm.Selected);
+                set.Bind(selectionHighlight).For(v => v.BindAnimatedVisibility()).To(vm => vm.Selected);
 
                 // The item's hex colour string becomes the button background through the
                 // converter.
