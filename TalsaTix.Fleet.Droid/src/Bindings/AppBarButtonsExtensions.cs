@@ -8,7 +8,7 @@ namespace TalsaTix.Fleet.Droid.Bindings
     /// </summary>
     internal static class AppBarButtonsExtensions
     {
-        internal static int ToResoureIcon(this AppBarButtonType type)
+        internal static int ToResourceIcon(this AppBarButtonType type)
         {
             // Upload and Edit use the same drawables as the widget header buttons of those types.
             switch (type)

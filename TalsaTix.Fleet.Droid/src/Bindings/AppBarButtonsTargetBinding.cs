@@ -153,7 +153,7 @@ namespace TalsaTix.Fleet.Droid.Bindings
             }
             else
             {
-                imageView.SetImageResource(buttonViewModel.Type.ToResoureIcon());
+                imageView.SetImageResource(buttonViewModel.Type.ToResourceIcon());
             }
 
             // A button is shown only when both CanShow and IsVisible are true.

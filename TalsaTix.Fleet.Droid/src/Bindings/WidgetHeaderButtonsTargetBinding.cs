@@ -21,7 +21,7 @@ namespace TalsaTix.Fleet.Droid.Bindings
     /// </summary>
     internal static class WidgetHeaderButtonsExtensions
     {
-        internal static int ToResoureIcon(this WidgetHeaderButtonType type)
+        internal static int ToResourceIcon(this WidgetHeaderButtonType type)
         {
             switch (type)
             {
@@ -151,7 +151,7 @@ namespace TalsaTix.Fleet.Droid.Bindings
         private static void UpdateWidgetHeaderButton(ImageButton imageView,
             WidgetHeaderButtonViewModel buttonViewModel)
         {
-            imageView.SetImageResource(buttonViewModel.Type.ToResoureIcon());
+            imageView.SetImageResource(buttonViewModel.Type.ToResourceIcon());
             // The button is shown only when both CanShow and IsVisible are true.
             imageView.Visibility = buttonViewModel.CanShow && buttonViewModel.IsVisible
                 ? ViewStates.Visible
