@@ -53,7 +53,7 @@ namespace TalsaTix.Fleet.Droid
         /// <summary>
         /// Launcher packages this badge writer applies to.
         /// </summary>
-        public override List<String> getSupportLanchers()
+        public override List<String> getSupportLaunchers()
         {
             List<String> shortcuts = new List<String>();
             shortcuts.Add("com.sec.android.app.launcher");

@@ -18,7 +18,7 @@ namespace TalsaTix.Fleet.Droid
 
         public abstract void executeBadge();
 
-        public abstract List<string> getSupportLanchers();
+        public abstract List<string> getSupportLaunchers();
 
         protected string getEntryActivityName() {
             // If the package has no launcher activity, the intent is null and this throws
