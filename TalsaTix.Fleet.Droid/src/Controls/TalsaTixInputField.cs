@@ -66,7 +66,7 @@ namespace TalsaTix.Fleet.Droid.Controls
         private ViewSwitcher _viewSwitcher;
         private TextView _readonlyTextView;
         private TextView _titleLabel;
-        private LinearLayout _selectableConatiner;
+        private LinearLayout _selectableContainer;
         private View _underline;
         private View _underlineLeftTick;
         private View _underlineRightTick;
@@ -308,7 +308,7 @@ namespace TalsaTix.Fleet.Droid.Controls
                 _selectable = value;
                 if (_selectable)
                 {
-                    _selectableConatiner.SetBackgroundResource(Resource.Drawable.talsatix_field_container_background);
+                    _selectableContainer.SetBackgroundResource(Resource.Drawable.talsatix_field_container_background);
                 }
             }
         }
@@ -515,7 +515,7 @@ namespace TalsaTix.Fleet.Droid.Controls
 
             _prefixText = FindViewById<TextView>(Resource.Id.prefix_label);
             this._editTextView = FindViewById<EditText>(Resource.Id.TalsaTixTextView);
-            this._selectableConatiner = FindViewById<LinearLayout>(Resource.Id.selectableConatiner);
+            this._selectableContainer = FindViewById<LinearLayout>(Resource.Id.selectableConatiner);
             // Validation runs on blur both here and in OnFocusChange. OnFocusChange skips it when
             // there is no underline or the underline already shows the error colour, and this
             // handler still catches those cases.
