@@ -335,13 +335,13 @@ namespace TalsaTix.Fleet.Droid
 					svg = null;
 				}
 
-				if (viewModel is FavouriteViewModel favoriitViewModel && !string.IsNullOrEmpty(favoriitViewModel.GetMapPinLabelString()))
+				if (viewModel is FavouriteViewModel favouriteViewModel && !string.IsNullOrEmpty(favouriteViewModel.GetMapPinLabelString()))
 				{
 					//Text Bubble
 					var mapPinLabelIconGenerator = new IconGenerator(context);
 					mapPinLabelIconGenerator.SetTextAppearance(Resource.Style.MapAssetAnnotationTextViewStyle);
 					mapPinLabelIconGenerator.SetBackground(null);
-					string mapPinLabelString = favoriitViewModel.GetMapPinLabelString();
+					string mapPinLabelString = favouriteViewModel.GetMapPinLabelString();
 					var mapPinLabelIcon = mapPinLabelIconGenerator.MakeIcon(mapPinLabelString);
 					mapPinLabelIconGenerator.Dispose();
 					mapPinLabelIconGenerator = null;
@@ -386,7 +386,7 @@ namespace TalsaTix.Fleet.Droid
 
 		}
 
-		public static BitmapDescriptor MakeFavoritieInfo(this IMapAnnotationViewModel viewModel, Context context)
+		public static BitmapDescriptor MakeFavouriteInfo(this IMapAnnotationViewModel viewModel, Context context)
 		{
 			if (viewModel is FavouriteViewModel favouriteVM )
 			{
