@@ -117,9 +117,9 @@ namespace TalsaTix.Fleet.Droid
 				paint.Color = Color.Black;
 				paint.TextSize = 25;
 
-				paint.Color = paint.Color = Color.ParseColor(Colors.TransparentBlack);
+				paint.Color = Color.ParseColor(Colors.TransparentBlack);
 				 paint.SetStyle(Paint.Style.Stroke);
-				paint.StrokeWidth = Convert.ToSingle(DpToPx(2));
+				paint.StrokeWidth = DpToPx(2);
 				canvas.DrawCircle(center, center, radius-2, paint);
 
 
@@ -202,11 +202,11 @@ namespace TalsaTix.Fleet.Droid
 					int angle = model.HeadingDegrees >= 90 ? model.HeadingDegrees - 90 : 270 + model.HeadingDegrees;
 					// Places the arrow's top-left corner so the arrow centres on the ring at that
 					// angle, offset by half of its 30 dp size.
-					double x3 = center - (DpToPx(movementIndicatorSize) / 2) + Math.Cos(angle * Math.PI / 180) * radius;
-					double y3 = center - (DpToPx(movementIndicatorSize) / 2) + Math.Sin(angle * Math.PI / 180) * radius;
+					double arrowX = center - (DpToPx(movementIndicatorSize) / 2) + Math.Cos(angle * Math.PI / 180) * radius;
+					double arrowY = center - (DpToPx(movementIndicatorSize) / 2) + Math.Sin(angle * Math.PI / 180) * radius;
 
 					var rotatedBitmapWho = Rotate(model.HeadingDegrees, scaledBitmapWho);
-					canvas.DrawBitmap(rotatedBitmapWho, (float)x3, (float)y3, paint);
+					canvas.DrawBitmap(rotatedBitmapWho, (float)arrowX, (float)arrowY, paint);
 
 					rotatedBitmapWho.Dispose();
 
@@ -232,11 +232,11 @@ namespace TalsaTix.Fleet.Droid
 							paint.Color = Color.ParseColor(Colors.TransparentLightGrey);
 							break;
 						case MovingStatus.Idling:
-							paint.Color = paint.Color = Color.ParseColor(Colors.TransparentOrange);
+							paint.Color = Color.ParseColor(Colors.TransparentOrange);
 							break;
 					}
 					paint.SetStyle(Paint.Style.Stroke);
-					paint.StrokeWidth = Convert.ToSingle(DpToPx(2));
+					paint.StrokeWidth = DpToPx(2);
 					canvas.DrawCircle(center, center, radius-2, paint);
 					switch (movingStatus)
 					{
@@ -260,9 +260,9 @@ namespace TalsaTix.Fleet.Droid
 				}
 				else
 				{
-					paint.Color = paint.Color = Color.ParseColor(Colors.TransparentBlack);
+					paint.Color = Color.ParseColor(Colors.TransparentBlack);
 					paint.SetStyle(Paint.Style.Stroke);
-					paint.StrokeWidth = Convert.ToSingle(DpToPx(2));
+					paint.StrokeWidth = DpToPx(2);
 					canvas.DrawCircle(center, center, radius-2, paint);
 					if (model.IsMbsPosition)
 					{
@@ -282,11 +282,11 @@ namespace TalsaTix.Fleet.Droid
 				// Show Cluster
 				switch (viewModel) 
 				{
-					case ClusterViewModel _:
+					case ClusterViewModel cluster:
 						{
 							// Drawn before the inner icon so the icon paints over any overlap with
 							// the badge.
-							canvas = ClusterBadge(viewModel as ClusterViewModel, canvas, paint);
+							canvas = ClusterBadge(cluster, canvas, paint);
 							break;
 						}
 
@@ -429,11 +429,11 @@ namespace TalsaTix.Fleet.Droid
 			int correction = degrees > 90 && degrees < 270 ? 0 : -150;
 			matrix.PostTranslate(( newWidth - bitmap.Width)/2, (newHeight - bitmap.Height)/2 + correction);
 
-			var bit = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
-			var myBitmap = Bitmap.CreateScaledBitmap(bit, (int)DpToPx(30), (int)DpToPx(30), true);
-			bit.Dispose();
-			bit = null;
-			return myBitmap;
+			var rotatedBitmap = Bitmap.CreateBitmap(bitmap, 0, 0, bitmap.Width, bitmap.Height, matrix, true);
+			var scaledBitmap = Bitmap.CreateScaledBitmap(rotatedBitmap, (int)DpToPx(movementIndicatorSize), (int)DpToPx(movementIndicatorSize), true);
+			rotatedBitmap.Dispose();
+			rotatedBitmap = null;
+			return scaledBitmap;
 		}
 
 		public static Android.Graphics.Bitmap MenuBadge(Context context, string text)
@@ -478,24 +478,24 @@ namespace TalsaTix.Fleet.Droid
 
 		public static Canvas ClusterBadge(ClusterViewModel model, Canvas canvas, Paint paint)
 		{
-            var ClusterbadgeWidth = (int)(bitmapsize / 3);
+            var clusterBadgeWidth = bitmapsize / 3;
 
             // A single-member cluster gets no badge; counts of 100 or more show as "99+".
             if (model.ClusteredAnnotations.Count > 1)
             {
 				var text = model.ClusteredAnnotations.Count < 100 ?  model.ClusteredAnnotations.Count.ToString() : "99+";
-                    float r = ClusterbadgeWidth / 1.9f;
+                    float badgeRadius = clusterBadgeWidth / 1.9f;
                     int iconPosition = bitmapsize - bitmapsize / 4;
                     paint.SetStyle(Paint.Style.FillAndStroke);
                     paint.Color = Color.ParseColor(Colors.Blue);
-                    canvas.DrawCircle(iconPosition, iconPosition, r - 5, paint);
+                    canvas.DrawCircle(iconPosition, iconPosition, badgeRadius - 5, paint);
                     paint.SetStyle(Paint.Style.Stroke);
                     paint.Color = Color.ParseColor(Colors.TransparentBlue);
                     paint.StrokeWidth = 10;
-                    canvas.DrawCircle(iconPosition, iconPosition, r, paint);
+                    canvas.DrawCircle(iconPosition, iconPosition, badgeRadius, paint);
                     paint.SetStyle(Paint.Style.Fill);
                     paint.Color = Color.White;
-                    paint.TextSize = ClusterbadgeWidth / 3;
+                    paint.TextSize = clusterBadgeWidth / 3;
                     // Shifts the text left by roughly half its width so it sits centred on the
                     // badge.
                     float xPos = (iconPosition - (paint.TextSize / 3.25f) * text.Length);
