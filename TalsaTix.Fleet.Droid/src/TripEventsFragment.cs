@@ -89,18 +89,18 @@ namespace TalsaTix.Fleet.Droid
             _searchBarIsVisible = false;
             // The bar slides up by its own height while the list follows up to the bar's old
             // position.
-            var moveListUp = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
-            moveListUp.Duration = 100;
-            moveListUp.FillAfter = true;
-            _searchText.StartAnimation(moveListUp);
+            var moveSearchUp = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
+            moveSearchUp.Duration = 100;
+            moveSearchUp.FillAfter = true;
+            _searchText.StartAnimation(moveSearchUp);
             // Gone removes the bar from layout, so the list takes its space once the animation
             // ends.
             _searchText.Visibility = ViewStates.Gone;
 
-            TranslateAnimation searchBarAnimation = new TranslateAnimation(_listView.GetX(), _listView.GetX(), _listView.GetY(), _searchText.GetY());
-            searchBarAnimation.Duration = 50;
-            searchBarAnimation.FillAfter = true;
-            _listView.StartAnimation(searchBarAnimation);
+            TranslateAnimation moveListUp = new TranslateAnimation(_listView.GetX(), _listView.GetX(), _listView.GetY(), _searchText.GetY());
+            moveListUp.Duration = 50;
+            moveListUp.FillAfter = true;
+            _listView.StartAnimation(moveListUp);
         }
 
         private void HandleScroll(object sender, AbsListView.ScrollEventArgs e)
@@ -143,13 +143,11 @@ namespace TalsaTix.Fleet.Droid
             {
                 case Android.Widget.ScrollState.TouchScroll:
                 case Android.Widget.ScrollState.Fling:
-                    // This is the current top position; it becomes the previous one once saved
-                    // below.
-                    var previousItem = _listView.FirstVisiblePosition;
+                    var topVisibleItem = _listView.FirstVisiblePosition;
 
                     // A larger top position means the content moved up, so the bar is hidden; a
                     // smaller one shows it. An unchanged position leaves the bar as it is.
-                    if (previousItem > _lastTopVisibleItem)
+                    if (topVisibleItem > _lastTopVisibleItem)
                     {
                         _isScrollingDown = false;
                         if (_searchBarIsVisible)
@@ -157,7 +155,7 @@ namespace TalsaTix.Fleet.Droid
                             HideSearchBar();
                         }
                     }
-                    else if (previousItem < _lastTopVisibleItem)
+                    else if (topVisibleItem < _lastTopVisibleItem)
                     {
                         _isScrollingDown = true;
                         if (!_searchBarIsVisible)
@@ -167,7 +165,7 @@ namespace TalsaTix.Fleet.Droid
                     }
 
                     // and save this to check next time
-                    _lastTopVisibleItem = previousItem;
+                    _lastTopVisibleItem = topVisibleItem;
                     break;
             }
         }
