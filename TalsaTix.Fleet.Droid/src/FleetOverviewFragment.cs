@@ -342,7 +342,7 @@ namespace TalsaTix.Fleet.Droid
 
             if (e.View.Id == _listview.Id)
             {
-                int topRowVerticalPosition;
+                int topVisibleItem;
 
                 switch (e.ScrollState)
                 {
@@ -357,9 +357,9 @@ namespace TalsaTix.Fleet.Droid
                     case ScrollState.TouchScroll:
                     case ScrollState.Fling:
 
-                        topRowVerticalPosition = _listview.FirstVisiblePosition;
+                        topVisibleItem = _listview.FirstVisiblePosition;
 
-                        if (topRowVerticalPosition > _lastTopVisibleItem)
+                        if (topVisibleItem > _lastTopVisibleItem)
                         {
                             _isScrollingDown = false;
 
@@ -368,7 +368,7 @@ namespace TalsaTix.Fleet.Droid
                                 HideSearchBar();
                             }
                         }
-                        else if (topRowVerticalPosition < _lastTopVisibleItem)
+                        else if (topVisibleItem < _lastTopVisibleItem)
                         {
                             _isScrollingDown = true;
                             if (!_searchBarIsVisible)
@@ -379,7 +379,7 @@ namespace TalsaTix.Fleet.Droid
 
                         // Only updated on touch or fling, so the Idle case keeps the last recorded
                         // index.
-                        _lastTopVisibleItem = topRowVerticalPosition;
+                        _lastTopVisibleItem = topVisibleItem;
                         break;
                 }
             }
