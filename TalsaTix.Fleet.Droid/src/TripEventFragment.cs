@@ -53,15 +53,15 @@ namespace TalsaTix.Fleet.Droid
             // InvalidCastException.
             _fragmentFrame = ((NavigationActivity)Host).DialogFrame;
 
-            var docteyeTv = _view.FindViewById<TextView>(Resource.Id.DocEye_Text_View);
-            var docteyeTripIdTv = _view.FindViewById<TextView>(Resource.Id.event_tripid_tv);
+            var eventNameTv = _view.FindViewById<TextView>(Resource.Id.DocEye_Text_View);
+            var descriptionTv = _view.FindViewById<TextView>(Resource.Id.event_tripid_tv);
             var driverImageTp = _view.FindViewById<MvxCachedImageView>(Resource.Id.DriverImage_Image_View);
             var onlyPreviewTv = _view.FindViewById<TextView>(Resource.Id.OnlyPreview_Text_View);
             var companyLogoImageTp = _view.FindViewById<MvxCachedImageView>(Resource.Id.event_company_icon);
             var flagTv = _view.FindViewById<TextView>(Resource.Id.event_flag_tv);
             var driverNameTp = _view.FindViewById<TextView>(Resource.Id.event_driver_tv);
-            var vehicleNameTp = _view.FindViewById<TextView>(Resource.Id.event_vehicle_tv);
-            var vehicleDriverNameBtn = _view.FindViewById<TextView>(Resource.Id.Vehicle_Driver_Rob_Button);
+            var startTimeTv = _view.FindViewById<TextView>(Resource.Id.event_vehicle_tv);
+            var eventAddressTv = _view.FindViewById<TextView>(Resource.Id.Vehicle_Driver_Rob_Button);
             var mapSelectedShareBtn = _view.FindViewById<ImageButton>(Resource.Id.MapSelected_Share_Button);
             var previewImage = _view.FindViewById<ImageView>(Resource.Id.event_preview);
             var videoImage = _view.FindViewById<ImageView>(Resource.Id.event_video);
@@ -83,16 +83,16 @@ namespace TalsaTix.Fleet.Droid
                 // These two bind into this fragment's own properties rather than into a view.
                 _bindingSet.Bind(this).For(v => v.HasVideo).To(vm => vm.HasVideo);
                 _bindingSet.Bind(this).For(v => v.HasDriverImage).To(vm => vm.HasDriverImage);
-                _bindingSet.Bind(docteyeTv).For(v => v.Text).To(vm => vm.Name);
+                _bindingSet.Bind(eventNameTv).For(v => v.Text).To(vm => vm.Name);
                 // Both text views show the event name.
                 _bindingSet.Bind(onlyPreviewTv).For(v => v.Text).To(vm => vm.Name);
                 _bindingSet.Bind(driverImageTp).For(v => v.ImagePath).To(vm => vm.ImageUrl);
-                _bindingSet.Bind(docteyeTripIdTv).For(v => v.Text).To(vm => vm.Description);
+                _bindingSet.Bind(descriptionTv).For(v => v.Text).To(vm => vm.Description);
                 _bindingSet.Bind(companyLogoImageTp).For(v => v.ImagePath).To(vm => vm.CompanyLogo);
                 _bindingSet.Bind(driverNameTp).For(v => v.Text).To(vm => vm.Driver);
                 _bindingSet.Bind(flagTv).For(v => v.Text).To(vm => vm.ReturnedValue);
-                _bindingSet.Bind(vehicleNameTp).For(v => v.Text).To(vm => vm.StartTime);
-                _bindingSet.Bind(vehicleDriverNameBtn).For(v => v.Text).To(vm => vm.EventAddress);
+                _bindingSet.Bind(startTimeTv).For(v => v.Text).To(vm => vm.StartTime);
+                _bindingSet.Bind(eventAddressTv).For(v => v.Text).To(vm => vm.EventAddress);
                 // The "Visibility" converter turns each bool into a view visibility; the preview
                 // shows only when the event has no media.
                 _bindingSet.Bind(previewImage).For(v => v.Visibility).To(vm => vm.HasNoMedia).WithConversion("Visibility");
