@@ -71,13 +71,8 @@ namespace TalsaTix.Fleet.Droid
                 templateId = Resource.Layout.item_favourite_grouped;
 
             var view = base.GetBindableView(convertView, dataContext, parent, templateId);
-            if (dataContext is FavouriteViewModel)
+            if (dataContext is FavouriteViewModel fav)
             {
-                var fav = dataContext as FavouriteViewModel;
-
-                if (fav == null)
-                    return view;
-                
                 var moveLiveMapImage = view.FindViewById<ImageView>(Resource.Id.favourite_image_status);
 
                 if (!fav.HasPosition)
@@ -126,10 +121,10 @@ namespace TalsaTix.Fleet.Droid
                     iconLayoutParams.Height = 55;
                     icon.LayoutParameters = iconLayoutParams;
                 }
-                var _app = Mvx.Resolve<IApplicationConfiguration>();
+                var applicationConfiguration = Mvx.Resolve<IApplicationConfiguration>();
                 // On tablets the 30 px size is applied after the driver size, so tablets always
                 // end at 30 whatever the item type.
-                if (_app.GetDeviceType() == Common.DeviceType.Tablet)
+                if (applicationConfiguration.GetDeviceType() == Common.DeviceType.Tablet)
                 {
                     LinearLayout.LayoutParams iconLayoutParams = (LinearLayout.LayoutParams)icon.LayoutParameters;
                     iconLayoutParams.Width = 30;
@@ -138,18 +133,18 @@ namespace TalsaTix.Fleet.Droid
                 }
                 icon.SetImageDrawable(svg.CreatePictureDrawable());
 
-                var favImageUrl = view.FindViewById<MvxCachedImageView>(Resource.Id.favourite_list_image);
-                favImageUrl.CacheType = CacheType.Memory;
+                var favImage = view.FindViewById<MvxCachedImageView>(Resource.Id.favourite_list_image);
+                favImage.CacheType = CacheType.Memory;
 
             }
 
-            if (dataContext is Tuple<long, string>)
+            if (dataContext is Tuple<long, string> subscription)
             {
                 var name = view.FindViewById<TextView>(Resource.Id.title);
-                name.Text = (dataContext as Tuple<long, string>).Item2;
+                name.Text = subscription.Item2;
                 var dollarSign = view.FindViewById<TextView>(Resource.Id.dollarSignForSubscription);
                 // The subscription id is shown after a "#" prefix.
-                dollarSign.Text = "#" + (dataContext as Tuple<long, string>).Item1.ToString();
+                dollarSign.Text = "#" + subscription.Item1.ToString();
             }
 
             return view;
@@ -194,10 +189,10 @@ namespace TalsaTix.Fleet.Droid
             // source leaves the previous grouped list in place.
             if (ItemsSource is IEnumerable<FavouriteViewModel> orderedByFaveGroup)
             {
-                var theList = new List<IGrouping<long, FavouriteViewModel>>(orderedByFaveGroup.GroupBy(x => x.SubscriptionId));
+                var groups = new List<IGrouping<long, FavouriteViewModel>>(orderedByFaveGroup.GroupBy(x => x.SubscriptionId));
 
                 var newItemSource = new MvxObservableCollection<object>();
-                foreach (var grouping in theList)
+                foreach (var grouping in groups)
                 {
                     // Subscription id 0 gets no header row, so its items appear with no title
                     // above them.
