@@ -165,8 +165,8 @@ namespace TalsaTix.Fleet.Droid
                     // This cast assumes carPic sits directly inside a LinearLayout; any other
                     // parent throws and the icon is skipped.
                     LinearLayout.LayoutParams lp = (LinearLayout.LayoutParams)_carPic.LayoutParameters;
-                    lp.Width = (int)(55);
-                    lp.Height = (int)(55);
+                    lp.Width = 55;
+                    lp.Height = 55;
                     _carPic.LayoutParameters = lp;
                 }
 
@@ -269,13 +269,13 @@ namespace TalsaTix.Fleet.Droid
 
             // The parent map's ShareInfo is filled in place and then ShareInteraction is raised.
             // Every field must be set before Raise, because handlers read it then.
-            var c = (DataContext as FavouriteViewModel).ParentMapViewModel.ShareInfo;
+            var shareInfo = (DataContext as FavouriteViewModel).ParentMapViewModel.ShareInfo;
 
-            c.FavouriteId = vm.FavouriteId;
+            shareInfo.FavouriteId = vm.FavouriteId;
             (DataContext as FavouriteViewModel).ParentMapViewModel.ShareInfo.AssociatedName = vm.AssociatedName;
-            c.IsDriver = vm.IsDriver;
-            c.FavouritePosition = vm.Position;
-            c.MapContentType = MapContentType.Favourite;
+            shareInfo.IsDriver = vm.IsDriver;
+            shareInfo.FavouritePosition = vm.Position;
+            shareInfo.MapContentType = MapContentType.Favourite;
             (DataContext as FavouriteViewModel).ParentMapViewModel.ShareInfo.MapShareType = TalsaTix.Fleet.Common.Enums.MapShareType.ShareMovement;
             (DataContext as FavouriteViewModel).ParentMapViewModel.ShareInteraction.Raise();
         }
