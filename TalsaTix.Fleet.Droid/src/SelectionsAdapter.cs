@@ -35,8 +35,6 @@ namespace TalsaTix.Fleet.Droid
             if (model == null)
                 return base.GetBindableView(convertView, dataContext, parent, templateId);
 
-            var favName = model.GetSiteName();
-
             if (model.AllOption)
             {
                 view = base.GetBindableView(convertView, dataContext, parent, Resource.Layout.list_selection_item_all);
@@ -45,9 +43,8 @@ namespace TalsaTix.Fleet.Droid
             {
                 view = base.GetBindableView(convertView, dataContext, parent, templateId);
 
-                if (model is AssetViewModel)
+                if (model is AssetViewModel assetModel)
                 {
-                    var assetModel = model as AssetViewModel;
                     // A blank image URL is replaced with a non-empty value so that a load is
                     // attempted and fails to the placeholder instead of showing nothing.
                     if (string.IsNullOrWhiteSpace(assetModel.ImageUrl)) assetModel.ImageUrl = "google.com";
@@ -69,9 +66,8 @@ namespace TalsaTix.Fleet.Droid
                     imageIcon.LoadingPlaceholderImagePath = "res:" + imageFile;
                 }
 
-                if (model is DriverViewModel)
+                if (model is DriverViewModel driverModel)
                 {
-                    var driverModel = model as DriverViewModel;
                     if (string.IsNullOrWhiteSpace(driverModel.ImageUrl)) driverModel.ImageUrl = "google.com";
 
                     var imageIcon = view.FindViewById<MvxCachedImageView>(Resource.Id.driver_detail_image_icon);
