@@ -92,9 +92,7 @@ namespace TalsaTix.Fleet.Droid
                 {
                     if (GetItem(i) is NotificationViewModel notification)
                     {
-                        var notificationFinal = notification;
-                        if (notificationFinal != null)
-                            tasks.Add(notificationFinal.FetchEvent());
+                        tasks.Add(notification.FetchEvent());
                     }
                 }
                 Task.WaitAll(tasks.ToArray());
