@@ -144,7 +144,7 @@ namespace TalsaTix.Fleet.Droid
             _clusteringToggleButton.CheckedChange += (sender, e) => OnClusteringSelected(e.IsChecked);
 
             var loc = new int[2];
-            int height = 0;
+            int dialogTop = 0;
 
             // Only an IBaseActivity exposes a toolbar to measure against.
             if (Activity is IBaseActivity baseActivity)
@@ -155,12 +155,12 @@ namespace TalsaTix.Fleet.Droid
                 // plus its height. For example, a toolbar at Y 72 that is 168 tall gives an offset
                 // of 240. When the activity is not an IBaseActivity the offset stays 0 and the
                 // panel sits at the very top.
-                height = toolbarHeight + loc[1];
+                dialogTop = toolbarHeight + loc[1];
             }
 
             Dialog.Window.SetGravity(GravityFlags.Top | GravityFlags.Right);
             WindowManagerLayoutParams layoutParam = Dialog.Window.Attributes;
-            layoutParam.Y = height;
+            layoutParam.Y = dialogTop;
             Dialog.Window.Attributes = layoutParam;
             Dialog.SetCanceledOnTouchOutside(true);
             // Re-applies the same attributes after the first layout pass, so the Y offset below
@@ -174,9 +174,9 @@ namespace TalsaTix.Fleet.Droid
         {
             base.OnResume();
 
-            // -1 is MATCH_PARENT, so phones use the full width. Tablets use the visible frame
+            // Phones use the full width. Tablets use the visible frame
             // width minus a divider margin.
-            var displayWidth = -1;
+            var displayWidth = ViewGroup.LayoutParams.MatchParent;
             if (ViewExtensions.IsTablet(this))
             {
                 var displayRectangle = new Rect();
