@@ -255,7 +255,7 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
 
         public void ToastAlert(string message, int duration = 4000)
         {
-            var myToast = duration < 4000 ?
+            var toastLength = duration < 4000 ?
                               ToastLength.Short :
                               ToastLength.Long;
             Android.App.Application.SynchronizationContext.Post(
@@ -263,13 +263,13 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
                 {
                     var inflater = (LayoutInflater)Android.App.Application.Context.GetSystemService(Context.LayoutInflaterService);
                     var view = inflater.Inflate(Resource.Layout.toast, null);
-                    var message1 = view.FindViewById<TextView>(Resource.Id.message);
-                    message1.Text = message;
+                    var messageView = view.FindViewById<TextView>(Resource.Id.message);
+                    messageView.Text = message;
                     var base_layout = view.FindViewById<LinearLayout>(Resource.Id.base_layout);
                     base_layout.SetBackgroundResource(Resource.Drawable.toast_sucess_bg);
                     if (CurrentActivity != null)
                     {
-                        var toast = Toast.MakeText(CurrentActivity, message, myToast);
+                        var toast = Toast.MakeText(CurrentActivity, message, toastLength);
                         toast.SetGravity(GravityFlags.Bottom | GravityFlags.CenterHorizontal, 0, 100);
                         toast.View = view;
                         toast.Show();
@@ -281,7 +281,7 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
 
         public void ToastErrorAlert(string message, int duration = 4000)
         {
-            var myToast = duration < 4000 ?
+            var toastLength = duration < 4000 ?
                               ToastLength.Short :
                               ToastLength.Long;
             Android.App.Application.SynchronizationContext.Post(
@@ -289,13 +289,13 @@ namespace TalsaTix.Fleet.Droid.Platform.UserInteraction
                 {
                     var inflater = (LayoutInflater)Android.App.Application.Context.GetSystemService(Context.LayoutInflaterService);
                     var view = inflater.Inflate(Resource.Layout.toast, null);
-                    var message1 = view.FindViewById<TextView>(Resource.Id.message);
-                    message1.Text = message;
+                    var messageView = view.FindViewById<TextView>(Resource.Id.message);
+                    messageView.Text = message;
                     var base_layout = view.FindViewById<LinearLayout>(Resource.Id.base_layout);
                     base_layout.SetBackgroundResource(Resource.Drawable.toast_error_bg);
                     if (CurrentActivity != null)
                     {
-                        var toast = Toast.MakeText(CurrentActivity, message, myToast);
+                        var toast = Toast.MakeText(CurrentActivity, message, toastLength);
                         toast.SetGravity(GravityFlags.Top | GravityFlags.CenterHorizontal, 0, 100);
                         toast.View = view;
                         toast.Show();
