@@ -78,7 +78,7 @@ namespace TalsaTix.Fleet.Droid.Platform.PictureChooser
             {
                 // ConfigureAwait(true) keeps the continuation on the main thread, where the
                 // activity is started.
-                var permRes = await userInteractions.CheckPermission(
+                var permissions = await userInteractions.CheckPermission(
                     PermissionRequest.NewRequest(
                         Permission.Camera,
                         LanguageResolver.CameraPermissionRationale,
@@ -95,8 +95,8 @@ namespace TalsaTix.Fleet.Droid.Platform.PictureChooser
 
                 // Both permissions must be granted. Any other response completes the task with an
                 // empty array.
-                if (permRes[Permission.Camera] == Common.Enums.PermissionResponse.Granted &&
-                    permRes[Permission.Storage] == Common.Enums.PermissionResponse.Granted)
+                if (permissions[Permission.Camera] == Common.Enums.PermissionResponse.Granted &&
+                    permissions[Permission.Storage] == Common.Enums.PermissionResponse.Granted)
                 {
                     var imageIntent = new Intent(MediaStore.ActionImageCapture);
                     // The camera writes the image to this uri. It is cached because the camera
@@ -153,8 +153,7 @@ namespace TalsaTix.Fleet.Droid.Platform.PictureChooser
                 }
                 else if (result.RequestCode == PickFromCameraResult)
                 {
-                    var uri = _cachedUriLocation;
-                    CropPictureWithUri(uri);
+                    CropPictureWithUri(_cachedUriLocation);
                 }
                 else if (result.RequestCode == CropImageResult)
                 {
