@@ -51,7 +51,6 @@ namespace TalsaTix.Fleet.Droid.Platform.Application
                     if (_badgeService == null)
                         _badgeService = new BadgeService(Android.App.Application.Context);
 
-                    var notification = new Intent();
                     _badgeService.BadgeIntent(0);
                 }, null);
             }
