@@ -39,8 +39,8 @@ namespace TalsaTix.Fleet.Droid
                 string[] selectionArgs = new string[] { getContextPackageName(), getEntryActivityName() };
                 // Update first so an existing row for this package and activity is reused; insert
                 // only when no row matched, which avoids duplicate rows.
-                int isupdate = mContentResolver.Update(uri, mContentValues, where, selectionArgs);
-                if (isupdate == 0)
+                int updatedRows = mContentResolver.Update(uri, mContentValues, where, selectionArgs);
+                if (updatedRows == 0)
                 {
                     mContentResolver.Insert(uri, mContentValues);
                 }

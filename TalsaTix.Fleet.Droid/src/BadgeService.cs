@@ -32,31 +32,31 @@ namespace TalsaTix.Fleet.Droid
 
         protected string ContextPackageName => _context.PackageName;
 
-        public void BadgeIntent(int badgeno)
+        public void BadgeIntent(int badgeCount)
         {
             // Matching is case-insensitive and by substring, so the first matching brand in the
             // order sony, htc, samsung wins.
             String launcher = Build.Manufacturer;
             // -1 matches no case in the switch, so unknown manufacturers fall through without
             // doing anything.
-            int launcherCount = -1;
+            int launcherType = -1;
             if (launcher == null)
             {
                 return;
             }
             else if (launcher.ToLower().Contains("sony"))
             {
-                launcherCount = 0;
+                launcherType = 0;
             }
             else if (launcher.ToLower().Contains("htc"))
             {
-                launcherCount = 1;
+                launcherType = 1;
             }
             else if (launcher.ToLower().Contains("samsung"))
             {
-                launcherCount = 2;
+                launcherType = 2;
             }
-            switch (launcherCount)
+            switch (launcherType)
             {
                 case 0:
                     {
@@ -67,7 +67,7 @@ namespace TalsaTix.Fleet.Droid
                             // own names.
                             intent.PutExtra("com.sonyericsson.home.intent.extra.badge.ACTIVITY_NAME", "com.example.notificationbadgesample.MainActivity");
                             intent.PutExtra("com.sonyericsson.home.intent.extra.badge.SHOW_MESSAGE", true);
-                            intent.PutExtra("com.sonyericsson.home.intent.extra.badge.MESSAGE", badgeno);
+                            intent.PutExtra("com.sonyericsson.home.intent.extra.badge.MESSAGE", badgeCount);
                             intent.PutExtra("com.sonyericsson.home.intent.extra.badge.PACKAGE_NAME", "com.example.notificationbadgesample");
                             _context.SendBroadcast(intent);
                         }
@@ -83,14 +83,14 @@ namespace TalsaTix.Fleet.Droid
                         {
                             Intent countIntent = new Intent("com.htc.launcher.action.UPDATE_SHORTCUT");
                             countIntent.PutExtra("packagename", "com.example.notificationbadgesample");
-                            countIntent.PutExtra("count", badgeno);
+                            countIntent.PutExtra("count", badgeCount);
                             _context.SendBroadcast(countIntent);
 
                             Intent intentNotification = new Intent("com.htc.launcher.action.SET_NOTIFICATION");
                             ComponentName localComponentName = new ComponentName(_context,
                             "com.example.notificationbadgesample.MainActivity");
                             intentNotification.PutExtra("com.htc.launcher.extra.COMPONENT", localComponentName.FlattenToShortString());
-                            // The count sent here is the constant 10, not badgeno.
+                            // The count sent here is the constant 10, not badgeCount.
                             intentNotification.PutExtra("com.htc.launcher.extra.COUNT", 10);
                             _context.SendBroadcast(intentNotification);
                         }
@@ -113,7 +113,7 @@ namespace TalsaTix.Fleet.Droid
 
                             localContentValues.Put("package", ContextPackageName);
                             localContentValues.Put("class", ActivityName);
-                            localContentValues.Put("badgecount", badgeno);
+                            localContentValues.Put("badgecount", badgeCount);
 
                             string selection = "package=? AND class=?";
                             // ActivityName is evaluated again here; each read queries the package
