@@ -48,17 +48,17 @@ namespace TalsaTix.Fleet.Droid.Bindings
 
         private async Task Animate(TrackingIconEntityViewModel value, string iconColour)
         {
-            var c1 = int.Parse("FF231f20", System.Globalization.NumberStyles.HexNumber);
+            var fromColour = int.Parse("FF231f20", System.Globalization.NumberStyles.HexNumber);
             // iconColour must hold only hex digits, or int.Parse throws FormatException.
-            var c2 = int.Parse(iconColour, System.Globalization.NumberStyles.HexNumber);
+            var toColour = int.Parse(iconColour, System.Globalization.NumberStyles.HexNumber);
             // An unknown icon key falls back to DefaultAssetIcon.
             var iconName = AssetIcon.AssetIcons().Where(x => x.Key == value.Icon).Select(x => x.Value).FirstOrDefault() ?? AssetIcon.DefaultAssetIcon.Value;
 
             await Target.AnimateAsync(Animations.FadeOut(TimeSpan.FromSeconds(0.5)));
 
-            // SVGParser draws c2 wherever the asset uses c1. The SVG is disposed once its drawable
+            // SVGParser draws toColour wherever the asset uses fromColour. The SVG is disposed once its drawable
             // is created.
-            using (var svgImage = SVGParser.GetSVGFromAsset(AndroidGlobals.ApplicationContext.Assets, iconName, c1, c2))
+            using (var svgImage = SVGParser.GetSVGFromAsset(AndroidGlobals.ApplicationContext.Assets, iconName, fromColour, toColour))
             {
                 Target.SetImageDrawable(svgImage.CreatePictureDrawable());
             }
