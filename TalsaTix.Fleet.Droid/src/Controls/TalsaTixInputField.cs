@@ -578,11 +578,11 @@ namespace TalsaTix.Fleet.Droid.Controls
             var context = Mvx.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
             var date = this._date.GetValueOrDefault(DateTimeOffset.Now).DateTime;
 
-            var dpd = new TimePickerDialog();
+            var tpd = new TimePickerDialog();
             // The picker opens on the current hour and minute with seconds at 0, and true requests
             // a 24-hour clock.
-            dpd.Initialize(this, date.Hour, date.Minute, 0, true);
-            dpd.Show(context.FragmentManager, DateDialogTag);
+            tpd.Initialize(this, date.Hour, date.Minute, 0, true);
+            tpd.Show(context.FragmentManager, DateDialogTag);
         }
 
         public void ShowSpinner(object sender, EventArgs args)
