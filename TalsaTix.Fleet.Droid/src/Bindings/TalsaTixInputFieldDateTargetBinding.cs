@@ -43,10 +43,10 @@ namespace TalsaTix.Fleet.Droid.Bindings
 
             // The weak subscription does not keep the field alive. The token is kept so Dispose
             // can unsubscribe. Nothing is subscribed when Target is already gone.
-            _token = Target.WeakSubscribe<TalsaTixInputField, EventArgs>(nameof(TalsaTixInputField.DateChanged), SubscribeToDateChanged);
+            _token = Target.WeakSubscribe<TalsaTixInputField, EventArgs>(nameof(TalsaTixInputField.DateChanged), OnDateChanged);
         }
 
-        private void SubscribeToDateChanged(object sender, EventArgs args)
+        private void OnDateChanged(object sender, EventArgs args)
         {
             var target = sender as TalsaTixInputField;
             // This sends the field's Date, not anything from the event args, so a cleared date
