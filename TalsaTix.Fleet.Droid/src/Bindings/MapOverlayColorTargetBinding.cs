@@ -19,7 +19,7 @@ namespace TalsaTix.Fleet.Droid.Bindings
         internal static IMvxPluginTargetBindingFactory Create()
         {
             return new MvxCustomBindingFactory<MapAdapter>(BindingName,
-                mapDelegate => new MapOverlayColorTargetBinding(mapDelegate));
+                adapter => new MapOverlayColorTargetBinding(adapter));
         }
 
         public MapOverlayColorTargetBinding(MapAdapter target) : base(target)

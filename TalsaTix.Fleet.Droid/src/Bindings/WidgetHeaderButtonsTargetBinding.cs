@@ -72,7 +72,7 @@ namespace TalsaTix.Fleet.Droid.Bindings
         internal static IMvxPluginTargetBindingFactory Create()
         {
             return new MvxCustomBindingFactory<LinearLayout>(BindingName,
-                toolbar => new WidgetHeaderButtonsTargetBinding(toolbar));
+                header => new WidgetHeaderButtonsTargetBinding(header));
         }
 
         protected override void SetValueImpl(LinearLayout target,
