@@ -125,7 +125,7 @@ namespace TalsaTix.Fleet.Droid
 
         // "Title: body" splits at the first colon; for "Truck 7: arrived", the title is "Truck 7"
         // and the body "arrived", skipping the colon and the spaces after it.
-        void PresentNotificationInPanel(string fullmessage, string noti, Int32 number)
+        void PresentNotificationInPanel(string fullmessage, string arguments, Int32 badgeCount)
         {
 
             string title;
@@ -146,14 +146,14 @@ namespace TalsaTix.Fleet.Droid
                 messageContent = fullmessage;
             }
             Intent intent = this.ApplicationContext.PackageManager.GetLaunchIntentForPackage("com.example.fleet.manager").SetFlags(ActivityFlags.NoHistory);
-            intent.PutExtra("notification", noti);
+            intent.PutExtra("notification", arguments);
             intent.AddFlags(ActivityFlags.ClearTop);
             // Request code 0 with CancelCurrent replaces the previous pending intent, so only the
             // newest payload is delivered on tap.
             PendingIntent pendingIntent = PendingIntent.GetActivity(ApplicationContext, 0, intent, PendingIntentFlags.CancelCurrent);
 
             // The summary counts the other notifications: for a badge of 5 it is formatted with 4.
-            var multipleNotifications = string.Format(LanguageResolver.NotificationEventNumber, (number - 1).ToString());
+            var multipleNotifications = string.Format(LanguageResolver.NotificationEventNumber, (badgeCount - 1).ToString());
 
             var bigText = new NotificationCompat.BigTextStyle();
             bigText.BigText(messageContent);
@@ -181,7 +181,7 @@ namespace TalsaTix.Fleet.Droid
             {
                 builder.SetVisibility((int)Android.App.NotificationVisibility.Public);
                 // add group to the notification
-                if (number > 1)
+                if (badgeCount > 1)
                 {
                     bigText.SetSummaryText(multipleNotifications);
                     builder.SetGroup(GROUP_KEY);
