@@ -5,7 +5,7 @@ namespace TalsaTix.Fleet.Droid.Extensions
     internal static class MvxCachedImageViewExtensions
     {
         /// <summary>
-        /// Assets the image.
+        /// Binds the asset image.
         /// </summary>
         internal static string BindAssetImage(this MvxCachedImageView item) => "AssetImage";
     }

@@ -9,7 +9,7 @@ using TalsaTix.Fleet.Utilities.Platform.DataSecurity;
 namespace TalsaTix.Fleet.Droid.Platform.DataSecurity
 {
     /// <summary>
-    ///Face the data security provider.
+    /// Encrypts and decrypts text with a key derived from a password and the salt.
     /// </summary>
     public class DataSecurityProvider : IDataSecurityProvider
     {
