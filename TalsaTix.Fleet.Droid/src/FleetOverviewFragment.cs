@@ -257,21 +257,21 @@ namespace TalsaTix.Fleet.Droid
 
             // A 10 ms translation makes the move effectively instant. FillAfter keeps the list at
             // the end position once the animation finishes.
-            TranslateAnimation animate = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), 0);
-            animate.Duration = 10;
-            animate.FillAfter = true;
-            _listview.StartAnimation(animate);
+            TranslateAnimation moveListDown = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), 0);
+            moveListDown.Duration = 10;
+            moveListDown.FillAfter = true;
+            _listview.StartAnimation(moveListDown);
 
             _searchText.Visibility = ViewStates.Visible;
-            TranslateAnimation animate2 = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), 0);
-            animate2.Duration = 10;
+            TranslateAnimation moveSearchUp = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), 0);
+            moveSearchUp.Duration = 10;
             // FillBefore applies the start position before the animation runs, so the box does not
             // flash at its final place first.
-            animate2.FillBefore = true;
+            moveSearchUp.FillBefore = true;
 
             SetListViewHeight();
 
-            _searchText.StartAnimation(animate2);
+            _searchText.StartAnimation(moveSearchUp);
 
         }
 
@@ -281,20 +281,20 @@ namespace TalsaTix.Fleet.Droid
 
             // The search box slides up by the height stored in _scrollDistance, then is set to
             // Gone.
-            TranslateAnimation animate = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
-            animate.Duration = 10;
-            animate.FillAfter = true;
-            _searchText.StartAnimation(animate);
+            TranslateAnimation moveSearchUp = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
+            moveSearchUp.Duration = 10;
+            moveSearchUp.FillAfter = true;
+            _searchText.StartAnimation(moveSearchUp);
 
             _searchText.Visibility = ViewStates.Gone;
             // The list slides to the search box's old Y position, taking up the space it freed.
-            TranslateAnimation animate2 = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), _searchText.GetY());
-            animate2.Duration = 10;
-            animate2.FillAfter = true;
+            TranslateAnimation moveListUp = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), _searchText.GetY());
+            moveListUp.Duration = 10;
+            moveListUp.FillAfter = true;
 
             SetListViewHeight();
 
-            _listview.StartAnimation(animate2);
+            _listview.StartAnimation(moveListUp);
         }
 
         private void HandleScroll(object sender, AbsListView.ScrollEventArgs e)
