@@ -20,15 +20,15 @@ namespace TalsaTix.Fleet.Droid
     /// </summary>
     public class NotificationsAdapter : MvxRecyclerAdapter
     {
-        readonly Func<View, IMvxAndroidBindingContext, MvxRecyclerViewHolder> viewHolder;
+        readonly Func<View, IMvxAndroidBindingContext, MvxRecyclerViewHolder> viewHolderFactory;
 
         int lastPosition;
         private IScrolling _scrolling;
 
-        public NotificationsAdapter(IMvxAndroidBindingContext bindingContext, IScrolling scrolling, Func<View, IMvxAndroidBindingContext, MvxRecyclerViewHolder> viewHolder) : base(bindingContext)
+        public NotificationsAdapter(IMvxAndroidBindingContext bindingContext, IScrolling scrolling, Func<View, IMvxAndroidBindingContext, MvxRecyclerViewHolder> viewHolderFactory) : base(bindingContext)
         {
             _scrolling = scrolling;
-            this.viewHolder = viewHolder;
+            this.viewHolderFactory = viewHolderFactory;
         }
 
         public override long GetItemId(int position)
@@ -62,7 +62,7 @@ namespace TalsaTix.Fleet.Droid
 
             var binding = new MvvmCross.Platforms.Android.Binding.BindingContext.MvxAndroidBindingContext(parent.Context, this.BindingContext.LayoutInflaterHolder);
             var itemView = InflateViewForHolder(parent, viewType, binding);
-            var viewHolderInstance = viewHolder(itemView, binding);
+            var viewHolderInstance = viewHolderFactory(itemView, binding);
 
 
             // Only real notification rows raise ItemClick; loading rows get no click handler.
