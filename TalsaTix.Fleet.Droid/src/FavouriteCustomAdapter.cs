@@ -187,9 +187,9 @@ namespace TalsaTix.Fleet.Droid
         {
             // Grouping only happens when the source is a sequence of FavouriteViewModel; any other
             // source leaves the previous grouped list in place.
-            if (ItemsSource is IEnumerable<FavouriteViewModel> orderedByFaveGroup)
+            if (ItemsSource is IEnumerable<FavouriteViewModel> favourites)
             {
-                var groups = new List<IGrouping<long, FavouriteViewModel>>(orderedByFaveGroup.GroupBy(x => x.SubscriptionId));
+                var groups = new List<IGrouping<long, FavouriteViewModel>>(favourites.GroupBy(x => x.SubscriptionId));
 
                 var newItemSource = new MvxObservableCollection<object>();
                 foreach (var grouping in groups)
