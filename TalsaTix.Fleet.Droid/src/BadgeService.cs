@@ -36,23 +36,23 @@ namespace TalsaTix.Fleet.Droid
         {
             // Matching is case-insensitive and by substring, so the first matching brand in the
             // order sony, htc, samsung wins.
-            String launcher = Build.Manufacturer;
+            String manufacturer = Build.Manufacturer;
             // -1 matches no case in the switch, so unknown manufacturers fall through without
             // doing anything.
             int launcherType = -1;
-            if (launcher == null)
+            if (manufacturer == null)
             {
                 return;
             }
-            else if (launcher.ToLower().Contains("sony"))
+            else if (manufacturer.ToLower().Contains("sony"))
             {
                 launcherType = 0;
             }
-            else if (launcher.ToLower().Contains("htc"))
+            else if (manufacturer.ToLower().Contains("htc"))
             {
                 launcherType = 1;
             }
-            else if (launcher.ToLower().Contains("samsung"))
+            else if (manufacturer.ToLower().Contains("samsung"))
             {
                 launcherType = 2;
             }
