@@ -150,7 +150,6 @@ namespace AndroidX.AppCompat.Widget
     public class Toolbar : ViewGroup
     {
         private IOnMenuItemClickListener _menuListener;
-        private View.IOnClickListener _navigationListener;
 
         public Toolbar(Context context) : base(context) { }
         public Toolbar(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
@@ -171,7 +170,6 @@ namespace AndroidX.AppCompat.Widget
         /// <summary>Acts as a tap on the navigation (up) button.</summary>
         public void PerformNavigationClick()
         {
-            _navigationListener?.OnClick(this);
             NavigationClick?.Invoke(this, new NavigationClickEventArgs(this));
         }
 

@@ -168,7 +168,6 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 {
     public class SwipeRefreshLayout : ViewGroup
     {
-        private IOnRefreshListener _listener;
         public SwipeRefreshLayout(Context context) : base(context) { }
         public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public bool Refreshing { get; set; }
@@ -179,7 +178,6 @@ namespace AndroidX.SwipeRefreshLayout.Widget
         public void PerformRefresh()
         {
             Refreshing = true;
-            _listener?.OnRefresh();
             Refresh?.Invoke(this, EventArgs.Empty);
         }
 

@@ -10,7 +10,6 @@ namespace Android.Views.Animations
     /// <summary>A tween: no frames are drawn; started on a view it ends on the next turn of the UI queue.</summary>
     public abstract class Animation : Java.Lang.Object
     {
-        private IAnimationListener _listener;
         public long Duration { get; set; }
         public bool FillAfter { get; set; }
         public bool FillBefore { get; set; } = true;
@@ -28,13 +27,11 @@ namespace Android.Views.Animations
         {
             HasStarted = true;
             HasEnded = false;
-            _listener?.OnAnimationStart(this);
             AnimationStart?.Invoke(this, new AnimationStartEventArgs(this));
             view.Post(() =>
             {
                 if (HasEnded) return;
                 HasEnded = true;
-                _listener?.OnAnimationEnd(this);
                 AnimationEnd?.Invoke(this, new AnimationEndEventArgs(this));
                 if (view.Animation == this && !FillAfter) view.ClearAnimation();
             });

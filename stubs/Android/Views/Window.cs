@@ -213,8 +213,7 @@ namespace Android.Views
     {
         private readonly View _view;
         private readonly List<Action> _changes = new List<Action>();
-        private Action _start, _end;
-        private Animation.Animator.IAnimatorListener _listener;
+        private Action _end;
 
         internal ViewPropertyAnimator(View view) { _view = view; view.Post(Run); }
 
@@ -237,11 +236,8 @@ namespace Android.Views
         /// <summary>Applies the end values at once, then the end actions (no frames are drawn).</summary>
         private void Run()
         {
-            _start?.Invoke();
-            _listener?.OnAnimationStart(null);
             foreach (var c in _changes) c();
             _end?.Invoke();
-            _listener?.OnAnimationEnd(null);
         }
     }
 }

@@ -18,7 +18,6 @@ namespace Android.Widget
     {
         private string _text = "";
         private readonly List<ITextWatcher> _watchers = new List<ITextWatcher>();
-        private IOnEditorActionListener _editorListener;
         private IInputFilter[] _filters = new IInputFilter[0];
 
         public TextView(Context context) : base(context) { }
@@ -131,8 +130,7 @@ namespace Android.Widget
         /// <summary>Acts as the keyboard's action key (Done, Next, Search...).</summary>
         public virtual void OnEditorAction(ImeAction actionCode)
         {
-            var handled = _editorListener?.OnEditorAction(this, actionCode, null) ?? false;
-            if (!handled) EditorAction?.Invoke(this, new EditorActionEventArgs(false, actionCode, null));
+            EditorAction?.Invoke(this, new EditorActionEventArgs(false, actionCode, null));
         }
 
         public interface IOnEditorActionListener : IJavaObject
