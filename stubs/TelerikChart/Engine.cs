@@ -13,7 +13,7 @@ namespace Com.Telerik.Android.Common.Math
     {
         public double Width { get; } = width;
         public double Height { get; } = height;
-        public double Right => x + width;
+        public double Right => x + Width;
 
         public double GetX() => x;
         public double GetY() => y;

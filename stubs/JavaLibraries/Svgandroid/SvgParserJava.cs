@@ -87,7 +87,7 @@ namespace JavaLibraries.Svgandroid
         internal static float[] Numbers(string text) =>
             Regex.Matches(text ?? "", @"[-+]?(?:\d+\.?\d*|\.\d+)(?:[eE][-+]?\d+)?").Select(m => float.Parse(m.Value, Inv)).ToArray();
 
-        static float? Length(string text) => Numbers(text) is var n && n.Length > 0 && !(text ?? "").EndsWith("%") ? n[0] : (float?)null;
+        static float? Length(string text) => Numbers(text) is var n && n.Length > 0 && !(text ?? "").EndsWith("%") ? n[0] : null;
 
         /// <summary>Fill and stroke as inherited down the groups.</summary>
         sealed class Style

@@ -48,7 +48,7 @@ namespace MvvmCross.Commands
 
         protected static T Cast(object parameter)
         {
-            if (parameter is T typed || parameter == null)
+            if (parameter is T || parameter == null)
                 return parameter is T t ? t : default;
             var target = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
             return target == typeof(object) ? (T)parameter : target.IsEnum ? (T)Enum.Parse(target, parameter.ToString()) : (T)Convert.ChangeType(parameter, target);
@@ -123,9 +123,9 @@ namespace MvvmCross.Commands
     public class MvxAsyncCommand : MvxAsyncCommandBase<object>, IMvxAsyncCommand
     {
         public MvxAsyncCommand(Func<Task> execute, Func<bool> canExecute = null, bool allowConcurrentExecutions = false)
-            : base((_, __) => execute(), canExecute == null ? (Func<object, bool>)null : _ => canExecute(), allowConcurrentExecutions) { }
+            : base((_, __) => execute(), canExecute == null ? null : _ => canExecute(), allowConcurrentExecutions) { }
 
         public MvxAsyncCommand(Func<CancellationToken, Task> execute, Func<bool> canExecute = null, bool allowConcurrentExecutions = false)
-            : base((_, token) => execute(token), canExecute == null ? (Func<object, bool>)null : _ => canExecute(), allowConcurrentExecutions) { }
+            : base((_, token) => execute(token), canExecute == null ? null : _ => canExecute(), allowConcurrentExecutions) { }
     }
 }

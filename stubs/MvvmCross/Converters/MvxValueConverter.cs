@@ -40,7 +40,7 @@ namespace MvvmCross.Converters
         protected virtual TTo Convert(TFrom value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-            => value is TTo to || value == null ? ConvertBack((TTo)value, targetType, parameter, culture) : MvxBindingConstant.UnsetValue;
+            => value is TTo || value == null ? ConvertBack((TTo)value, targetType, parameter, culture) : MvxBindingConstant.UnsetValue;
 
         protected virtual TFrom ConvertBack(TTo value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
     }

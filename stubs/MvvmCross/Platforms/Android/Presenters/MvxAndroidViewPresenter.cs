@@ -71,7 +71,7 @@ namespace MvvmCross.Platforms.Android.Presenters
                 var hostType = (CurrentActivity as IMvxView)?.ViewModel?.GetType();
                 attribute = all.OfType<MvxFragmentPresentationAttribute>().FirstOrDefault(a => a.ActivityHostViewModelType != null && a.ActivityHostViewModelType == hostType) ?? all.FirstOrDefault();
             }
-            attribute ??= typeof(Fragment).IsAssignableFrom(viewType) ? new MvxFragmentPresentationAttribute() : (MvxBasePresentationAttribute)new MvxActivityPresentationAttribute();
+            attribute ??= typeof(Fragment).IsAssignableFrom(viewType) ? new MvxFragmentPresentationAttribute() : new MvxActivityPresentationAttribute();
             attribute.ViewType = viewType;
             attribute.ViewModelType = request.ViewModelType;
             if (attribute is MvxFragmentPresentationAttribute fragment)
