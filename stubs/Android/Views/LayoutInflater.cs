@@ -72,7 +72,7 @@ namespace Android.Views
                 return root;
             }
             var attrs = new XmlAttributeSet(element);
-            var view = CreateViewFromTag(root, TagName(element), attrs, true);
+            var view = CreateViewFromTag(root, TagName(element), attrs);
             var lp = root?.GenerateLayoutParams(attrs);
             if (lp != null && !attachToRoot) view.LayoutParameters = lp;
             if (view is ViewGroup group) InflateChildren(element, group);
@@ -117,14 +117,14 @@ namespace Android.Views
                         continue;
                 }
                 var attrs = new XmlAttributeSet(e);
-                var view = CreateViewFromTag(parent, TagName(e), attrs, false);
+                var view = CreateViewFromTag(parent, TagName(e), attrs);
                 if (view is ViewGroup group) InflateChildren(e, group);
                 parent.AddView(view, parent.GenerateLayoutParams(attrs));
                 view.OnFinishInflate();
             }
         }
 
-        private View CreateViewFromTag(View parent, string name, IAttributeSet attrs, bool isRoot)
+        private View CreateViewFromTag(View parent, string name, IAttributeSet attrs)
         {
             if (name == "fragment") name = "FrameLayout";
             var view = Factory2?.OnCreateView(parent, name, Context, attrs) ?? Factory?.OnCreateView(name, Context, attrs);

@@ -50,7 +50,7 @@ namespace MvvmCross.Navigation
             catch (Exception e) { Console.Error.WriteLine("Initialize of " + viewModel.GetType().Name + " failed: " + e); }
         }
 
-        Task<bool> Show(IMvxViewModel viewModel, Action prepare, IMvxBundle presentationBundle)
+        Task<bool> Show(IMvxViewModel viewModel, Action prepare)
             => ViewDispatcher.ShowViewModel(new MvxViewModelInstanceRequest(Prepare(viewModel, prepare)));
 
         public Task<bool> Navigate<TViewModel>(IMvxBundle presentationBundle = null, CancellationToken cancellationToken = default) where TViewModel : IMvxViewModel
@@ -66,19 +66,19 @@ namespace MvvmCross.Navigation
             var viewModel = (IMvxViewModel<TParameter, TResult>)Load(typeof(TViewModel));
             var tcs = viewModel.CloseCompletionSource = new TaskCompletionSource<object>(TaskCreationOptions.RunContinuationsAsynchronously);
             cancellationToken.Register(() => tcs.TrySetCanceled());
-            await Show(viewModel, () => viewModel.Prepare(param), presentationBundle);
+            await Show(viewModel, () => viewModel.Prepare(param));
             try { return (TResult)await tcs.Task; }
             catch (OperationCanceledException) { return default; }
         }
 
         public Task<bool> Navigate(IMvxViewModel viewModel, IMvxBundle presentationBundle = null, CancellationToken cancellationToken = default)
-            => Show(viewModel, null, presentationBundle);
+            => Show(viewModel, null);
 
         public Task<bool> Navigate<TParameter>(IMvxViewModel<TParameter> viewModel, TParameter param, IMvxBundle presentationBundle = null, CancellationToken cancellationToken = default)
-            => Show(viewModel, () => viewModel.Prepare(param), presentationBundle);
+            => Show(viewModel, () => viewModel.Prepare(param));
 
         public Task<bool> Navigate(Type viewModelType, IMvxBundle presentationBundle = null, CancellationToken cancellationToken = default)
-            => Show(Load(viewModelType), null, presentationBundle);
+            => Show(Load(viewModelType), null);
 
         public Task<bool> Close(IMvxViewModel viewModel, CancellationToken cancellationToken = default)
             => ViewDispatcher.ChangePresentation(new MvxClosePresentationHint(viewModel));
