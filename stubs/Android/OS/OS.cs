@@ -82,7 +82,6 @@ namespace Android.OS
             lock (_queue) _queue.RemoveAll(m => (token == null || m.Token == token) && (action == null || m.Action == action));
         }
 
-        public int PendingCount { get { lock (_queue) return _queue.Count; } }
         /// <summary>Drops every queued message (a host starting the app afresh in the same process).</summary>
         public void Clear() { lock (_queue) _queue.Clear(); }
 
@@ -106,15 +105,6 @@ namespace Android.OS
                 count++;
             }
             return count;
-        }
-
-        /// <summary>Moves virtual time on, running everything that falls due.</summary>
-        public int AdvanceBy(long millis)
-        {
-            var target = Now + millis;
-            var count = RunUntilIdle(millis);
-            lock (_queue) _clock = Math.Max(_clock, target);
-            return count + RunUntilIdle(0);
         }
     }
 

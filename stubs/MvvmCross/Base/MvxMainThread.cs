@@ -61,7 +61,6 @@ namespace MvvmCross.Base
         static readonly List<Task> _pending = new List<Task>();
 
         public static event Action<Exception> Unhandled;
-        public static bool IsIdle { get { lock (_pending) return _pending.Count == 0; } }
         public static Task[] Pending { get { lock (_pending) return _pending.ToArray(); } }
 
         public static Task Track(Task task)

@@ -31,7 +31,7 @@ namespace Android.Content.Res
         public static string ResourceDirectory { get; set; } = global::System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
         public static string AssetDirectory { get; set; } = global::System.IO.Path.Combine(AppContext.BaseDirectory, "Assets");
 
-        /// <summary>The app's generated Resource class; found among loaded assemblies unless registered.</summary>
+        /// <summary>The app's generated Resource class, found among the loaded assemblies.</summary>
         public static Type ResourceClass
         {
             get
@@ -46,12 +46,6 @@ namespace Android.Content.Res
                 }
                 return null;
             }
-        }
-
-        public static void RegisterResourceClass(Type type)
-        {
-            _resourceClass = type;
-            _system = null;
         }
 
         protected Resources()
