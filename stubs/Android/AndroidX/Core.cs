@@ -43,24 +43,24 @@ namespace AndroidX.Core.App
         /// <summary>Collects what Build() puts into the notification.</summary>
         public class Builder : Java.Lang.Object
         {
-            private readonly Notification _n = new Notification();
+            private readonly Notification _notification = new Notification();
             private Style _style;
             public Builder(Context context) { }
-            public Builder(Context context, string channelId) { _n.ChannelId = channelId; }
-            public Builder SetContentTitle(string title) { _n.Title = title; return this; }
+            public Builder(Context context, string channelId) { _notification.ChannelId = channelId; }
+            public Builder SetContentTitle(string title) { _notification.Title = title; return this; }
             public Builder SetStyle(Style style) { _style = style; return this; }
             public Builder SetSmallIcon(int icon) => this;
             public Builder SetColor(int argb) => this;
             public Builder SetAutoCancel(bool autoCancel) => this;
-            public Builder SetContentIntent(PendingIntent intent) { _n.ContentIntent = intent; return this; }
+            public Builder SetContentIntent(PendingIntent intent) { _notification.ContentIntent = intent; return this; }
             public Builder SetVisibility(int visibility) => this;
             public Builder SetGroup(string groupKey) => this;
             public Builder SetGroupSummary(bool isGroupSummary) => this;
 
             public Notification Build()
             {
-                if (_n.Text == null && _style is BigTextStyle b) _n.Text = b.Text;
-                return _n;
+                if (_notification.Text == null && _style is BigTextStyle b) _notification.Text = b.Text;
+                return _notification;
             }
         }
     }

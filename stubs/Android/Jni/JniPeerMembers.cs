@@ -52,40 +52,40 @@ namespace Java.Interop
 
         public sealed class JniInstanceMethods
         {
-            readonly JniPeerMembers _m;
-            internal JniInstanceMethods(JniPeerMembers members) { _m = members; }
+            readonly JniPeerMembers _members;
+            internal JniInstanceMethods(JniPeerMembers members) { _members = members; }
 
             public unsafe JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters)
             {
-                var c = declaringType == _m.ManagedPeerType ? _m.Class : JniRuntime.ClassOf(declaringType);
+                var c = declaringType == _members.ManagedPeerType ? _members.Class : JniRuntime.ClassOf(declaringType);
                 return Ref(JniRuntime.New(c, constructorSignature, JniRuntime.ReadArguments(constructorSignature, (JValue*)parameters)));
             }
 
             /// <summary>The Java constructor already ran in StartCreateInstance.</summary>
             public unsafe void FinishCreateInstance(string constructorSignature, IJavaObject self, JniArgumentValue* parameters) { }
 
-            public unsafe JniObjectReference InvokeAbstractObjectMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => Ref(_m.Call(self, encodedMember, parameters));
-            public unsafe JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => Ref(_m.Call(self, encodedMember, parameters));
-            public unsafe void InvokeAbstractVoidMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => _m.Call(self, encodedMember, parameters);
-            public unsafe void InvokeVirtualVoidMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => _m.Call(self, encodedMember, parameters);
-            public unsafe bool InvokeAbstractBooleanMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => (bool)_m.Call(self, encodedMember, parameters);
-            public unsafe int InvokeAbstractInt32Method(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => (int)_m.Call(self, encodedMember, parameters);
-            public unsafe int InvokeVirtualInt32Method(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => (int)_m.Call(self, encodedMember, parameters);
+            public unsafe JniObjectReference InvokeAbstractObjectMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => Ref(_members.Call(self, encodedMember, parameters));
+            public unsafe JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => Ref(_members.Call(self, encodedMember, parameters));
+            public unsafe void InvokeAbstractVoidMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => _members.Call(self, encodedMember, parameters);
+            public unsafe void InvokeVirtualVoidMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => _members.Call(self, encodedMember, parameters);
+            public unsafe bool InvokeAbstractBooleanMethod(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => (bool)_members.Call(self, encodedMember, parameters);
+            public unsafe int InvokeAbstractInt32Method(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => (int)_members.Call(self, encodedMember, parameters);
+            public unsafe int InvokeVirtualInt32Method(string encodedMember, IJavaObject self, JniArgumentValue* parameters) => (int)_members.Call(self, encodedMember, parameters);
         }
 
         /// <summary>Static fields of the Java side, found by their Java names.</summary>
         public sealed class JniStaticFields
         {
-            readonly JniPeerMembers _m;
-            internal JniStaticFields(JniPeerMembers members) { _m = members; }
+            readonly JniPeerMembers _members;
+            internal JniStaticFields(JniPeerMembers members) { _members = members; }
 
             public JniObjectReference GetObjectValue(string encodedMember) => Ref(Get(encodedMember));
 
             object Get(string encodedMember)
             {
                 var name = encodedMember.Substring(0, encodedMember.IndexOf('.'));
-                var impl = _m.Class.Impl ?? throw new InvalidOperationException("java.lang.NoClassDefFoundError: " + _m.JniPeerTypeName);
-                var field = impl.GetField(name) ?? throw new MissingFieldException("java.lang.NoSuchFieldError: " + _m.JniPeerTypeName + "." + name);
+                var impl = _members.Class.Impl ?? throw new InvalidOperationException("java.lang.NoClassDefFoundError: " + _members.JniPeerTypeName);
+                var field = impl.GetField(name) ?? throw new MissingFieldException("java.lang.NoSuchFieldError: " + _members.JniPeerTypeName + "." + name);
                 return field.GetValue(null);
             }
         }
