@@ -26,13 +26,13 @@ namespace Android.Widget
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
         {
             if (attrs == null) return;
-            string A(string name) => Resources.ResolveValue(attrs.GetAttributeValue(XmlAttributeSet.AndroidNamespace, name));
-            if (A("text") is string text) _text = text;
-            if (A("hint") is string hint) Hint = hint;
-            if (A("textColor") is string color && color.StartsWith("#")) TextColors = ColorStateList.ValueOf(Resources.ParseColorValue(color));
-            if (A("maxLength") is string max && int.TryParse(max, out var m)) _filters = new IInputFilter[] { new InputFilterLengthFilter(m) };
-            if (A("inputType") is string input) InputType = ParseInputType(input);
-            if (A("checked") == "true" && this is CompoundButton b) b.SetCheckedSilently(true);
+            string AndroidAttr(string name) => Resources.ResolveValue(attrs.GetAttributeValue(XmlAttributeSet.AndroidNamespace, name));
+            if (AndroidAttr("text") is string text) _text = text;
+            if (AndroidAttr("hint") is string hint) Hint = hint;
+            if (AndroidAttr("textColor") is string color && color.StartsWith("#")) TextColors = ColorStateList.ValueOf(Resources.ParseColorValue(color));
+            if (AndroidAttr("maxLength") is string max && int.TryParse(max, out var m)) _filters = new IInputFilter[] { new InputFilterLengthFilter(m) };
+            if (AndroidAttr("inputType") is string input) InputType = ParseInputType(input);
+            if (AndroidAttr("checked") == "true" && this is CompoundButton b) b.SetCheckedSilently(true);
         }
 
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -116,10 +116,10 @@ namespace Android.Widget
         public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom) => CompoundDrawables = new[] { left, top, right, bottom };
         public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) => SetCompoundDrawables(left, top, right, bottom);
         public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) =>
-            SetCompoundDrawables(D(left), D(top), D(right), D(bottom));
+            SetCompoundDrawables(DrawableOrNull(left), DrawableOrNull(top), DrawableOrNull(right), DrawableOrNull(bottom));
         public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) => SetCompoundDrawables(start, top, end, bottom);
         public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) => SetCompoundDrawablesWithIntrinsicBounds(start, top, end, bottom);
-        private Drawable D(int id) => id == 0 ? null : Resources.GetDrawable(id);
+        private Drawable DrawableOrNull(int id) => id == 0 ? null : Resources.GetDrawable(id);
 
         public void SetFilters(IInputFilter[] filters) => _filters = filters ?? new IInputFilter[0];
         public event EventHandler<TextChangedEventArgs> TextChanged;
