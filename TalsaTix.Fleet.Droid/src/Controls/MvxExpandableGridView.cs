@@ -27,7 +27,7 @@ namespace TalsaTix.Fleet.Droid.Controls
         {
             // AtMost with the largest size a measure spec can hold lets the grid measure every row
             // instead of scrolling. This lets it expand inside a parent that scrolls.
-            var expandSpec = MeasureSpec.MakeMeasureSpec(16777215, MeasureSpecMode.AtMost);
+            var expandSpec = MeasureSpec.MakeMeasureSpec(MeasuredSizeMask, MeasureSpecMode.AtMost);
             base.OnMeasure(widthMeasureSpec, expandSpec);
 
             var layoutParams = LayoutParameters;

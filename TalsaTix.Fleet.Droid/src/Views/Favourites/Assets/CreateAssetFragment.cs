@@ -159,8 +159,8 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites.Assets
                             ?? AssetIcon.DefaultAssetIcon.Value;
 
                         // Both values are parsed as hex ARGB strings into signed ints; an
-                        // eight-digit value with a high first digit overflows Int32 and makes
-                        // int.Parse throw, so the colour table must hold values that fit.
+                        // eight-digit value with a high first digit comes out negative, as an
+                        // Android colour int does.
                         var searchColour = int.Parse("FF231f20", NumberStyles.HexNumber);
                         var replaceColour = int.Parse(colour, NumberStyles.HexNumber);
 
