@@ -187,12 +187,12 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
             }
 
             /// <summary>
-            /// Every row is created as a NotificationRulesViewtHolder, which builds its own
+            /// Every row is created as a NotificationRulesViewHolder, which builds its own
             /// bindings against that row's NotificationRuleViewModel.
             /// </summary>
             protected override IMvxListItemView CreateBindableView(object dataContext, ViewGroup parent, int templateId)
             {
-                return new NotificationRulesViewtHolder(_context, _bindingContext.LayoutInflaterHolder, dataContext, parent, templateId);
+                return new NotificationRulesViewHolder(_context, _bindingContext.LayoutInflaterHolder, dataContext, parent, templateId);
             }
         }
 
@@ -200,7 +200,7 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
         /// One instance per list row. The custom properties below are binding targets that load
         /// images into the cached image views.
         /// </summary>
-        internal class NotificationRulesViewtHolder : MvxListItemView
+        internal class NotificationRulesViewHolder : MvxListItemView
         {
             private MvxCachedImageView _assetImage;
             private MvxCachedImageView _assetStackImage;            
@@ -225,7 +225,7 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
             private bool _shouldShowDriverStackImage = false;
             private bool _selected = false;
 
-            internal NotificationRulesViewtHolder(Context context, IMvxLayoutInflaterHolder layoutInflaterHolder,
+            internal NotificationRulesViewHolder(Context context, IMvxLayoutInflaterHolder layoutInflaterHolder,
                                             object dataContext, ViewGroup parent, int templateId)
                 : base(context, layoutInflaterHolder, dataContext, parent, templateId)
             {
@@ -259,8 +259,8 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 
             public void BindViewElements()
             {                
-                MvxFluentBindingDescriptionSet<NotificationRulesViewtHolder, NotificationRuleViewModel> bindingSetOwner =
-                        this.CreateBindingSet<NotificationRulesViewtHolder, NotificationRuleViewModel>();
+                MvxFluentBindingDescriptionSet<NotificationRulesViewHolder, NotificationRuleViewModel> bindingSetOwner =
+                        this.CreateBindingSet<NotificationRulesViewHolder, NotificationRuleViewModel>();
 
                 bindingSetOwner.Bind(_notificationRuleTitle).
                 For(v => v.Text).To(vm => vm.NotificationName);
