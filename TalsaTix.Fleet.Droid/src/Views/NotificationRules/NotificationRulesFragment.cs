@@ -43,8 +43,8 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
         private TextView _noEventsTitle;
         private TextView _clickableText;
         private ImageView _noAssetImage;
+        private TextView _trackAssetsTitle;
         private TextView _trackAssetsSubTitle;
-        private TextView _trackAssetsSubSubTitle;
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -98,10 +98,10 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 
             bindingSetOwner.Bind(_clickableText).For(v => v.BindClick()).To(vm => vm.ClickableTextImageCommand);
 
-            bindingSetOwner.Bind(_trackAssetsSubSubTitle).For(v => v.Text).To(vm => vm.TrackAssetsSubTitle);            
+            bindingSetOwner.Bind(_trackAssetsSubTitle).For(v => v.Text).To(vm => vm.TrackAssetsSubTitle);            
             // This title is set once from the language resources and is not bound, so it will not
             // follow any later view-model change.
-            _trackAssetsSubTitle.Text = LanguageResolver.TrackVehicleTitle;
+            _trackAssetsTitle.Text = LanguageResolver.TrackVehicleTitle;
 
             // One flag drives three views. The empty-state layout shows when it is true, and the
             // list and search box use the inverted converter, so exactly one side is visible.
@@ -158,8 +158,8 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
             _noEventsTitle = FragmentView.FindViewById<TextView>(Resource.Id.noEventsTitle);
             _clickableText = FragmentView.FindViewById<TextView>(Resource.Id.clickableText);
             _noAssetImage = FragmentView.FindViewById<ImageView>(Resource.Id.noAssetImage);
-            _trackAssetsSubTitle = FragmentView.FindViewById<TextView>(Resource.Id.trackAssetsTitle);
-            _trackAssetsSubSubTitle = FragmentView.FindViewById<TextView>(Resource.Id.trackAssetsSubTitle);
+            _trackAssetsTitle = FragmentView.FindViewById<TextView>(Resource.Id.trackAssetsTitle);
+            _trackAssetsSubTitle = FragmentView.FindViewById<TextView>(Resource.Id.trackAssetsSubTitle);
         }
 
         public override BackState HandleBack()
@@ -280,7 +280,7 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 
                 // The single-object layout and the asset/driver layouts are bound to the same flag
                 // with opposite converters, so a row shows either the single view or both count
-                // views, never a talsatix.
+                // views, never a combination of the two.
                 bindingSetOwner.Bind(_singleLayoutView).
                     For(v => v.Visibility).To(vm => vm.ShouldShowSingleView).WithConversion<MvxVisibilityValueConverter>(false);
 
