@@ -65,73 +65,73 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 
         private void BindViewElements()
         {
-            MvxFluentBindingDescriptionSet<NotificationRulesFragment, NotificationRulesViewModel> bindingSetOwner = this.CreateBindingSet<NotificationRulesFragment, NotificationRulesViewModel>();
+            MvxFluentBindingDescriptionSet<NotificationRulesFragment, NotificationRulesViewModel> bindingSet = this.CreateBindingSet<NotificationRulesFragment, NotificationRulesViewModel>();
 
             // ListView and SearchBox come from the base fragment. The list is also resolved here
             // as _notificationsListView, which only has its visibility bound.
-            bindingSetOwner.Bind(ListView)
+            bindingSet.Bind(ListView)
                 .For(x => x.ItemsSource)
                 .To(vm => vm.FilteredList);
 
             // Responsible for when a notification rule is selected
-            bindingSetOwner.Bind(ListView)
+            bindingSet.Bind(ListView)
                 .For(x => x.SelectedItem)
                 .To(vm => vm.SelectedItem);
 
             // Responsible for when the user clicks on a notification rule
-            bindingSetOwner.Bind(ListView)
+            bindingSet.Bind(ListView)
                 .For(x => x.ItemClick)
                 .To(vm => vm.EditRuleCommand);
 
             // Responsible for updating the search list when the user types into the search bar
-            bindingSetOwner.Bind(SearchBox)
+            bindingSet.Bind(SearchBox)
                 .For(v => v.Text)
                 .To(vm => vm.SearchString);
 
-            bindingSetOwner.Bind(SearchBox)
+            bindingSet.Bind(SearchBox)
                 .For(v => v.Hint)
                 .To(vm => vm.FilterBoxPlaceHolder);
 
             // The image and the text trigger the same command, so either one can be tapped in the
             // empty state.
-            bindingSetOwner.Bind(_noAssetImage).For(v => v.BindClick()).To(vm => vm.ClickableTextImageCommand);
+            bindingSet.Bind(_noAssetImage).For(v => v.BindClick()).To(vm => vm.ClickableTextImageCommand);
 
-            bindingSetOwner.Bind(_clickableText).For(v => v.BindClick()).To(vm => vm.ClickableTextImageCommand);
+            bindingSet.Bind(_clickableText).For(v => v.BindClick()).To(vm => vm.ClickableTextImageCommand);
 
-            bindingSetOwner.Bind(_trackAssetsSubTitle).For(v => v.Text).To(vm => vm.TrackAssetsSubTitle);            
+            bindingSet.Bind(_trackAssetsSubTitle).For(v => v.Text).To(vm => vm.TrackAssetsSubTitle);            
             // This title is set once from the language resources and is not bound, so it will not
             // follow any later view-model change.
             _trackAssetsTitle.Text = LanguageResolver.TrackVehicleTitle;
 
             // One flag drives three views. The empty-state layout shows when it is true, and the
             // list and search box use the inverted converter, so exactly one side is visible.
-            bindingSetOwner.Bind(_noNotificationsLayout)
+            bindingSet.Bind(_noNotificationsLayout)
                 .For(x => x.Visibility)
                 .To(vm => vm.ShouldShowNoNotificationsNoEventNotificationsView)
                 .WithConversion<MvxVisibilityValueConverter>();
 
             // When no notification view is showing hide list
-            bindingSetOwner.Bind(_notificationsListView)
+            bindingSet.Bind(_notificationsListView)
                 .For(x => x.Visibility)
                 .To(vm => vm.ShouldShowNoNotificationsNoEventNotificationsView)
                 .WithConversion<MvxInvertedVisibilityValueConverter>();
 
-            bindingSetOwner.Bind(SearchBox)
+            bindingSet.Bind(SearchBox)
                 .For(x => x.Visibility)
                 .To(vm => vm.ShouldShowNoNotificationsNoEventNotificationsView)
                 .WithConversion<MvxInvertedVisibilityValueConverter>();
 
-            bindingSetOwner.Bind(_noEventsTitle)
+            bindingSet.Bind(_noEventsTitle)
                 .For(v => v.Text)
                 .To(vm => vm.NoEventNotificationsTitle);
 
-            bindingSetOwner.Bind(_clickableText)
+            bindingSet.Bind(_clickableText)
                 .For(v => v.Text)
                 .To(vm => vm.NoEventNotificationsSubTitle);
 
             // Both colours are resolved from Activity once, while the bindings are built. Only the
             // bool key is chosen at runtime.
-            bindingSetOwner.Bind(_clickableText).For(v => v.BindTextColor()).To(vm => vm.SubscriptionDisabled).WithDictionaryConversion<bool, Android.Graphics.Color>(
+            bindingSet.Bind(_clickableText).For(v => v.BindTextColor()).To(vm => vm.SubscriptionDisabled).WithDictionaryConversion<bool, Android.Graphics.Color>(
                 new Dictionary<bool, Android.Graphics.Color>
                 {
                     { true, new Android.Graphics.Color(ContextCompat.GetColor(Activity, Resource.Color.royalBlueDark)) },
@@ -142,9 +142,9 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
             // The converter parameter is read once, when the binding is created. A later change to
             // NoAssetsForOrgAndUserCanCreateAssets will not reach the converter. Only
             // SubscriptionDisabled changes re-run it.
-            bindingSetOwner.Bind(_noAssetImage).For(v => v.BindDrawableId()).To(vm => vm.SubscriptionDisabled).WithConversion(new QuicklinksImageConverter(), ViewModel.NoAssetsForOrgAndUserCanCreateAssets);
+            bindingSet.Bind(_noAssetImage).For(v => v.BindDrawableId()).To(vm => vm.SubscriptionDisabled).WithConversion(new QuicklinksImageConverter(), ViewModel.NoAssetsForOrgAndUserCanCreateAssets);
 
-            bindingSetOwner.Apply();                        
+            bindingSet.Apply();                        
         }
 
         public override void FindViewElements()
@@ -259,64 +259,64 @@ namespace TalsaTix.Fleet.Droid.Views.NotificationRules
 
             public void BindViewElements()
             {                
-                MvxFluentBindingDescriptionSet<NotificationRulesViewHolder, NotificationRuleViewModel> bindingSetOwner =
+                MvxFluentBindingDescriptionSet<NotificationRulesViewHolder, NotificationRuleViewModel> bindingSet =
                         this.CreateBindingSet<NotificationRulesViewHolder, NotificationRuleViewModel>();
 
-                bindingSetOwner.Bind(_notificationRuleTitle).
+                bindingSet.Bind(_notificationRuleTitle).
                 For(v => v.Text).To(vm => vm.NotificationName);
 
-                bindingSetOwner.Bind(_notificationRuleEventsText).
+                bindingSet.Bind(_notificationRuleEventsText).
                 For(v => v.Text).To(vm => vm.EventsTextString);
 
                 // Single object view
-                bindingSetOwner.Bind(this).
+                bindingSet.Bind(this).
                     For(v => v.SingleViewImageUrl).To(vm => vm.SingleViewImageUrl);
 
-                bindingSetOwner.Bind(this).
+                bindingSet.Bind(this).
                     For(v => v.ShouldShowSingleViewStackImage).To(vm => vm.ShouldShowSingleViewStackImage);
 
-                bindingSetOwner.Bind(_singleLayoutText).
+                bindingSet.Bind(_singleLayoutText).
                 For(v => v.Text).To(vm => vm.SingleViewText);
 
                 // The single-object layout and the asset/driver layouts are bound to the same flag
                 // with opposite converters, so a row shows either the single view or both count
                 // views, never a combination of the two.
-                bindingSetOwner.Bind(_singleLayoutView).
+                bindingSet.Bind(_singleLayoutView).
                     For(v => v.Visibility).To(vm => vm.ShouldShowSingleView).WithConversion<MvxVisibilityValueConverter>(false);
 
-                bindingSetOwner.Bind(_assetLayoutView).
+                bindingSet.Bind(_assetLayoutView).
                     For(v => v.Visibility).To(vm => vm.ShouldShowSingleView).WithConversion<MvxInvertedVisibilityValueConverter>(false);
 
-                bindingSetOwner.Bind(_driverLayoutView).
+                bindingSet.Bind(_driverLayoutView).
                     For(v => v.Visibility).To(vm => vm.ShouldShowSingleView).WithConversion<MvxInvertedVisibilityValueConverter>(false);
 
                 // Asset view
-                bindingSetOwner.Bind(this).
+                bindingSet.Bind(this).
                     For(v => v.AssetImageUrl).To(vm => vm.AssetImageUrl);
 
-                bindingSetOwner.Bind(this).
+                bindingSet.Bind(this).
                     For(v => v.ShouldShowAssetStackImage).To(vm => vm.ShouldShowAssetStackImage);
 
-                bindingSetOwner.Bind(_assetCountText).
+                bindingSet.Bind(_assetCountText).
                     For(v => v.Text).To(vm => vm.NotificationRuleAssetCount);
 
                 // Driver view
-                bindingSetOwner.Bind(this).
+                bindingSet.Bind(this).
                     For(v => v.DriverImageUrl).To(vm => vm.DriverImageUrl);
 
-                bindingSetOwner.Bind(this).
+                bindingSet.Bind(this).
                     For(v => v.ShouldShowDriverStackImage).To(vm => vm.ShouldShowDriverStackImage);
 
-                bindingSetOwner.Bind(_driverCountText).
+                bindingSet.Bind(_driverCountText).
                     For(v => v.Text).To(vm => vm.NotificationRuleDriverCount);
 
                 // Shared bindings
-                bindingSetOwner.Bind(this).For(v => v.Selected).To(vm => vm.Selected);
+                bindingSet.Bind(this).For(v => v.Selected).To(vm => vm.Selected);
                 // The tick button is visible only while the shared context is in delete mode.
                 // Selected changes only its drawable.
-                bindingSetOwner.Bind(_selectionTickButton).For(v => v.Visibility).To(vm => vm.SharedContext.IsDeleteMode).WithConversion<MvxVisibilityValueConverter>(false);
+                bindingSet.Bind(_selectionTickButton).For(v => v.Visibility).To(vm => vm.SharedContext.IsDeleteMode).WithConversion<MvxVisibilityValueConverter>(false);
 
-                bindingSetOwner.Apply();                    
+                bindingSet.Apply();                    
             }
 
             public (string imageName, string imageUrl) SingleViewImageUrl
