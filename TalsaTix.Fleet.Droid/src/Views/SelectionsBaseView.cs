@@ -89,18 +89,18 @@ namespace TalsaTix.Fleet.Droid.Views
 
             _searchBarIsVisible = true;
 
-            var animate = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), 0);
-            animate.Duration = 50;
+            var listAnimation = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), 0);
+            listAnimation.Duration = 50;
             // FillAfter keeps the list at its translated end position after the animation. Without
             // it the list would snap back over the search box.
-            animate.FillAfter = true;
-            _listview.StartAnimation(animate);
+            listAnimation.FillAfter = true;
+            _listview.StartAnimation(listAnimation);
 
             _searchText.Visibility = ViewStates.Visible;
-            var animate1 = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), 0);
-            animate1.Duration = 50;
-            animate1.FillBefore = true;
-            _searchText.StartAnimation(animate1);
+            var searchTextAnimation = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), 0);
+            searchTextAnimation.Duration = 50;
+            searchTextAnimation.FillBefore = true;
+            _searchText.StartAnimation(searchTextAnimation);
 
         }
 
@@ -111,16 +111,16 @@ namespace TalsaTix.Fleet.Droid.Views
 
             // The box slides up by its own height, taken from _scrollDistance. It is then set Gone
             // right away, so the list moves up into the freed space.
-            var animate = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
-            animate.Duration = 100;
-            animate.FillAfter = true;
-            _searchText.StartAnimation(animate);
+            var searchTextAnimation = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
+            searchTextAnimation.Duration = 100;
+            searchTextAnimation.FillAfter = true;
+            _searchText.StartAnimation(searchTextAnimation);
             _searchText.Visibility = ViewStates.Gone;
 
-            var animate1 = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), _searchText.GetY());
-            animate1.Duration = 50;
-            animate1.FillAfter = true;
-            _listview.StartAnimation(animate1);
+            var listAnimation = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), _searchText.GetY());
+            listAnimation.Duration = 50;
+            listAnimation.FillAfter = true;
+            _listview.StartAnimation(listAnimation);
 
         }
 

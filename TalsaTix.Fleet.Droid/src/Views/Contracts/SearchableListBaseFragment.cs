@@ -118,16 +118,16 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
 
             // TranslateAnimation moves only the drawing, not the layout position. FillAfter keeps
             // the list drawn where the animation ends.
-            var animat = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), 0);
-            animat.Duration = 50;
-            animat.FillAfter = true;
-            ListView.StartAnimation(animat);
+            var listAnimation = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), 0);
+            listAnimation.Duration = 50;
+            listAnimation.FillAfter = true;
+            ListView.StartAnimation(listAnimation);
 
             SearchBox.Visibility = ViewStates.Visible;
-            var anim = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), 0);
-            anim.Duration = 50;
-            anim.FillBefore = true;
-            SearchBox.StartAnimation(anim);
+            var searchBoxAnimation = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), 0);
+            searchBoxAnimation.Duration = 50;
+            searchBoxAnimation.FillBefore = true;
+            SearchBox.StartAnimation(searchBoxAnimation);
         }
 
         public void HideSearchBar()
@@ -136,17 +136,17 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
 
             // Slides the box up by its measured height over 100ms. Gone then removes its layout
             // space.
-            var anim2 = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), -_scrollDistance);
-            anim2.Duration = 100;
-            anim2.FillAfter = true;
-            SearchBox.StartAnimation(anim2);
+            var searchBoxAnimation = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), -_scrollDistance);
+            searchBoxAnimation.Duration = 100;
+            searchBoxAnimation.FillAfter = true;
+            SearchBox.StartAnimation(searchBoxAnimation);
             SearchBox.Visibility = ViewStates.Gone;
 
 
-            var animat = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), SearchBox.GetY());
-            animat.Duration = 50;
-            animat.FillAfter = true;
-            ListView.StartAnimation(animat);
+            var listAnimation = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), SearchBox.GetY());
+            listAnimation.Duration = 50;
+            listAnimation.FillAfter = true;
+            ListView.StartAnimation(listAnimation);
         }
     }
 }
