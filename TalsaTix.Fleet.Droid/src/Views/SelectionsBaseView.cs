@@ -40,7 +40,7 @@ namespace TalsaTix.Fleet.Droid.Views
         private EditText _searchText;
         private global::MvvmCross.Platforms.Android.Binding.Views.MvxListView _listview;
         private float _scrollDistance = 0;
-        private bool _isScrollingDown = false;
+        private bool _isScrollingUp = false;
         private bool _searchBarIsVisible = false;
         int _lastTopVisibleItem;
 
@@ -132,18 +132,18 @@ namespace TalsaTix.Fleet.Droid.Views
             if (_scrollDistance <= 1)
             {
                 _searchBarIsVisible = true;
-                _isScrollingDown = true;
+                _isScrollingUp = true;
                 _scrollDistance = _searchText.Height;
             }
 
-            if (_isScrollingDown)
+            if (_isScrollingUp)
             {
                 if (!_searchBarIsVisible)
                 {
                     ShowSearchBar();
                 }
             }
-            else if ((!_isScrollingDown) && _searchBarIsVisible)
+            else if ((!_isScrollingUp) && _searchBarIsVisible)
             {
                 HideSearchBar();
             }
@@ -163,12 +163,12 @@ namespace TalsaTix.Fleet.Droid.Views
                             // store the last visible top row.
                             var currentFirstVisibleItem = _listview.FirstVisiblePosition;
                             // A higher first visible position means the content moved toward later
-                            // rows, which here counts as "not scrolling down", so the bar hides.
+                            // rows, which is scrolling down, so the bar hides.
                             // Positions are compared only when a touch or fling starts, not during
                             // the scroll itself.
                             if (currentFirstVisibleItem > _lastTopVisibleItem)
                             {
-                                _isScrollingDown = false;
+                                _isScrollingUp = false;
                                 if (_searchBarIsVisible)
                                 {
                                     HideSearchBar();
@@ -176,7 +176,7 @@ namespace TalsaTix.Fleet.Droid.Views
                             }
                             else if (currentFirstVisibleItem < _lastTopVisibleItem)
                             {
-                                _isScrollingDown = true;
+                                _isScrollingUp = true;
                                 if (!_searchBarIsVisible)
                                 {
                                     ShowSearchBar();
