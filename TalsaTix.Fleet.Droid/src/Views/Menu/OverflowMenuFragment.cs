@@ -90,10 +90,9 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
             return dialog;
         }
 
-        private void KeyPress(object s, EventArgs e)
+        private void KeyPress(object sender, DialogKeyEventArgs e)
         {
-            // The cast assumes the dialog's KeyPress args are always DialogKeyEventArgs.
-            if((e as Android.Content.DialogKeyEventArgs).KeyCode == Keycode.Back)
+            if(e.KeyCode == Keycode.Back)
             {
                 // Back is routed to the navigation fragment's toggle rather than closing the
                 // dialog directly.
@@ -111,7 +110,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
             {
                 // A width of -1 is MATCH_PARENT, so on phones the dialog fills the width. Tablets
                 // are capped at the side-fragment width and pinned to the top left.
-                int width = -1; 
+                int width = ViewGroup.LayoutParams.MatchParent; 
                 // The visible frame already leaves out the status bar, so its height is the menu's.
                 var height = displayRectangle.Height();
                 if (this.IsTablet())
@@ -209,7 +208,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
 
                 // Clearing the state list animator removes the default elevation and press shadow
                 // on API 21 and later; older versions lack the property.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+                if (global::Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     button.StateListAnimator = null;
                 }
@@ -264,10 +263,9 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                         // assigned back so the container lays out again at the new height.
                         animator.Update += (s, ev) =>
                         {
-                            var val = (int)animator.AnimatedValue;
-                            var params1 = subMenu.LayoutParameters;
-                            params1.Height = val;
-                            subMenu.LayoutParameters = params1;
+                            var subMenuLayoutParams = subMenu.LayoutParameters;
+                            subMenuLayoutParams.Height = (int)animator.AnimatedValue;
+                            subMenu.LayoutParameters = subMenuLayoutParams;
                         };
                         animator.Start();
                     }
@@ -349,7 +347,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                         Text = item.Title,
                     };
 
-                    if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+                    if (global::Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         subButton.StateListAnimator = null;
                     }
@@ -411,15 +409,14 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
 
         private ImageView CreateAvatarView()
         {
-            // Despite its name, px50 holds 40 dp converted to pixels.
-            var px50 = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 40, Resources.DisplayMetrics);
+            var avatarSize = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 40, Resources.DisplayMetrics);
             ImageView imageView = new ImageView(Context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(px50, px50);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(avatarSize, avatarSize);
             layoutParams.SetMargins((int)ImageHelper.DpToPx(6), (int)ImageHelper.DpToPx(3), (int)ImageHelper.DpToPx(5), 0);
             imageView.LayoutParameters = layoutParams;
 
             ImageHelper.SetProfileImageDrawable(imageView, ViewModel.SharedContext.ProfileImageData, Resources);
-            imageView.Click += (a, b) =>
+            imageView.Click += (sender, e) =>
             {
                 // The command is executed before the menu closes, which is the opposite order from
                 // the menu items.
