@@ -188,7 +188,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
 
             // Ids start at zero and are plain sequential integers, so lookups by id rely on these
             // views being the only ones under _overflowMenu carrying those numbers.
-            int count = 0;
+            int nextViewId = 0;
             foreach (OverflowMenuItemViewModel menuItem in ViewModel.OverflowMenuItems)
             {
                 RelativeLayout.LayoutParams buttonParams = new RelativeLayout.LayoutParams(width, (int)ImageHelper.DpToPx(45));
@@ -198,7 +198,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 };
                 var button = new Button(Context)
                 {
-                    Id = count++,
+                    Id = nextViewId++,
                     Text = menuItem.Title,
                 };
                 button.SetBackgroundColor(Colors.MenuBackground);
@@ -231,7 +231,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                     else
                     {
                         var senderButton = (AWidget.Button)sender;
-                        // Each top-level item claims consecutive ids from count: the button, then
+                        // Each top-level item claims consecutive ids from nextViewId: the button, then
                         // the arrow icon only when it has sub-items, then the sub-menu container.
                         // So for an expandable item, button id + 1 is its arrow and button id + 2
                         // is its container, which is why the arrow must be created before the
@@ -299,7 +299,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 {
                     var submenuVerticalIcon = new ImageView(Context)
                     {
-                        Id = count++
+                        Id = nextViewId++
                     };
 
                     submenuVerticalIcon.SetImageResource(Resource.Drawable.ic_arrow_down_white);
@@ -318,16 +318,16 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 }
 
 
-                View verticalSeperator = new View(Context)
+                View verticalSeparator = new View(Context)
                 {
                     LayoutParameters = new ViewGroup.LayoutParams(width, (int)ImageHelper.DpToPx(1))
                 };
-                verticalSeperator.SetBackgroundColor(Colors.SubMenuBackground);
-                menu.AddView(verticalSeperator);
+                verticalSeparator.SetBackgroundColor(Colors.SubMenuBackground);
+                menu.AddView(verticalSeparator);
 
-                RelativeLayout.LayoutParams verticalSeperatorParam = (RelativeLayout.LayoutParams)verticalSeperator.LayoutParameters;
-                verticalSeperatorParam.AddRule(LayoutRules.AlignParentBottom);
-                verticalSeperator.LayoutParameters = verticalSeperatorParam;
+                RelativeLayout.LayoutParams verticalSeparatorParam = (RelativeLayout.LayoutParams)verticalSeparator.LayoutParameters;
+                verticalSeparatorParam.AddRule(LayoutRules.AlignParentBottom);
+                verticalSeparator.LayoutParameters = verticalSeparatorParam;
 
                 outsideLayout.AddView(menu);
 
@@ -336,7 +336,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 LinearLayout subMenuContainer = new AWidget.LinearLayout(Context)
                 {
                     Orientation = Orientation.Vertical,
-                    Id = count++
+                    Id = nextViewId++
                 };
 
                 subMenuContainer.SetBackgroundColor(Colors.SubMenuBackground);
@@ -381,15 +381,15 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                     // separator.
                     if (!menuItem.SubMenuItems.Last().Equals(item))
                     {
-                        View seperator = new View(Context)
+                        View separator = new View(Context)
                         {
                             LayoutParameters = new ViewGroup.LayoutParams(width - 50, (int)ImageHelper.DpToPx(1))
                         };
-                        seperator.SetBackgroundColor(Colors.MenuBackground);
-                        subMenuContainer.AddView(seperator);
+                        separator.SetBackgroundColor(Colors.MenuBackground);
+                        subMenuContainer.AddView(separator);
 
-                        LinearLayout.LayoutParams seperatorParams = (LinearLayout.LayoutParams)seperator.LayoutParameters;
-                        seperatorParams.LeftMargin = 50;
+                        LinearLayout.LayoutParams separatorParams = (LinearLayout.LayoutParams)separator.LayoutParameters;
+                        separatorParams.LeftMargin = 50;
                     }
                 }
 
