@@ -48,7 +48,7 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
         private LinearLayout _focus;
         public AndroidX.AppCompat.Widget.Toolbar Toolbar;
         bool isListSet;
-        bool _notificationRecieved;
+        bool _notificationReceived;
         bool _editMode;
 
         protected override int FragmentLayoutId => Resource.Layout.fragment_notifications;
@@ -78,27 +78,27 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
         }
         private TextView _viewTitle;
 
-        public bool NotificationRecieved
+        public bool NotificationReceived
         {
-            get { return _notificationRecieved; }
+            get { return _notificationReceived; }
             set
             {
-                _notificationRecieved = value;
+                _notificationReceived = value;
 
                 // The fetch runs only when the value turns true and the app is in the foreground;
                 // otherwise the flag keeps whatever value was bound.
-                if (!_notificationRecieved)
+                if (!_notificationReceived)
                     return;
 
                 if (!(Activity.Application as MainApplication).IsInForeground)
                     return;
 
-                if (_notificationRecieved)
+                if (_notificationReceived)
                     ViewModel.FetchNotifications(false);
 
                 // Resetting the flag after the fetch lets the next bound true trigger another
                 // fetch.
-                _notificationRecieved = false;
+                _notificationReceived = false;
             }
         }
 
@@ -139,7 +139,7 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
         {
             var set = this.CreateBindingSet<NotificationsFragment, NotificationsViewModel>();
 
-            set.Bind(this).For(v => v.NotificationRecieved).To(vm => vm.NotificationRecieved);
+            set.Bind(this).For(v => v.NotificationReceived).To(vm => vm.NotificationRecieved);
             set.Bind(this).For(v => v.EditMode).To(vm => vm.EditMode);
 
             set.Bind(_notificationsCountBar).For(v => v.BindVisible()).To(vm => vm.EditMode);
@@ -192,8 +192,7 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
             _listview = _view.FindViewById<MvxRecyclerView>(Resource.Id.listView);
             // The layout manager is set here because IsListSet casts it to LinearLayoutManager to
             // read the first visible position.
-            var layMan = new LinearLayoutManager(Context);
-            _listview.SetLayoutManager(layMan);
+            _listview.SetLayoutManager(new LinearLayoutManager(Context));
             _noNotificationsLayout = _view.FindViewById<LinearLayout>(Resource.Id.no_notifications_layout);
             _refresh = _view.FindViewById<MvxSwipeRefreshLayout>(Resource.Id.refreshView);
 
@@ -278,8 +277,8 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
             // The search box's measured height is zero until it has been laid out, and no height
             // is subtracted for it then.
             DisplayMetrics displaymetrics = new DisplayMetrics();
-            Android.Views.IWindowManager mgr = Activity.BaseContext.GetSystemService(Context.WindowService).JavaCast<Android.Views.IWindowManager>();
-            mgr.DefaultDisplay.GetMetrics(displaymetrics);
+            Android.Views.IWindowManager windowManager = Activity.BaseContext.GetSystemService(Context.WindowService).JavaCast<Android.Views.IWindowManager>();
+            windowManager.DefaultDisplay.GetMetrics(displaymetrics);
             int height = 0;
 
             if (_searchBarIsVisible)
@@ -293,10 +292,10 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
 
             // The existing layout parameters are changed and assigned back, because assigning them
             // is what requests a new layout.
-            ViewGroup.LayoutParams paramaters = _listview.LayoutParameters;  
+            ViewGroup.LayoutParams parameters = _listview.LayoutParameters;  
 
-            paramaters.Height = height;
-            _listview.LayoutParameters = paramaters;
+            parameters.Height = height;
+            _listview.LayoutParameters = parameters;
         }
     }
 }
