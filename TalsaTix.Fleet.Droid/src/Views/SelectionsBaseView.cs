@@ -23,9 +23,7 @@ namespace TalsaTix.Fleet.Droid.Views
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View view = base.OnCreateView(inflater, container, savedInstanceState);
-
-            return view;
+            return base.OnCreateView(inflater, container, savedInstanceState);
         }
     }
 
