@@ -53,7 +53,7 @@ namespace TalsaTix.Fleet.Droid.Views
 			}
 			_videoView.SetMediaController(_mediaControls);
 			var maximizeButton = view.FindViewById<ImageView>(Resource.Id.maximize_btn);
-			maximizeButton.Click += (a, b) =>
+			maximizeButton.Click += (sender, e) =>
 			{
 				// The screen starts as SensorPortrait, which is not Landscape, so the first tap
 				// goes to Landscape and later taps alternate.
@@ -66,8 +66,8 @@ namespace TalsaTix.Fleet.Droid.Views
 				// Portrait shows the enlarge icon and landscape the shrink icon, matching what the
 				// next tap will do.
 				Drawable drawItem = Activity.RequestedOrientation == Android.Content.PM.ScreenOrientation.Portrait
-				   ? (Drawable)enlargeIcon
-				   : (Drawable)shrinkIcon;
+				   ? enlargeIcon
+				   : shrinkIcon;
 
 				maximizeButton.SetImageDrawable(drawItem);
 			};

@@ -25,7 +25,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 namespace TalsaTix.Fleet.Droid.Views
 {
     /// <summary>
-    /// Shown inside the bottom_layout container of the navigation container screen.
+    /// Shown inside the dialog_frame container of the navigation container screen.
     /// </summary>
     [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.dialog_frame, true)]
 
@@ -58,7 +58,7 @@ namespace TalsaTix.Fleet.Droid.Views
             TextView startLocation = view.FindViewById<TextView>(Resource.Id.fragment_route_item_start_location);
             TextView endLocation = view.FindViewById<TextView>(Resource.Id.fragment_route_item_end_location);
             shareButton = view.FindViewById<ImageButton>(Resource.Id.fragment_route_item_share_button);
-            shareButton.Click += (a, b) => ShareClick();
+            shareButton.Click += (sender, e) => ShareClick();
 
             TextView startLabel = view.FindViewById<TextView>(Resource.Id.fragment_route_item_start_time_label);
             TextView endLabel = view.FindViewById<TextView>(Resource.Id.fragment_route_item_end_time_label);

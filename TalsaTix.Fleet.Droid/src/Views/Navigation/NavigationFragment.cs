@@ -72,7 +72,7 @@ namespace TalsaTix.Fleet.Droid.Views.Navigation
             // The first child of a TabLayout is the strip holding the tab views. It is disabled
             // while a selection is being handled and enabled again in UpdateTabState, so a second
             // tap cannot start another navigation.
-            _tabStrip = (TabLayout as ViewGroup)?.GetChildAt(0) as LinearLayout;
+            _tabStrip = TabLayout?.GetChildAt(0) as LinearLayout;
 
             foreach (var tab in ViewModel.TabsRouter.TabRoutes)
             {
