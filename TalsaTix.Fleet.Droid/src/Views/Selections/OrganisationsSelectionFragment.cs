@@ -29,19 +29,19 @@ namespace TalsaTix.Fleet.Droid.Views.Selections
             var refreshLayout = view.FindViewById<MvxSwipeRefreshLayout>(Resource.Id.srlDevices);
             refreshLayout.SetColorSchemeResources(Resource.Color.yellowFacility, Resource.Color.yellowSwipeRefreshLayout, Resource.Color.blackSwipeRefreshLayout, Resource.Color.grayDarkSwipeRefreshLayout);
 
-            var scope = this.CreateBindingSet<OrganisationsSelectionFragment, OrganisationsViewModel>();
-            scope.Bind(listView).For(v => v.ItemsSource).To(vm => vm.FilteredList);
+            var set = this.CreateBindingSet<OrganisationsSelectionFragment, OrganisationsViewModel>();
+            set.Bind(listView).For(v => v.ItemsSource).To(vm => vm.FilteredList);
             // Tapping an organisation both selects it and navigates back, in one command.
-            scope.Bind(listView).For(v => v.ItemClick).To(vm => vm.SelectAndBackCommand);
-            scope.Bind(filterBox).For(v => v.Text).To(vm => vm.SearchString);
-            scope.Bind(filterBox).For(v => v.Hint).To(vm => vm.FilterBoxLocalization);
+            set.Bind(listView).For(v => v.ItemClick).To(vm => vm.SelectAndBackCommand);
+            set.Bind(filterBox).For(v => v.Text).To(vm => vm.SearchString);
+            set.Bind(filterBox).For(v => v.Hint).To(vm => vm.FilterBoxLocalization);
             // A pull-to-refresh gesture runs RefreshCommand, and IsRefreshing keeps the spinner in
             // sync with the view model's state.
-            scope.Bind(refreshLayout).For(v => v.RefreshCommand).To(vm => vm.RefreshCommand);
-            scope.Bind(refreshLayout).For(v => v.Refreshing).To(vm => vm.IsRefreshing);
+            set.Bind(refreshLayout).For(v => v.RefreshCommand).To(vm => vm.RefreshCommand);
+            set.Bind(refreshLayout).For(v => v.Refreshing).To(vm => vm.IsRefreshing);
 
             // Nothing is bound until Apply runs, so it must come after every Bind call.
-            scope.Apply();
+            set.Apply();
             return view;
         }
     }

@@ -22,10 +22,10 @@ namespace TalsaTix.Fleet.Droid.Views.Selections
             var view = base.OnCreateView(inflater, container, savedInstanceState);
             var listView = view.FindViewById<MvvmCross.Platforms.Android.Binding.Views.MvxListView>(Resource.Id.lstSelection);
 
-            var scope = this.CreateBindingSet<SelectionsFragment, SelectionsViewModel>();
-            scope.Bind(listView).For(v => v.ItemsSource).To(vm => vm.SelectionOptions);
-            scope.Bind(listView).For(v => v.ItemClick).To(vm => vm.ItemSelectedCommand);
-            scope.Apply();
+            var set = this.CreateBindingSet<SelectionsFragment, SelectionsViewModel>();
+            set.Bind(listView).For(v => v.ItemsSource).To(vm => vm.SelectionOptions);
+            set.Bind(listView).For(v => v.ItemClick).To(vm => vm.ItemSelectedCommand);
+            set.Apply();
             return view;
         }
 
