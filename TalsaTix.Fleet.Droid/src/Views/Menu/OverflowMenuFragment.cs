@@ -68,8 +68,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
             Dialog.Window.Attributes.WindowAnimations = Resource.Style.AnimationAppThemeSlideRightToLeft;
             Dialog.Window.SetGravity(GravityFlags.Top);
             var displayRectangle = new Android.Graphics.Rect();
-            var window = Activity.Window;
-            window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
+            Activity.Window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
            
              var width = displayRectangle.Width();
             // Tablets use a fixed side-panel width rather than the full visible width.
@@ -104,8 +103,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
         {
             base.OnResume();
             var displayRectangle = new Android.Graphics.Rect();
-            var window = Activity.Window;
-            window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
+            Activity.Window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
             if (Dialog != null)
             {
                 // A width of -1 is MATCH_PARENT, so on phones the dialog fills the width. Tablets

@@ -13,8 +13,7 @@ namespace TalsaTix.Fleet.Droid.Views.Utils
         /// </summary>
         public static void OffsetPageTitle(this TextView titleView, int rightSideToolbarMenuCount = 0, int leftSideToolbarMenuCount = 0)
         {
-            var offset = (int) TypedValue.ApplyDimension(ComplexUnitType.Dip, 48, Application.Context.Resources.DisplayMetrics);
-            var viewPadding = offset;
+            var viewPadding = (int) TypedValue.ApplyDimension(ComplexUnitType.Dip, 48, Application.Context.Resources.DisplayMetrics);
             if (leftSideToolbarMenuCount > rightSideToolbarMenuCount)
             {
                 viewPadding *= leftSideToolbarMenuCount - rightSideToolbarMenuCount;
