@@ -103,7 +103,7 @@ namespace TalsaTix.Fleet.Droid.Views
             // Binds the view model's ExceedsTargetedFuel onto this fragment's own property, so its
             // setter runs on every change and restyles the fuel icon and text colour; the fuel
             // count's text and visibility are bound separately.
-            set.Bind(this).For(v => v.ExceedsTargetedFuel).To(v => v.ExceedsTargetedFuel);
+            set.Bind(this).For(v => v.ExceedsTargetedFuel).To(vm => vm.ExceedsTargetedFuel);
             // Maps IsDriver to the arrow drawable shown next to the exceeded-fuel layout: false
             // gives the up arrow and true the down arrow.
             set.Bind(exceededFuelArrow).For(v => v.BindDrawableId()).To(tripvm => tripvm.IsDriver).WithDictionaryConversion(new System.Collections.Generic.Dictionary<bool, int>() { [false] = Resource.Drawable.icon_arrow_up, [true] = Resource.Drawable.icon_arrow_down });

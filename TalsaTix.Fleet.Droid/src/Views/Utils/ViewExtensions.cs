@@ -12,7 +12,7 @@ namespace TalsaTix.Fleet.Droid.Views.Utils
     public static class ViewExtensions
     {
         /// <summary>
-        /// Increases a views's touch area by a dp amount
+        /// Increases a view's touch area by a dp amount
         /// </summary>
         /// <param name="view">The view to update</param>
         /// <param name="top">The amount to increase the touch area by from the top</param>
@@ -38,7 +38,7 @@ namespace TalsaTix.Fleet.Droid.Views.Utils
         }
 
         /// <summary>
-        /// Increases a views's touch area by a dp amount
+        /// Increases a view's touch area by a dp amount
         /// </summary>
         /// <param name="view">The view to update</param>
         /// <param name="verticalBound">The amount to increase the touch area by in the Y direction</param>
@@ -49,7 +49,7 @@ namespace TalsaTix.Fleet.Droid.Views.Utils
         }
 
         /// <summary>
-        /// Increases a views's touch area by a dp amount
+        /// Increases a view's touch area by a dp amount
         /// </summary>
         /// <param name="view">The view to update</param>
         /// <param name="bound">The amount to increase the touch area by in all directions</param>
