@@ -23,9 +23,7 @@ namespace TalsaTix.Fleet.Droid.Views
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            View view = base.OnCreateView(inflater, container, savedInstanceState);
-
-            return view;
+            return base.OnCreateView(inflater, container, savedInstanceState);
         }
     }
 
@@ -40,7 +38,7 @@ namespace TalsaTix.Fleet.Droid.Views
         private EditText _searchText;
         private global::MvvmCross.Platforms.Android.Binding.Views.MvxListView _listview;
         private float _scrollDistance = 0;
-        private bool _isScrollingDown = false;
+        private bool _isScrollingUp = false;
         private bool _searchBarIsVisible = false;
         int _lastTopVisibleItem;
 
@@ -89,18 +87,18 @@ namespace TalsaTix.Fleet.Droid.Views
 
             _searchBarIsVisible = true;
 
-            var animate = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), 0);
-            animate.Duration = 50;
+            var listAnimation = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), 0);
+            listAnimation.Duration = 50;
             // FillAfter keeps the list at its translated end position after the animation. Without
             // it the list would snap back over the search box.
-            animate.FillAfter = true;
-            _listview.StartAnimation(animate);
+            listAnimation.FillAfter = true;
+            _listview.StartAnimation(listAnimation);
 
             _searchText.Visibility = ViewStates.Visible;
-            var animate1 = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), 0);
-            animate1.Duration = 50;
-            animate1.FillBefore = true;
-            _searchText.StartAnimation(animate1);
+            var searchTextAnimation = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), 0);
+            searchTextAnimation.Duration = 50;
+            searchTextAnimation.FillBefore = true;
+            _searchText.StartAnimation(searchTextAnimation);
 
         }
 
@@ -111,16 +109,16 @@ namespace TalsaTix.Fleet.Droid.Views
 
             // The box slides up by its own height, taken from _scrollDistance. It is then set Gone
             // right away, so the list moves up into the freed space.
-            var animate = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
-            animate.Duration = 100;
-            animate.FillAfter = true;
-            _searchText.StartAnimation(animate);
+            var searchTextAnimation = new TranslateAnimation(_searchText.GetX(), _searchText.GetX(), _searchText.GetY(), -_scrollDistance);
+            searchTextAnimation.Duration = 100;
+            searchTextAnimation.FillAfter = true;
+            _searchText.StartAnimation(searchTextAnimation);
             _searchText.Visibility = ViewStates.Gone;
 
-            var animate1 = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), _searchText.GetY());
-            animate1.Duration = 50;
-            animate1.FillAfter = true;
-            _listview.StartAnimation(animate1);
+            var listAnimation = new TranslateAnimation(_listview.GetX(), _listview.GetX(), _listview.GetY(), _searchText.GetY());
+            listAnimation.Duration = 50;
+            listAnimation.FillAfter = true;
+            _listview.StartAnimation(listAnimation);
 
         }
 
@@ -132,18 +130,18 @@ namespace TalsaTix.Fleet.Droid.Views
             if (_scrollDistance <= 1)
             {
                 _searchBarIsVisible = true;
-                _isScrollingDown = true;
+                _isScrollingUp = true;
                 _scrollDistance = _searchText.Height;
             }
 
-            if (_isScrollingDown)
+            if (_isScrollingUp)
             {
                 if (!_searchBarIsVisible)
                 {
                     ShowSearchBar();
                 }
             }
-            else if ((!_isScrollingDown) && _searchBarIsVisible)
+            else if ((!_isScrollingUp) && _searchBarIsVisible)
             {
                 HideSearchBar();
             }
@@ -163,12 +161,12 @@ namespace TalsaTix.Fleet.Droid.Views
                             // store the last visible top row.
                             var currentFirstVisibleItem = _listview.FirstVisiblePosition;
                             // A higher first visible position means the content moved toward later
-                            // rows, which here counts as "not scrolling down", so the bar hides.
+                            // rows, which is scrolling down, so the bar hides.
                             // Positions are compared only when a touch or fling starts, not during
                             // the scroll itself.
                             if (currentFirstVisibleItem > _lastTopVisibleItem)
                             {
-                                _isScrollingDown = false;
+                                _isScrollingUp = false;
                                 if (_searchBarIsVisible)
                                 {
                                     HideSearchBar();
@@ -176,7 +174,7 @@ namespace TalsaTix.Fleet.Droid.Views
                             }
                             else if (currentFirstVisibleItem < _lastTopVisibleItem)
                             {
-                                _isScrollingDown = true;
+                                _isScrollingUp = true;
                                 if (!_searchBarIsVisible)
                                 {
                                     ShowSearchBar();

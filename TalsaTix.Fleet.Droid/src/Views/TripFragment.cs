@@ -25,7 +25,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 namespace TalsaTix.Fleet.Droid.Views
 {
     /// <summary>
-    /// Shown inside the bottom_layout container of the navigation container screen.
+    /// Shown inside the dialog_frame container of the navigation container screen.
     /// </summary>
     [MvxFragmentPresentation(typeof(NavigationContainerViewModel), Resource.Id.dialog_frame, true)]
 
@@ -58,7 +58,7 @@ namespace TalsaTix.Fleet.Droid.Views
             TextView startLocation = view.FindViewById<TextView>(Resource.Id.fragment_route_item_start_location);
             TextView endLocation = view.FindViewById<TextView>(Resource.Id.fragment_route_item_end_location);
             shareButton = view.FindViewById<ImageButton>(Resource.Id.fragment_route_item_share_button);
-            shareButton.Click += (a, b) => ShareClick();
+            shareButton.Click += (sender, e) => ShareClick();
 
             TextView startLabel = view.FindViewById<TextView>(Resource.Id.fragment_route_item_start_time_label);
             TextView endLabel = view.FindViewById<TextView>(Resource.Id.fragment_route_item_end_time_label);
@@ -103,7 +103,7 @@ namespace TalsaTix.Fleet.Droid.Views
             // Binds the view model's ExceedsTargetedFuel onto this fragment's own property, so its
             // setter runs on every change and restyles the fuel icon and text colour; the fuel
             // count's text and visibility are bound separately.
-            set.Bind(this).For(v => v.ExceedsTargetedFuel).To(v => v.ExceedsTargetedFuel);
+            set.Bind(this).For(v => v.ExceedsTargetedFuel).To(vm => vm.ExceedsTargetedFuel);
             // Maps IsDriver to the arrow drawable shown next to the exceeded-fuel layout: false
             // gives the up arrow and true the down arrow.
             set.Bind(exceededFuelArrow).For(v => v.BindDrawableId()).To(tripvm => tripvm.IsDriver).WithDictionaryConversion(new System.Collections.Generic.Dictionary<bool, int>() { [false] = Resource.Drawable.icon_arrow_up, [true] = Resource.Drawable.icon_arrow_down });

@@ -11,7 +11,7 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
     public abstract class SearchableListBaseFragment<TViewModel> : BaseFragment<TViewModel>
         where TViewModel : BaseViewModel
     {
-        private bool _isScrollingDown;
+        private bool _isScrollingUp;
         private int _lastTopVisibleItem;
         private int _scrollDistance;
         private bool _searchBarIsVisible = true;
@@ -58,11 +58,11 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
                         int currentFirstVisibleItem = ListView.FirstVisiblePosition;
 
                         // A larger first visible position means the list advanced, and the bar
-                        // hides. _isScrollingDown is set false in that case, and HandleScroll then
+                        // hides. _isScrollingUp is set false in that case, and HandleScroll then
                         // acts on that flag.
                         if (currentFirstVisibleItem > _lastTopVisibleItem)
                         {
-                            _isScrollingDown = false;
+                            _isScrollingUp = false;
                             if (_searchBarIsVisible)
                             {
                                 HideSearchBar();
@@ -70,7 +70,7 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
                         }
                         else if (currentFirstVisibleItem < _lastTopVisibleItem)
                         {
-                            _isScrollingDown = true;
+                            _isScrollingUp = true;
                             if (!_searchBarIsVisible)
                             {
                                 ShowSearchBar();
@@ -91,12 +91,12 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
             if (_scrollDistance <= 1)
             {
                 _searchBarIsVisible = true;
-                _isScrollingDown = true;
+                _isScrollingUp = true;
                 _scrollDistance = SearchBox.Height;
             }
             // Scroll fires very often. An animation starts only when the wanted state differs from
             // _searchBarIsVisible, so repeated events do not restart it.
-            if (_isScrollingDown)
+            if (_isScrollingUp)
             {
                 if (!_searchBarIsVisible)
                 {
@@ -105,7 +105,7 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
             }
             else
             {
-                if (!_isScrollingDown && _searchBarIsVisible)
+                if (!_isScrollingUp && _searchBarIsVisible)
                 {
                     HideSearchBar();
                 }
@@ -118,16 +118,16 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
 
             // TranslateAnimation moves only the drawing, not the layout position. FillAfter keeps
             // the list drawn where the animation ends.
-            var animat = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), 0);
-            animat.Duration = 50;
-            animat.FillAfter = true;
-            ListView.StartAnimation(animat);
+            var listAnimation = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), 0);
+            listAnimation.Duration = 50;
+            listAnimation.FillAfter = true;
+            ListView.StartAnimation(listAnimation);
 
             SearchBox.Visibility = ViewStates.Visible;
-            var anim = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), 0);
-            anim.Duration = 50;
-            anim.FillBefore = true;
-            SearchBox.StartAnimation(anim);
+            var searchBoxAnimation = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), 0);
+            searchBoxAnimation.Duration = 50;
+            searchBoxAnimation.FillBefore = true;
+            SearchBox.StartAnimation(searchBoxAnimation);
         }
 
         public void HideSearchBar()
@@ -136,17 +136,17 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
 
             // Slides the box up by its measured height over 100ms. Gone then removes its layout
             // space.
-            var anim2 = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), -_scrollDistance);
-            anim2.Duration = 100;
-            anim2.FillAfter = true;
-            SearchBox.StartAnimation(anim2);
+            var searchBoxAnimation = new TranslateAnimation(SearchBox.GetX(), SearchBox.GetX(), SearchBox.GetY(), -_scrollDistance);
+            searchBoxAnimation.Duration = 100;
+            searchBoxAnimation.FillAfter = true;
+            SearchBox.StartAnimation(searchBoxAnimation);
             SearchBox.Visibility = ViewStates.Gone;
 
 
-            var animat = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), SearchBox.GetY());
-            animat.Duration = 50;
-            animat.FillAfter = true;
-            ListView.StartAnimation(animat);
+            var listAnimation = new TranslateAnimation(ListView.GetX(), ListView.GetX(), ListView.GetY(), SearchBox.GetY());
+            listAnimation.Duration = 50;
+            listAnimation.FillAfter = true;
+            ListView.StartAnimation(listAnimation);
         }
     }
 }

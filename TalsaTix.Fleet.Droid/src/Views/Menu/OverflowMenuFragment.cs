@@ -68,8 +68,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
             Dialog.Window.Attributes.WindowAnimations = Resource.Style.AnimationAppThemeSlideRightToLeft;
             Dialog.Window.SetGravity(GravityFlags.Top);
             var displayRectangle = new Android.Graphics.Rect();
-            var window = Activity.Window;
-            window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
+            Activity.Window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
            
              var width = displayRectangle.Width();
             // Tablets use a fixed side-panel width rather than the full visible width.
@@ -90,10 +89,9 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
             return dialog;
         }
 
-        private void KeyPress(object s, EventArgs e)
+        private void KeyPress(object sender, DialogKeyEventArgs e)
         {
-            // The cast assumes the dialog's KeyPress args are always DialogKeyEventArgs.
-            if((e as Android.Content.DialogKeyEventArgs).KeyCode == Keycode.Back)
+            if(e.KeyCode == Keycode.Back)
             {
                 // Back is routed to the navigation fragment's toggle rather than closing the
                 // dialog directly.
@@ -105,13 +103,12 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
         {
             base.OnResume();
             var displayRectangle = new Android.Graphics.Rect();
-            var window = Activity.Window;
-            window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
+            Activity.Window.DecorView.GetWindowVisibleDisplayFrame(displayRectangle);
             if (Dialog != null)
             {
                 // A width of -1 is MATCH_PARENT, so on phones the dialog fills the width. Tablets
                 // are capped at the side-fragment width and pinned to the top left.
-                int width = -1; 
+                int width = ViewGroup.LayoutParams.MatchParent; 
                 // The visible frame already leaves out the status bar, so its height is the menu's.
                 var height = displayRectangle.Height();
                 if (this.IsTablet())
@@ -189,7 +186,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
 
             // Ids start at zero and are plain sequential integers, so lookups by id rely on these
             // views being the only ones under _overflowMenu carrying those numbers.
-            int count = 0;
+            int nextViewId = 0;
             foreach (OverflowMenuItemViewModel menuItem in ViewModel.OverflowMenuItems)
             {
                 RelativeLayout.LayoutParams buttonParams = new RelativeLayout.LayoutParams(width, (int)ImageHelper.DpToPx(45));
@@ -199,7 +196,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 };
                 var button = new Button(Context)
                 {
-                    Id = count++,
+                    Id = nextViewId++,
                     Text = menuItem.Title,
                 };
                 button.SetBackgroundColor(Colors.MenuBackground);
@@ -209,7 +206,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
 
                 // Clearing the state list animator removes the default elevation and press shadow
                 // on API 21 and later; older versions lack the property.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+                if (global::Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                 {
                     button.StateListAnimator = null;
                 }
@@ -232,7 +229,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                     else
                     {
                         var senderButton = (AWidget.Button)sender;
-                        // Each top-level item claims consecutive ids from count: the button, then
+                        // Each top-level item claims consecutive ids from nextViewId: the button, then
                         // the arrow icon only when it has sub-items, then the sub-menu container.
                         // So for an expandable item, button id + 1 is its arrow and button id + 2
                         // is its container, which is why the arrow must be created before the
@@ -264,10 +261,9 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                         // assigned back so the container lays out again at the new height.
                         animator.Update += (s, ev) =>
                         {
-                            var val = (int)animator.AnimatedValue;
-                            var params1 = subMenu.LayoutParameters;
-                            params1.Height = val;
-                            subMenu.LayoutParameters = params1;
+                            var subMenuLayoutParams = subMenu.LayoutParameters;
+                            subMenuLayoutParams.Height = (int)animator.AnimatedValue;
+                            subMenu.LayoutParameters = subMenuLayoutParams;
                         };
                         animator.Start();
                     }
@@ -301,7 +297,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 {
                     var submenuVerticalIcon = new ImageView(Context)
                     {
-                        Id = count++
+                        Id = nextViewId++
                     };
 
                     submenuVerticalIcon.SetImageResource(Resource.Drawable.ic_arrow_down_white);
@@ -320,16 +316,16 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 }
 
 
-                View verticalSeperator = new View(Context)
+                View verticalSeparator = new View(Context)
                 {
                     LayoutParameters = new ViewGroup.LayoutParams(width, (int)ImageHelper.DpToPx(1))
                 };
-                verticalSeperator.SetBackgroundColor(Colors.SubMenuBackground);
-                menu.AddView(verticalSeperator);
+                verticalSeparator.SetBackgroundColor(Colors.SubMenuBackground);
+                menu.AddView(verticalSeparator);
 
-                RelativeLayout.LayoutParams verticalSeperatorParam = (RelativeLayout.LayoutParams)verticalSeperator.LayoutParameters;
-                verticalSeperatorParam.AddRule(LayoutRules.AlignParentBottom);
-                verticalSeperator.LayoutParameters = verticalSeperatorParam;
+                RelativeLayout.LayoutParams verticalSeparatorParam = (RelativeLayout.LayoutParams)verticalSeparator.LayoutParameters;
+                verticalSeparatorParam.AddRule(LayoutRules.AlignParentBottom);
+                verticalSeparator.LayoutParameters = verticalSeparatorParam;
 
                 outsideLayout.AddView(menu);
 
@@ -338,7 +334,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                 LinearLayout subMenuContainer = new AWidget.LinearLayout(Context)
                 {
                     Orientation = Orientation.Vertical,
-                    Id = count++
+                    Id = nextViewId++
                 };
 
                 subMenuContainer.SetBackgroundColor(Colors.SubMenuBackground);
@@ -349,7 +345,7 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                         Text = item.Title,
                     };
 
-                    if ((int)global::Android.OS.Build.VERSION.SdkInt >= 21)
+                    if (global::Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
                     {
                         subButton.StateListAnimator = null;
                     }
@@ -383,15 +379,15 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
                     // separator.
                     if (!menuItem.SubMenuItems.Last().Equals(item))
                     {
-                        View seperator = new View(Context)
+                        View separator = new View(Context)
                         {
                             LayoutParameters = new ViewGroup.LayoutParams(width - 50, (int)ImageHelper.DpToPx(1))
                         };
-                        seperator.SetBackgroundColor(Colors.MenuBackground);
-                        subMenuContainer.AddView(seperator);
+                        separator.SetBackgroundColor(Colors.MenuBackground);
+                        subMenuContainer.AddView(separator);
 
-                        LinearLayout.LayoutParams seperatorParams = (LinearLayout.LayoutParams)seperator.LayoutParameters;
-                        seperatorParams.LeftMargin = 50;
+                        LinearLayout.LayoutParams separatorParams = (LinearLayout.LayoutParams)separator.LayoutParameters;
+                        separatorParams.LeftMargin = 50;
                     }
                 }
 
@@ -411,15 +407,14 @@ namespace TalsaTix.Fleet.Droid.Views.Menu
 
         private ImageView CreateAvatarView()
         {
-            // Despite its name, px50 holds 40 dp converted to pixels.
-            var px50 = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 40, Resources.DisplayMetrics);
+            var avatarSize = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 40, Resources.DisplayMetrics);
             ImageView imageView = new ImageView(Context);
-            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(px50, px50);
+            LinearLayout.LayoutParams layoutParams = new LinearLayout.LayoutParams(avatarSize, avatarSize);
             layoutParams.SetMargins((int)ImageHelper.DpToPx(6), (int)ImageHelper.DpToPx(3), (int)ImageHelper.DpToPx(5), 0);
             imageView.LayoutParameters = layoutParams;
 
             ImageHelper.SetProfileImageDrawable(imageView, ViewModel.SharedContext.ProfileImageData, Resources);
-            imageView.Click += (a, b) =>
+            imageView.Click += (sender, e) =>
             {
                 // The command is executed before the menu closes, which is the opposite order from
                 // the menu items.
