@@ -323,7 +323,7 @@ namespace TalsaTix.Fleet.Droid.Controls
             set => this._readonlyTextView.Text = string.IsNullOrWhiteSpace(value) ? this._editTextView.Hint : value;
         }
 
-        public TextView TitleLable => _titleLabel;
+        public TextView TitleLabel => _titleLabel;
 
         public string TitleText
         {

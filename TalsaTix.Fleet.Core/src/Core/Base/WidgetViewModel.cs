@@ -108,10 +108,10 @@ namespace TalsaTix.Fleet.Core.Base
 
         public bool IsBackSelected { get => _isBackSelected; set => SetProperty(ref _isBackSelected, value); }
         public bool IsSelectedDateNotSupported { get => _isSelectedDateNotSupported; set => SetProperty(ref _isSelectedDateNotSupported, value); }
-        public bool IsViewingLeast { get => _isViewingLeast; private set { if (SetProperty(ref _isViewingLeast, value)) RaisePropertyChanged(nameof(ToogleLabelHighlighted)); } }
-        public string ToogleLabel => Resources.Showing;
-        public string ToogleLabelHighlighted => IsViewingLeast ? Resources.Least : Resources.Most;
-        public IMvxCommand ToogleCommand => _toggleCommand ??= new MvxAsyncCommand(() =>
+        public bool IsViewingLeast { get => _isViewingLeast; private set { if (SetProperty(ref _isViewingLeast, value)) RaisePropertyChanged(nameof(ToggleLabelHighlighted)); } }
+        public string ToggleLabel => Resources.Showing;
+        public string ToggleLabelHighlighted => IsViewingLeast ? Resources.Least : Resources.Most;
+        public IMvxCommand ToggleCommand => _toggleCommand ??= new MvxAsyncCommand(() =>
         {
             IsViewingLeast = !IsViewingLeast;
             return RefreshWidgetDataAsync(SelectedEntityType);

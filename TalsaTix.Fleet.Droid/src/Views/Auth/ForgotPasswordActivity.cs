@@ -37,7 +37,7 @@ namespace TalsaTix.Fleet.Droid.Views.Auth
             // The sizes are in dip, so they follow screen density but ignore the user's font
             // scale.
             this._userNameInput.EditTextView.SetTextSize(Android.Util.ComplexUnitType.Dip, 15);
-            this._userNameInput.TitleLable.SetTextSize(Android.Util.ComplexUnitType.Dip, 13);
+            this._userNameInput.TitleLabel.SetTextSize(Android.Util.ComplexUnitType.Dip, 13);
             this._sendEmailButton = this.FindViewById<Android.Widget.Button>(Resource.Id.sendEmailButton);
             this._sendEmailButton.Text = LanguageResolver.SendEmailButton.ToUpper();
             // Binding happens after the views are found; a missing view id would make the bindings

@@ -18,7 +18,7 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
     public abstract class DashboardWidgetBase<T, S> : RelativeLayout, IMvxBindingContextOwner
     {
         private readonly bool addLegendView;
-        private readonly bool addToogleLabel;
+        private readonly bool addToggleLabel;
 
         private ImageView emptyMessageImage;
 
@@ -26,9 +26,9 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
         public IMvxBindingContext BindingContext { get; set; }
 
         protected Context WidgetContext { get; set; }
-        protected LinearLayout ToogleLabelLayout { get; set; }
-        protected TextView ToogleLabel { get; set; }
-        protected TextView ToogleHighlightedLabel { get; set; }
+        protected LinearLayout ToggleLabelLayout { get; set; }
+        protected TextView ToggleLabel { get; set; }
+        protected TextView ToggleHighlightedLabel { get; set; }
         protected RadLegendView LegendView { get; set; }
         protected ProgressModal ProgressModal { get; set; }
         protected RelativeLayout EmptyMessageLayout { get; set; }
@@ -40,12 +40,12 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
         /// The legend and toggle label flags are fixed here and decide which optional views
         /// CreateViewElements builds; the matching properties stay null when a flag is false.
         /// </summary>
-        protected DashboardWidgetBase(Context context, bool addLegendView = false, bool addToogleLabel = false) : base(context)
+        protected DashboardWidgetBase(Context context, bool addLegendView = false, bool addToggleLabel = false) : base(context)
         {
             WidgetContext = context;
             BindingContext = new MvxBindingContext();
             this.addLegendView = addLegendView;
-            this.addToogleLabel = addToogleLabel;
+            this.addToggleLabel = addToggleLabel;
         }
 
         protected abstract void CreateGraphWidget();
@@ -62,20 +62,20 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
             Header = new DashboardWidgetHeader(Context) { Id = GenerateViewId() };
             AddView(Header);
 
-            if (addToogleLabel)
+            if (addToggleLabel)
             {
-                ToogleLabelLayout = new LinearLayout(WidgetContext) { Id = GenerateViewId(), Orientation = Orientation.Vertical };
-                ToogleLabelLayout.SetGravity(GravityFlags.Center);
+                ToggleLabelLayout = new LinearLayout(WidgetContext) { Id = GenerateViewId(), Orientation = Orientation.Vertical };
+                ToggleLabelLayout.SetGravity(GravityFlags.Center);
 
-                ToogleLabel = new TextView(WidgetContext) { Id = GenerateViewId() };
-                ToogleLabel.SetTextSize(ComplexUnitType.Dip, 17);
+                ToggleLabel = new TextView(WidgetContext) { Id = GenerateViewId() };
+                ToggleLabel.SetTextSize(ComplexUnitType.Dip, 17);
 
-                ToogleHighlightedLabel = new TextView(WidgetContext) { Id = GenerateViewId() };
-                ToogleHighlightedLabel.SetTextSize(ComplexUnitType.Dip, 17);
+                ToggleHighlightedLabel = new TextView(WidgetContext) { Id = GenerateViewId() };
+                ToggleHighlightedLabel.SetTextSize(ComplexUnitType.Dip, 17);
 
-                ToogleLabelLayout.AddView(ToogleLabel);
-                ToogleLabelLayout.AddView(ToogleHighlightedLabel);
-                AddView(ToogleLabelLayout);
+                ToggleLabelLayout.AddView(ToggleLabel);
+                ToggleLabelLayout.AddView(ToggleHighlightedLabel);
+                AddView(ToggleLabelLayout);
             }
 
             if (addLegendView)
@@ -123,34 +123,34 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard
 
         /// <summary>
         /// Only valid when the widget was built with the toggle label flag; otherwise
-        /// ToogleLabelLayout is null. Not called by the base layout, so subclasses that enable the
+        /// ToggleLabelLayout is null. Not called by the base layout, so subclasses that enable the
         /// label must call it themselves.
         /// </summary>
-        protected void LayoutToogleLabelLayout()
+        protected void LayoutToggleLabelLayout()
         {
             // The cast relies on AddView having given the child RelativeLayout parameters; the
             // rules only take effect once the parameters are assigned back.
-            var toogleLabelLayoutLayoutParams = (LayoutParams)ToogleLabelLayout.LayoutParameters;
-            toogleLabelLayoutLayoutParams.AddRule(LayoutRules.Below, Header.Id);
-            toogleLabelLayoutLayoutParams.AddRule(LayoutRules.CenterHorizontal);
-            toogleLabelLayoutLayoutParams.Width = LayoutParams.WrapContent;
-            toogleLabelLayoutLayoutParams.Height = LayoutParams.WrapContent;
-            ToogleLabelLayout.LayoutParameters = toogleLabelLayoutLayoutParams;
+            var toggleLabelLayoutLayoutParams = (LayoutParams)ToggleLabelLayout.LayoutParameters;
+            toggleLabelLayoutLayoutParams.AddRule(LayoutRules.Below, Header.Id);
+            toggleLabelLayoutLayoutParams.AddRule(LayoutRules.CenterHorizontal);
+            toggleLabelLayoutLayoutParams.Width = LayoutParams.WrapContent;
+            toggleLabelLayoutLayoutParams.Height = LayoutParams.WrapContent;
+            ToggleLabelLayout.LayoutParameters = toggleLabelLayoutLayoutParams;
 
             // The two labels sit in a vertical LinearLayout, so their parameters are LinearLayout
             // ones, not RelativeLayout ones.
-            var toogleLabelParams = (LinearLayout.LayoutParams)ToogleLabel.LayoutParameters;
-            toogleLabelParams.Width = LayoutParams.WrapContent;
-            toogleLabelParams.Height = LayoutParams.WrapContent;
-            toogleLabelParams.Gravity = GravityFlags.Center;
+            var toggleLabelParams = (LinearLayout.LayoutParams)ToggleLabel.LayoutParameters;
+            toggleLabelParams.Width = LayoutParams.WrapContent;
+            toggleLabelParams.Height = LayoutParams.WrapContent;
+            toggleLabelParams.Gravity = GravityFlags.Center;
 
-            var toogleHighlightedLabelParams = (LinearLayout.LayoutParams)ToogleHighlightedLabel.LayoutParameters;
-            toogleHighlightedLabelParams.Width = LayoutParams.WrapContent;
-            toogleHighlightedLabelParams.Height = LayoutParams.WrapContent;
-            toogleHighlightedLabelParams.Gravity = GravityFlags.Center;
+            var toggleHighlightedLabelParams = (LinearLayout.LayoutParams)ToggleHighlightedLabel.LayoutParameters;
+            toggleHighlightedLabelParams.Width = LayoutParams.WrapContent;
+            toggleHighlightedLabelParams.Height = LayoutParams.WrapContent;
+            toggleHighlightedLabelParams.Gravity = GravityFlags.Center;
 
-            ToogleLabel.LayoutParameters = toogleLabelParams;
-            ToogleHighlightedLabel.LayoutParameters = toogleHighlightedLabelParams;
+            ToggleLabel.LayoutParameters = toggleLabelParams;
+            ToggleHighlightedLabel.LayoutParameters = toggleHighlightedLabelParams;
         }
 
         protected virtual void LayoutViewElements()

@@ -86,7 +86,7 @@ namespace TalsaTix.Fleet.Droid.Views.Navigation
             // already holds the navigation.
             if (bundle == null && this.IsTablet())
             {
-                ViewModel.NavigateForMapCommond.Execute();
+                ViewModel.NavigateForMapCommand.Execute();
             }
         }
 

@@ -139,7 +139,7 @@ namespace TalsaTix.Fleet.Droid.Views.Notifications
         {
             var set = this.CreateBindingSet<NotificationsFragment, NotificationsViewModel>();
 
-            set.Bind(this).For(v => v.NotificationReceived).To(vm => vm.NotificationRecieved);
+            set.Bind(this).For(v => v.NotificationReceived).To(vm => vm.NotificationReceived);
             set.Bind(this).For(v => v.EditMode).To(vm => vm.EditMode);
 
             set.Bind(_notificationsCountBar).For(v => v.BindVisible()).To(vm => vm.EditMode);

@@ -26,7 +26,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Navigation
         bool _started;
         IMvxCommand _navigateForMap;
 
-        public IMvxCommand NavigateForMapCommond => _navigateForMap ??= new MvxAsyncCommand(() => NavigationService.Navigate<MapViewModel, MapObject>(new MapObject(TalsaTix.Fleet.Common.MapContentType.Favourite)));
+        public IMvxCommand NavigateForMapCommand => _navigateForMap ??= new MvxAsyncCommand(() => NavigationService.Navigate<MapViewModel, MapObject>(new MapObject(TalsaTix.Fleet.Common.MapContentType.Favourite)));
 
         public override void ViewAppeared()
         {

@@ -120,7 +120,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
         {
             AddAppBarButton(AppBarButtonType.Edit, AppBarButtonPosition.Right, 1, new MvxCommand(() => EditMode = !EditMode));
             AddAppBarButton(AppBarButtonType.Validate, AppBarButtonPosition.Right, 2, new MvxAsyncCommand(DeleteSelectedAsync)).IsVisible = false;
-            _received = Messenger.Subscribe<NotificationReceivedMessage>(m => NotificationRecieved = true);
+            _received = Messenger.Subscribe<NotificationReceivedMessage>(m => NotificationReceived = true);
         }
 
         public override string PageTitle => Resources.NotificationsTitle;
@@ -136,7 +136,7 @@ namespace TalsaTix.Fleet.Core.ViewModels.Notifications
                     ClearSelections();
             }
         }
-        public bool NotificationRecieved
+        public bool NotificationReceived
         {
             get => _notificationReceived;
             set

@@ -54,11 +54,11 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance.Details
         {
             base.LayoutViewElements();
             // The toggle layout is positioned first because the heading is placed below
-            // ToogleLabelLayout.Id.
-            LayoutToogleLabelLayout();
+            // ToggleLabelLayout.Id.
+            LayoutToggleLabelLayout();
 
             var headingGraphLabelLayoutParams = (RelativeLayout.LayoutParams)headingGraphLabel.LayoutParameters;
-            headingGraphLabelLayoutParams.AddRule(LayoutRules.Below, ToogleLabelLayout.Id);
+            headingGraphLabelLayoutParams.AddRule(LayoutRules.Below, ToggleLabelLayout.Id);
             headingGraphLabelLayoutParams.AddRule(LayoutRules.CenterHorizontal);
             headingGraphLabelLayoutParams.Height = RelativeLayout.LayoutParams.WrapContent;
             headingGraphLabelLayoutParams.TopMargin = 50;
@@ -141,16 +141,16 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance.Details
                .To(vm => vm.ShowGraph)
                .WithConversion(new InvertedBooleanValueConverter())
                .WithClearBindingKey(nameof(AverageTripDistanceDetailsWidget));
-            set.Bind(ToogleLabel)
+            set.Bind(ToggleLabel)
                .For(c => c.Text)
-               .To(vm => vm.ToogleLabel);
-            set.Bind(ToogleHighlightedLabel)
+               .To(vm => vm.ToggleLabel);
+            set.Bind(ToggleHighlightedLabel)
                .For(c => c.Text)
-               .To(vm => vm.ToogleLabelHighlighted);
+               .To(vm => vm.ToggleLabelHighlighted);
             // The toggle's highlighted text colour follows IsViewingLeast: accent colour when
             // true, fire-brick red when false; the dictionary covers both bool values, so every
             // state maps to a colour.
-            set.Bind(ToogleHighlightedLabel)
+            set.Bind(ToggleHighlightedLabel)
                .For(c => c.BindTextColor())
                .To(vm => vm.IsViewingLeast)
                .WithDictionaryConversion(new Dictionary<bool, Color>
@@ -160,12 +160,12 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDistance.Details
                });
             // Both toggle labels run the same command, so a tap on either text switches between
             // best and worst results.
-            set.Bind(ToogleLabel)
+            set.Bind(ToggleLabel)
                .For(c => c.BindClick())
-               .To(vm => vm.ToogleCommand);
-            set.Bind(ToogleHighlightedLabel)
+               .To(vm => vm.ToggleCommand);
+            set.Bind(ToggleHighlightedLabel)
                .For(c => c.BindClick())
-               .To(vm => vm.ToogleCommand);
+               .To(vm => vm.ToggleCommand);
 
 
             set.Apply();

@@ -64,14 +64,14 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDuration.Details
         {
             base.LayoutViewElements();
             // The toggle layout is positioned first because the heading below anchors to its Id.
-            this.LayoutToogleLabelLayout();
+            this.LayoutToggleLabelLayout();
 
             // Heading Label Graph
             var headingGraphLabelLp = (RelativeLayout.LayoutParams)this.headingGraphLabel.LayoutParameters;
 
             // The heading sits under the toggle and is centred horizontally, with a fixed 50 pixel
             // top margin.
-            headingGraphLabelLp.AddRule(LayoutRules.Below, this.ToogleLabelLayout.Id);
+            headingGraphLabelLp.AddRule(LayoutRules.Below, this.ToggleLabelLayout.Id);
             headingGraphLabelLp.AddRule(LayoutRules.CenterHorizontal);
             headingGraphLabelLp.Height = ViewGroup.LayoutParams.WrapContent;
             headingGraphLabelLp.TopMargin = 50;
@@ -121,13 +121,13 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDuration.Details
             // The empty-message panel binds to the same ShowGraph flag through an inverting
             // converter, so exactly one of the graph and the empty message is visible at a time.
             bindingSet.Bind(this.EmptyMessageLayout).For(c => c.BindVisible()).To(vm => vm.ShowGraph).WithConversion<Core.Converters.InvertedBooleanValueConverter>();
-            bindingSet.Bind(this.ToogleLabel).For(c => c.Text).To(vm => vm.ToogleLabel);
-            bindingSet.Bind(this.ToogleHighlightedLabel).For(c => c.Text).To(vm => vm.ToogleLabelHighlighted);
+            bindingSet.Bind(this.ToggleLabel).For(c => c.Text).To(vm => vm.ToggleLabel);
+            bindingSet.Bind(this.ToggleHighlightedLabel).For(c => c.Text).To(vm => vm.ToggleLabelHighlighted);
 
             // The toggle's highlighted text takes the accent colour while IsViewingLeast is true
             // and fire-brick red while it is false; both map to platform colours once, when the
             // binding is created.
-            bindingSet.Bind(this.ToogleHighlightedLabel).For(v => v.BindTextColor()).To(vm => vm.IsViewingLeast).WithDictionaryConversion(
+            bindingSet.Bind(this.ToggleHighlightedLabel).For(v => v.BindTextColor()).To(vm => vm.IsViewingLeast).WithDictionaryConversion(
                 new System.Collections.Generic.Dictionary<bool, Android.Graphics.Color>
                 {
                         { true, SharedColors.AccentColor.ToPlatformColor() },
@@ -136,8 +136,8 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.AvTripDuration.Details
 
             // Both toggle labels run the same command, so a tap on either half of the toggle
             // switches the view.
-            bindingSet.Bind(this.ToogleLabel).For(c => c.BindClick()).To(vm => vm.ToogleCommand);
-            bindingSet.Bind(this.ToogleHighlightedLabel).For(c => c.BindClick()).To(vm => vm.ToogleCommand);
+            bindingSet.Bind(this.ToggleLabel).For(c => c.BindClick()).To(vm => vm.ToggleCommand);
+            bindingSet.Bind(this.ToggleHighlightedLabel).For(c => c.BindClick()).To(vm => vm.ToggleCommand);
 
             bindingSet.Apply();
         }

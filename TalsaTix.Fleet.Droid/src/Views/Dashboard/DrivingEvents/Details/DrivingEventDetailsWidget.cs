@@ -61,10 +61,10 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
             // layout parameters to cast and extend.
             base.LayoutViewElements();
 
-            LayoutToogleLabelLayout();
+            LayoutToggleLabelLayout();
 
             var legendLayoutParams = (RelativeLayout.LayoutParams)LegendView.LayoutParameters;
-            legendLayoutParams.AddRule(LayoutRules.Below, ToogleLabelLayout.Id);
+            legendLayoutParams.AddRule(LayoutRules.Below, ToggleLabelLayout.Id);
             legendLayoutParams.AddRule(LayoutRules.CenterHorizontal);
             legendLayoutParams.SetMargins(0, 40, 0, 0);
             legendLayoutParams.Width = ViewGroup.LayoutParams.WrapContent;
@@ -109,13 +109,13 @@ namespace TalsaTix.Fleet.Droid.Views.Dashboard.DrivingEvents.Details
             // The empty-message layout uses the inverse of ShowGraph, so exactly one of graph and
             // message is visible at a time.
             set.Bind(EmptyMessageLayout).For(c => c.BindVisible()).To(vm => vm.ShowGraph).WithConversion<InvertedBooleanValueConverter>();
-            set.Bind(ToogleLabel).To(vm => vm.ToogleLabel);
-            set.Bind(ToogleHighlightedLabel).To(vm => vm.ToogleLabelHighlighted);
+            set.Bind(ToggleLabel).To(vm => vm.ToggleLabel);
+            set.Bind(ToggleHighlightedLabel).To(vm => vm.ToggleLabelHighlighted);
             // The highlighted toggle text is accent-coloured while viewing least frequent events
             // and red while viewing most frequent.
-            set.Bind(ToogleHighlightedLabel).For(c => c.BindTextColor()).To(vm => vm.IsViewingLeast).WithDictionaryConversion<bool, Android.Graphics.Color>(new System.Collections.Generic.Dictionary<bool, Android.Graphics.Color>() { { true, SharedColors.AccentColor.ToPlatformColor() }, { false, SharedColors.FireBrickRed.ToPlatformColor() } });
-            set.Bind(ToogleLabel).For(c => c.BindClick()).To(vm => vm.ToogleCommand);
-            set.Bind(ToogleHighlightedLabel).For(c => c.BindClick()).To(vm => vm.ToogleCommand);
+            set.Bind(ToggleHighlightedLabel).For(c => c.BindTextColor()).To(vm => vm.IsViewingLeast).WithDictionaryConversion<bool, Android.Graphics.Color>(new System.Collections.Generic.Dictionary<bool, Android.Graphics.Color>() { { true, SharedColors.AccentColor.ToPlatformColor() }, { false, SharedColors.FireBrickRed.ToPlatformColor() } });
+            set.Bind(ToggleLabel).For(c => c.BindClick()).To(vm => vm.ToggleCommand);
+            set.Bind(ToggleHighlightedLabel).For(c => c.BindClick()).To(vm => vm.ToggleCommand);
             set.Apply();
         }
     }
