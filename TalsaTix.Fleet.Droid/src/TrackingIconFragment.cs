@@ -78,8 +78,8 @@ namespace TalsaTix.Fleet.Droid
 
         public override int GetItemViewType(int position)
         {
-            // Must stay below ViewTypeCount or view recycling breaks; 1 fits only while
-            // ViewTypeCount is 1.
+            // With a ViewTypeCount of 1 the list keeps a single pile of recycled views, so this
+            // number is never used as an index.
             return 1;
         }
 
