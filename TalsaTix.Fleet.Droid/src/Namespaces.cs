@@ -1,4 +1,4 @@
-// Namespaces the first-commit files name in using lines but take no type from; declaring them lets
+// Namespaces the app's files name in using lines but take no type from; declaring them lets
 // those usings resolve.
 namespace TalsaTix.Fleet.Droid.Adapters { }
 namespace TalsaTix.Fleet.Droid.Aspects { }
