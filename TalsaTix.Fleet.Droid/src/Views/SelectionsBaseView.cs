@@ -38,7 +38,7 @@ namespace TalsaTix.Fleet.Droid.Views
         private EditText _searchText;
         private global::MvvmCross.Platforms.Android.Binding.Views.MvxListView _listview;
         private float _scrollDistance = 0;
-        private bool _isScrollingUp = false;
+        private bool _isScrollingDown = false;
         private bool _searchBarIsVisible = false;
         int _lastTopVisibleItem;
 
@@ -130,18 +130,18 @@ namespace TalsaTix.Fleet.Droid.Views
             if (_scrollDistance <= 1)
             {
                 _searchBarIsVisible = true;
-                _isScrollingUp = true;
+                _isScrollingDown = true;
                 _scrollDistance = _searchText.Height;
             }
 
-            if (_isScrollingUp)
+            if (_isScrollingDown)
             {
                 if (!_searchBarIsVisible)
                 {
                     ShowSearchBar();
                 }
             }
-            else if ((!_isScrollingUp) && _searchBarIsVisible)
+            else if ((!_isScrollingDown) && _searchBarIsVisible)
             {
                 HideSearchBar();
             }
@@ -161,12 +161,12 @@ namespace TalsaTix.Fleet.Droid.Views
                             // store the last visible top row.
                             var currentFirstVisibleItem = _listview.FirstVisiblePosition;
                             // A higher first visible position means the content moved toward later
-                            // rows, which is scrolling down, so the bar hides.
+                            // rows, which here counts as "not scrolling down", so the bar hides.
                             // Positions are compared only when a touch or fling starts, not during
                             // the scroll itself.
                             if (currentFirstVisibleItem > _lastTopVisibleItem)
                             {
-                                _isScrollingUp = false;
+                                _isScrollingDown = false;
                                 if (_searchBarIsVisible)
                                 {
                                     HideSearchBar();
@@ -174,7 +174,7 @@ namespace TalsaTix.Fleet.Droid.Views
                             }
                             else if (currentFirstVisibleItem < _lastTopVisibleItem)
                             {
-                                _isScrollingUp = true;
+                                _isScrollingDown = true;
                                 if (!_searchBarIsVisible)
                                 {
                                     ShowSearchBar();

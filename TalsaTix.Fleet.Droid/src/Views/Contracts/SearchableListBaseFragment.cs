@@ -11,7 +11,7 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
     public abstract class SearchableListBaseFragment<TViewModel> : BaseFragment<TViewModel>
         where TViewModel : BaseViewModel
     {
-        private bool _isScrollingUp;
+        private bool _isScrollingDown;
         private int _lastTopVisibleItem;
         private int _scrollDistance;
         private bool _searchBarIsVisible = true;
@@ -58,11 +58,11 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
                         int currentFirstVisibleItem = ListView.FirstVisiblePosition;
 
                         // A larger first visible position means the list advanced, and the bar
-                        // hides. _isScrollingUp is set false in that case, and HandleScroll then
+                        // hides. _isScrollingDown is set false in that case, and HandleScroll then
                         // acts on that flag.
                         if (currentFirstVisibleItem > _lastTopVisibleItem)
                         {
-                            _isScrollingUp = false;
+                            _isScrollingDown = false;
                             if (_searchBarIsVisible)
                             {
                                 HideSearchBar();
@@ -70,7 +70,7 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
                         }
                         else if (currentFirstVisibleItem < _lastTopVisibleItem)
                         {
-                            _isScrollingUp = true;
+                            _isScrollingDown = true;
                             if (!_searchBarIsVisible)
                             {
                                 ShowSearchBar();
@@ -91,12 +91,12 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
             if (_scrollDistance <= 1)
             {
                 _searchBarIsVisible = true;
-                _isScrollingUp = true;
+                _isScrollingDown = true;
                 _scrollDistance = SearchBox.Height;
             }
             // Scroll fires very often. An animation starts only when the wanted state differs from
             // _searchBarIsVisible, so repeated events do not restart it.
-            if (_isScrollingUp)
+            if (_isScrollingDown)
             {
                 if (!_searchBarIsVisible)
                 {
@@ -105,7 +105,7 @@ namespace TalsaTix.Fleet.Droid.Views.Contracts
             }
             else
             {
-                if (!_isScrollingUp && _searchBarIsVisible)
+                if (!_isScrollingDown && _searchBarIsVisible)
                 {
                     HideSearchBar();
                 }
