@@ -14,7 +14,6 @@ namespace TalsaTix.Fleet.Core
         string Name { get; }
         bool IsSelected { get; set; }
         bool AllOption { get; }
-        string GetSiteName();
     }
 
     /// <summary>A list screen that loads, refreshes and selects.</summary>
@@ -37,7 +36,6 @@ namespace TalsaTix.Fleet.Core
         public bool AllOption { get; set; }
         public object Value { get; set; }
         public bool IsSelected { get => _isSelected; set => SetProperty(ref _isSelected, value); }
-        public string GetSiteName() => SiteName;
         public override string ToString() => Name;
     }
 }
