@@ -17,7 +17,6 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
     {
         private int _groupHeaderTemplateId;
 
-        private bool _hasDistance;
 
         public SubTripCustomAdapter(Context context, IMvxAndroidBindingContext bindingContext, SubTripsViewModel vm) : base(context, bindingContext)
         {
@@ -58,12 +57,12 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
             var endLocation = view.FindViewById<LinearLayout>(Resource.Id.subtrip_endLocation);
             var viewChevron = view.FindViewById<LinearLayout>(Resource.Id.subtrip_viewChevron);
 
-            // A row whose distance does not parse counts as having none, whatever the row before it had.
-            _hasDistance = float.TryParse(model.Distance, out float dist) && dist > 0;
+            // A row whose distance does not parse counts as having none.
+            var hasDistance = float.TryParse(model.Distance, out float dist) && dist > 0;
 
             // Foot steps and a clickable start row need both addresses known and a distance above
             // zero.
-            if (model != null && model.StartAddress != LanguageResolver.NoAddress && model.EndAddress != LanguageResolver.NoAddress && _hasDistance)
+            if (model != null && model.StartAddress != LanguageResolver.NoAddress && model.EndAddress != LanguageResolver.NoAddress && hasDistance)
             {
                 footStepImg.Visibility = ViewStates.Visible;
 

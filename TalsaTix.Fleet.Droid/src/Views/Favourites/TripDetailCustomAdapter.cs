@@ -19,7 +19,6 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
     public class TripDetailCustomAdapter : MvxAdapter
     {
         private FavouriteDetailFragment _favView;
-        private bool _hasDistance;
 
         public TripDetailCustomAdapter(Context context, IMvxAndroidBindingContext bindingContext, FavouriteDetailFragment favView) : base(context, bindingContext)
         {
@@ -90,10 +89,10 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
                 var viewChevron = view.FindViewById<LinearLayout>(Resource.Id.trip_viewChevron);
                 var overSpeed = view.FindViewById<TextView>(Resource.Id.trip_stats_maxSpeed_over);
 
-                // A row whose distance does not parse counts as having none, whatever the row before it had.
-                _hasDistance = float.TryParse(model.Distance, out float dist) && dist > 0;
+                // A row whose distance does not parse counts as having none.
+                var hasDistance = float.TryParse(model.Distance, out float dist) && dist > 0;
 
-                if (model != null && model.HasStartPosition && model.HasEndPosition && _hasDistance)
+                if (model != null && model.HasStartPosition && model.HasEndPosition && hasDistance)
                 {
                     footStepImg.Visibility = ViewStates.Visible;
 
@@ -125,7 +124,7 @@ namespace TalsaTix.Fleet.Droid.Views.Favourites
 
                 // With at most one sub-trip the static map block collapses to height 0 and the
                 // weight sum drops from 0.99 to 0.66.
-                if (model != null && (model.NumberOfSubTrips <= 1 || (model.NumberOfSubTrips == 1 && !_hasDistance && model.MaxSpeed == "0")))
+                if (model != null && (model.NumberOfSubTrips <= 1 || (model.NumberOfSubTrips == 1 && !hasDistance && model.MaxSpeed == "0")))
                 {
                     viewStaticMap.Visibility = ViewStates.Gone;
                     viewStaticMapBottomLine.Visibility = ViewStates.Gone;
